@@ -1,0 +1,7 @@
+/*
+ * ScriptableObject base class with Full Serializer fixed as its serializer.
+ */
+namespace FullInspector {
+    public abstract class BaseScriptableObject : BaseScriptableObject<FullSerializerSerializer> {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GameObjectAspect43Destroyer : MonoBehaviour {
+
+	void Awake ()
+    {
+        if (Camera.main.aspect < 1.54f)
+            Destroy(this.gameObject);
+	}
+
+}

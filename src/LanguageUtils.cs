@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LanguageUtils : MonoBehaviour 
+{
+	public static string LanguageSettingsFileName = "/Lang.txt";	
+}
