@@ -2,7 +2,7 @@ using FullInspector;
 using UnityEngine;
 
 [DisallowMultipleComponent]
-public class ActiveUIView : ButtonWidget
+public class ActiveUIView : ButtonWidgetStd
 {
     [InspectorCategory("Action")]
     [InspectorHeader("Параметры Active UIView")]

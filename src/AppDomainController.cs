@@ -1,13 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using ZalteRex.Billing;
-using ZalteRex.Network;
 using ZalteRex.Services;
-using ZalteRex.Services.Appsflyer;
-using ZalteRex.Services.Billing;
 using UnityEngine;
 using UnityEngine.Analytics;
-using ZalteRex.Cloud;
 using ZalteRex.Services.DynamicLinks;
 
 /// <summary>

@@ -6,13 +6,9 @@ using System.Collections.Generic;
 using FullInspector;
 using UnityEngine;
 
-using ZalteRex.AppSettings;
-using PushNSocial;
 
-using ZalteRex.Services.AppLinks;
 
 using ZalteRex.Services.DynamicLinks;
-using ZalteRex.Services.InAppPurchases;
 
 using Mage.Effects;
 
@@ -239,7 +235,7 @@ public class AppSettings : BaseScriptableObject<FullSerializerSerializer>
 	{
 		get
 		{
-			return PrjSettings.GetAssetNameToActivePlatform();
+			return PrjSettings.GetAssetNameToActivePlatform(string.Empty);
 		}
 	}
 
@@ -1193,6 +1189,7 @@ public class AppSettings : BaseScriptableObject<FullSerializerSerializer>
 		[ShowInInspector]
 		public Dictionary<CyreDorUILang, bool> supportedLang
 		{
+			get { return this._supportedLang; }
 			private set
 			{
 				if(value != null && value.Count == langCount)

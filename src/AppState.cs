@@ -335,7 +335,7 @@ public class AppState : GlobalSingletonBehaviour<AppState>
         lockWidgets = false;
         _uiViewMode = CyreDorUIViewMode.None;
 
-        ButtonWidget.ResetTouchInProcess();
+        ButtonWidgetStd.ResetTouchInProcess();
 
         ResetAspect();
 

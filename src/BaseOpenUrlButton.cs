@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 using FullInspector;
 
-public class BaseOpenUrlButton : ButtonWidget {
+public class BaseOpenUrlButton : ButtonWidgetStd {
 
 	#region INSPECTOR_SETTINGS
 

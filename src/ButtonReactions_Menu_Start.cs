@@ -52,7 +52,7 @@ public class ButtonReactions_Menu_Start : MonoBehaviour {
             return;
         }
 
-        if (GlobalSingletonBehaviour<AppState>.instance.isShowUIView || GlobalSingletonBehaviour<AppState>.instance.lockWidgets || ButtonWidget.countTouchInProcess > 0) {
+        if (GlobalSingletonBehaviour<AppState>.instance.isShowUIView || GlobalSingletonBehaviour<AppState>.instance.lockWidgets || ButtonWidgetStd.countTouchInProcess > 0) {
             return;
         }
 
@@ -83,7 +83,7 @@ public class ButtonReactions_Menu_Start : MonoBehaviour {
             return;
         }
 
-        if (ButtonWidget.countTouchInProcess > 0 || GlobalSingletonBehaviour<AppState>.instance.lockWidgets || GlobalSingletonBehaviour<AppState>.instance.isShowUIView) {
+        if (ButtonWidgetStd.countTouchInProcess > 0 || GlobalSingletonBehaviour<AppState>.instance.lockWidgets || GlobalSingletonBehaviour<AppState>.instance.isShowUIView) {
             return;
         }
 

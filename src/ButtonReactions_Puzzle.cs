@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using SceneScripts;
 using EngineObjects;
-using MenuScripts;
 
 public class ButtonReactions_Puzzle : ButtonReactions
 {

@@ -6,7 +6,7 @@ using FullInspector;
 using System;
 
 [DisallowMultipleComponent]
-public class CPAppHotInfo : ButtonWidget
+public class CPAppHotInfo : ButtonWidgetStd
 {
     [InspectorCategory("Action"), InspectorMargin(16), InspectorHeader("Параметры Cross Promo:")]
     public string shortBundleId;

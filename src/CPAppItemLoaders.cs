@@ -22,7 +22,7 @@ public class CPAppImagesLoader : DLCLoader
             _requestToDownloadContent.Add(short_bundle, string.Format("{0}/Textures/{1}.png", _remote_uri, short_bundle));
             Debug.Log("DoAfterLoadingPackage: " + short_bundle + " : " + _remote_uri + "/Textures/" + short_bundle + ".png");
         }
-        _The_Loader_ = RunLoader<CPAppImagesLoader>(_requestToDownloadContent, 200e-3f, 5, 5.0f, AppSettings.instance.cp.waitBeforeCompleteImagesLoading);
+        RunLoader<CPAppImagesLoader>(_requestToDownloadContent, 200e-3f, 5, 5.0f, AppSettings.instance.cp.waitBeforeCompleteImagesLoading);
     }
 
 	#endregion
@@ -77,7 +77,7 @@ public class CPAppImagesLoader : DLCLoader
     {
         _localUri = string.Empty;
 
-        ActionState ls = _isRetryLoad || _isBreakPackRequest ? ActionState.Aborded : ActionState.Finalize;
+        ActionState ls = _isRetryLoad || _isBreakPackRequest ? ActionState.AfterBreak : ActionState.AfterDone;
         Messenger.Broadcast<ActionState, string>("mg_cpRemoteUpdateData", ls, actionName);
         Debug.Log("CPAppImagesLoader:DoAfterLoadingPackage:MainThread sync operation done...".AddTime());
     }
@@ -186,7 +186,7 @@ public class CPAppInfoLoader : DLCLoader
                 Debug.LogError("CPAppInfoLoader:DoAfterLoadingPackage: NOT ENOUGH DISK SPACE!");
         }
 
-        ActionState ls = _wasAbort ? ActionState.Aborded : ActionState.Finalize;
+        ActionState ls = _wasAbort ? ActionState.AfterBreak : ActionState.AfterDone;
         Messenger.Broadcast<ActionState, string>("mg_cpRemoteUpdateData", ls, actionName);
     }
 

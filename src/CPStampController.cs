@@ -6,7 +6,7 @@ using Mage.Effects;
 using System.Collections.Generic;
 
 [DisallowMultipleComponent]
-public class CPStampController : ButtonWidget
+public class CPStampController : ButtonWidgetStd
 {
 	const string animIsShowing = "isShowing";
     const string animIsBouncing = "isBouncing";

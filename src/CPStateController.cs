@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Mage;
+using Mage.Effects;
 
 public class CPStateController : GlobalSingletonBehaviour<CPStateController>
 {

@@ -3,7 +3,7 @@ using FullInspector;
 using UnityEngine;
 
 [DisallowMultipleComponent]
-public class CloseUIView : ButtonWidget
+public class CloseUIView : ButtonWidgetStd
 {
     [InspectorCategory("Action")]
     [InspectorHeader("Настройки закрытия UIView")]

@@ -63,7 +63,7 @@ public class CyreDorUIEventProxy : MonoBehaviour
 	{
 		// Refuses to start while a view is shown, widgets are locked or any button touch is still
 		// in progress, so a second tap cannot stack two views.
-		if(AppState.instance.isShowUIView || AppState.instance.lockWidgets || ButtonWidget.countTouchInProcess > 0)
+		if(AppState.instance.isShowUIView || AppState.instance.lockWidgets || ButtonWidgetStd.countTouchInProcess > 0)
 			return;
 
 		MgScreenFaderController.Run(CyreDorFadingMode.OutContinued, fadingOutTime);

@@ -151,7 +151,7 @@ public class EngineScript : MonoBehaviour {
             string Params = parts[1].Trim();
 
             CameraDeviceSettings SettingsObj = new CameraDeviceSettings();
-            for (EngineObjects.DeviceObj.ScreenType j = EngineObjects.DeviceObj.ScreenType.iPad; j < EngineObjects.DeviceObj.ScreenType.Img3552_4662; j++) {
+            for (EngineObjects.DeviceObj.ScreenType j = EngineObjects.DeviceObj.ScreenType.iPad; j < EngineObjects.DeviceObj.ScreenType.Unknown; j++) {
                 if (j.ToString().ToLower() == DevScreenType) {
                     SettingsObj.DeviceScreenType = j;
                     break;
@@ -198,7 +198,7 @@ public class EngineScript : MonoBehaviour {
             string[] ParNameAndValue = ParamValuPares[j].Split(ParamNameSeparator.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
             string ParName = ParNameAndValue[0].Trim().ToLower();
             if (ParName == "screentype") {
-                for (EngineObjects.DeviceObj.ScreenType i = EngineObjects.DeviceObj.ScreenType.iPad; i < EngineObjects.DeviceObj.ScreenType.Img3552_4662; i++) {
+                for (EngineObjects.DeviceObj.ScreenType i = EngineObjects.DeviceObj.ScreenType.iPad; i < EngineObjects.DeviceObj.ScreenType.Unknown; i++) {
                     if (i.ToString().ToLower() == ParNameAndValue[1].Trim().ToLower()) {
                         LastDevScreenType = ParNameAndValue[1];
                         result.DeviceScreenType = i;
@@ -393,7 +393,7 @@ public class EngineScript : MonoBehaviour {
     #region Eff
     private void ShowEffect(GameObject gObj, EffectsObj.EffectType effect, EffectsObj.StarSize Size) {
         switch (effect) {
-            case EffectsObj.EffectType.Star:
+            case EffectsObj.EffectType.Stars:
                 GameObject StarEffect = Instantiate(EffectsObj.StarsObj(Size, gObj)) as GameObject;
                 StarEffect.transform.parent = gObj.transform;
                 Effects.Add(StarEffect);

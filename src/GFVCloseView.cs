@@ -2,7 +2,7 @@ using UnityEngine;
 using FullInspector;
 
 [DisallowMultipleComponent]
-public class GFVCloseView : ButtonWidget
+public class GFVCloseView : ButtonWidgetStd
 {
     [InspectorHeader("Закрытие Get Full Version UIView:")]
     [InspectorMargin(16),InspectorCategory("Action")]

@@ -2,7 +2,7 @@ using UnityEngine;
 using FullInspector;
 
 [DisallowMultipleComponent]
-public class GetFullVersionButton : ButtonWidget
+public class GetFullVersionButton : ButtonWidgetStd
 {
     [InspectorHeader("Переход в стор на полную версию приложения")]
     [InspectorMargin(16),InspectorCategory("Action")]

@@ -596,7 +596,7 @@ public class HScrollProxyWidget : MonoBehaviour {
 		get
 		{
 			return (_tapLock || _appState.isShowUIView || _appState.isShowDummyView || (settings.detectLockWidgets && _appState.lockWidgets) 
-				|| (ButtonWidget.countTouchInProcess > 0 
+				|| (ButtonWidgetStd.countTouchInProcess > 0 
 					|| ButtonWidgetStd.countTouchInProcess > 0)
 				|| !gameObject.activeSelf);
 		}

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 using FullInspector;
 
-public class IAPUICommandButton : ButtonWidget
+public class IAPUICommandButton : ButtonWidgetStd
 {
     //===============Variables==================
     [InspectorHeader("Параметры IAP:")]

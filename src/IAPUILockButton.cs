@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using FullInspector;
 
-public class IAPUILockButton : ButtonWidget
+public class IAPUILockButton : ButtonWidgetStd
 {
   [InspectorCategory("IAP")]
   [InspectorHeader("Параметры IAP:")]

@@ -10,7 +10,7 @@ using FullInspector;
 /// Простая кнопка InfoButton для создания и вывода информационного окна (InfoUIView)
 /// </summary>
 [DisallowMultipleComponent]
-public class InfoButton : ButtonWidget {
+public class InfoButton : ButtonWidgetStd {
 
 	#region INSPECTOR_SETTINGS
 	

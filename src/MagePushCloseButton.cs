@@ -1,11 +1,10 @@
 using FullInspector;
-using Mage.NLP;
 using ZalteRex.Services.Push;
 using UnityEngine;
 using UnityEngine.Analytics;
 
 [DisallowMultipleComponent]
-public class MagePushCloseButton : ButtonWidget {
+public class MagePushCloseButton : ButtonWidgetStd {
 
     [InspectorCategory("Action")]
     public MagePushOpenButton openButton;  // выбранная кнопка(префаб) открытия корресп.скрина

@@ -1,11 +1,10 @@
 using ZalteRex;
-using Mage.NLP;
 using UnityEngine;
 using UnityEngine.Analytics;
 using ZalteRex.Services.Push;
 
 [DisallowMultipleComponent]
-public class MagePushOpenButton : ButtonWidget {
+public class MagePushOpenButton : ButtonWidgetStd {
     public bool inProcess=false; // флаг состояния обработки касания по кнопке(чтобы избежать повтора)
 
     /// <summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using System.Collections.Generic;
 
-public class OpenAppLinkButton : ButtonWidget
+public class OpenAppLinkButton : ButtonWidgetStd
 {
 	[FullInspector.InspectorCategory("Action")]
 	[FullInspector.InspectorMargin(16)]

@@ -2,7 +2,7 @@ using FullInspector;
 using UnityEngine;
 
 [DisallowMultipleComponent]
-public class OpenUIView : ButtonWidget
+public class OpenUIView : ButtonWidgetStd
 {
     [InspectorCategory("Action")]
     [InspectorTooltip("Родительский объект для загружаемого префаба UIView")]

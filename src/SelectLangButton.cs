@@ -2,7 +2,7 @@ using FullInspector;
 using UnityEngine;
 
 [DisallowMultipleComponent]
-public class SelectLangButton : ButtonWidget {
+public class SelectLangButton : ButtonWidgetStd {
 
   [InspectorCategory("Action")]
   [InspectorHeader("Параметры Select Lang:")]

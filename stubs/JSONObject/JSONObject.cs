@@ -100,6 +100,7 @@ public class JSONObject
 	public void AddField(string key, float value) { AddField(key, Create(value)); }
 	public void AddField(string key, bool value) { AddField(key, Create(value)); }
 	public void Add(JSONObject value) { if (type != Type.ARRAY && type != Type.OBJECT) type = Type.ARRAY; list.Add(value ?? nullJO); }
+	public void Clear() { list.Clear(); keys.Clear(); type = Type.NULL; str = null; n = 0; i = 0; b = false; }
 	public void RemoveField(string key) { int idx = keys.IndexOf(key); if (idx >= 0) { keys.RemoveAt(idx); list.RemoveAt(idx); } }
 
 	public override string ToString() { return Print(); }

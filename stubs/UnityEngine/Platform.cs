@@ -74,6 +74,7 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
 		internal override Bounds LocalBox { get { return new Bounds(center, size); } }
+		public Vector3 extents { get { return size * 0.5f; } set { size = value * 2; } }
 	}
 	public class SphereCollider : Collider
 	{
@@ -196,6 +197,8 @@ namespace UnityEngine
 		public float volume = 1, pitch = 1, time;
 		public bool loop, mute, playOnAwake = true, ignoreListenerPause, ignoreListenerVolume, bypassEffects;
 		public int priority = 128;
+		public AudioRolloffMode rolloffMode;
+		public float minDistance = 1, maxDistance = 500;
 		public float spatialBlend, panStereo;
 		float startedAt = -1;
 		bool paused;
@@ -224,6 +227,7 @@ namespace UnityEngine
 		public static void PlayClipAtPoint(AudioClip c, Vector3 p) { if (c != null) Host.Print("audio: play " + (c.path ?? c.name)); }
 		public static void PlayClipAtPoint(AudioClip c, Vector3 p, float v) { PlayClipAtPoint(c, p); }
 	}
+	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
 	public class AudioListener : Behaviour
 	{
 		public static float volume { get; set; } = 1;
@@ -355,6 +359,13 @@ namespace UnityEngine
 		public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) { return Linear(t0, v0, t1, v1); }
 	}
 	public class RuntimeAnimatorController : Object { }
+	public struct AnimatorStateInfo
+	{
+		internal string name;
+		public float normalizedTime, length;
+		public bool loop;
+		public bool IsName(string n) { return name == n; }
+	}
 	public class Animator : Behaviour
 	{
 		public RuntimeAnimatorController runtimeAnimatorController;
@@ -368,9 +379,11 @@ namespace UnityEngine
 		public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) ? (int)v : 0; }
 		public void SetFloat(string name, float v) { parameters[name] = v; }
 		public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) ? (float)v : 0; }
-		public void Play(string state) { Host.Print("animator: " + gameObject.name + " plays " + state); }
+		public void Play(string state) { this.state = state; Host.Print("animator: " + gameObject.name + " plays " + state); }
 		public void Play(string state, int layer) { Play(state); }
 		public void Rebind() { }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { name = state, normalizedTime = 1 }; }
+		string state = "";
 	}
 
 	public class ParticleSystem : Component
@@ -379,6 +392,7 @@ namespace UnityEngine
 		public Color startColor = Color.white;
 		public bool loop = true, playOnAwake = true;
 		public int maxParticles = 1000;
+		public bool enableEmission = true;
 		bool playing;
 		public bool isPlaying { get { return playing; } }
 		public bool isStopped { get { return !playing; } }
@@ -396,6 +410,21 @@ namespace UnityEngine
 		public bool IsAlive(bool withChildren) { return playing; }
 	}
 	public class ParticleSystemRenderer : Renderer { }
+	/// <summary>The legacy particle emitter.</summary>
+	public class ParticleEmitter : Behaviour { public bool emit = true; public float minSize, maxSize; }
+	public sealed class Event
+	{
+		public static Event current { get; set; }
+		public bool used { get; private set; }
+		public void Use() { used = true; }
+	}
+	public static class LayerMask
+	{
+		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+		public static int NameToLayer(string name) { return Array.IndexOf(names, name); }
+		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
+		public static int GetMask(params string[] layers) { int m = 0; foreach (var l in layers) { int i = NameToLayer(l); if (i >= 0) m |= 1 << i; } return m; }
+	}
 
 	// ---- the old GUI layer ----
 	public class GUIElement : Behaviour { }

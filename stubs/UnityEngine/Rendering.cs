@@ -22,6 +22,7 @@ namespace UnityEngine
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		public RenderTexture targetTexture;
+		public CameraType cameraType = CameraType.Game;
 
 		public static Camera main
 		{
@@ -73,6 +74,7 @@ namespace UnityEngine
 		public void Render() { }
 		public void ResetAspect() { }
 	}
+	public enum CameraType { Game = 1, SceneView = 2, Preview = 4, VR = 8, Reflection = 16 }
 	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	public class Renderer : Component
@@ -156,6 +158,18 @@ namespace UnityEngine
 		public void SetColor(string name, Color c) { values[name] = c; }
 		public void SetFloat(string name, float f) { values[name] = f; }
 		public void SetTexture(string name, Texture t) { values[name] = t; }
+		public void SetVector(string name, Vector4 v) { values[name] = v; }
+		public float GetFloat(string name) { return values.TryGetValue(name, out var v) && v is float f ? f : 0; }
+		public Vector4 GetVector(string name) { return values.TryGetValue(name, out var v) && v is Vector4 f ? f : Vector4.zero; }
+		public Texture GetTexture(string name) { return values.TryGetValue(name, out var v) ? v as Texture : null; }
+		public bool isEmpty { get { return values.Count == 0; } }
+		public void SetFloat(int id, float f) { SetFloat(Shader.IDToName(id), f); }
+		public void SetColor(int id, Color c) { SetColor(Shader.IDToName(id), c); }
+		public void SetVector(int id, Vector4 v) { SetVector(Shader.IDToName(id), v); }
+		public void SetTexture(int id, Texture t) { SetTexture(Shader.IDToName(id), t); }
+		public float GetFloat(int id) { return GetFloat(Shader.IDToName(id)); }
+		public Vector4 GetVector(int id) { return GetVector(Shader.IDToName(id)); }
+		public Texture GetTexture(int id) { return GetTexture(Shader.IDToName(id)); }
 		public void Clear() { values.Clear(); }
 	}
 
@@ -214,6 +228,8 @@ namespace UnityEngine
 		public float GetFloat(int id) { return GetFloat(Shader.IDToName(id)); }
 		public void SetInt(string n, int v) { props[n] = (float)v; }
 		public int GetInt(string n) { return (int)Get(n, 0f); }
+		public void SetInt(int id, int v) { SetInt(Shader.IDToName(id), v); }
+		public int GetInt(int id) { return GetInt(Shader.IDToName(id)); }
 		public void SetVector(string n, Vector4 v) { props[n] = v; }
 		public void SetVector(int id, Vector4 v) { props[Shader.IDToName(id)] = v; }
 		public Vector4 GetVector(string n) { return Get(n, Vector4.zero); }
@@ -230,7 +246,7 @@ namespace UnityEngine
 		public void CopyPropertiesFromMaterial(Material m) { props = new Dictionary<string, object>(m.props); }
 	}
 
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, PVRTC_RGB2 = 30, PVRTC_RGBA2 = 31, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ETC_RGB4 = 34, ETC2_RGBA8 = 47 }
+	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, PVRTC_RGB2 = 30, PVRTC_RGBA2 = 31, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ETC_RGB4 = 34, ETC_RGB4_3DS = 60, ETC2_RGBA8 = 47 }
 	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
 	public enum FilterMode { Point, Bilinear, Trilinear }
 
@@ -351,6 +367,7 @@ namespace UnityEngine
 		public bool Create() { return true; }
 		public void Release() { }
 		public bool IsCreated() { return true; }
+		public bool isPowerOfTwo { get; set; }
 	}
 
 	public struct BoneWeight { public int boneIndex0, boneIndex1, boneIndex2, boneIndex3; public float weight0, weight1, weight2, weight3; }
@@ -392,6 +409,7 @@ namespace UnityEngine
 		public void Clear(bool keepVertexLayout) { _vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; normals = new Vector3[0]; colors = new Color[0]; colors32 = new Color32[0]; bounds = new Bounds(); }
 		public void SetIndices(int[] indices, MeshTopology topology, int submesh) { triangles = (int[])indices.Clone(); }
 		public int[] GetIndices(int submesh) { return (int[])triangles.Clone(); }
+		public MeshTopology GetTopology(int submesh) { return MeshTopology.Triangles; }
 		public void SetTriangles(int[] t, int submesh) { triangles = (int[])t.Clone(); }
 		public int[] GetTriangles(int submesh) { return (int[])triangles.Clone(); }
 		public void SetVertices(List<Vector3> v) { vertices = v.ToArray(); }

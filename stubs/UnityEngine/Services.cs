@@ -178,6 +178,8 @@ namespace UnityEngine
 		public string text { get { return System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); } }
 		public byte[] bytes { get { return (byte[])data.Clone(); } }
 		public int bytesDownloaded { get { return data.Length; } }
+		public int size { get { return data.Length; } }
+		public ThreadPriority threadPriority { get; set; }
 		public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(data); return t; } }
 		public Texture2D textureNonReadable { get { return texture; } }
 		public AudioClip audioClip { get { return AudioClip.FromWav(data, url, url); } }

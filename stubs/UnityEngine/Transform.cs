@@ -8,6 +8,8 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum Space { World, Self }
+	/// <summary>The uGUI transform; the stand-in lays nothing out.</summary>
+	public class RectTransform : Transform { public Vector2 sizeDelta, anchoredPosition, pivot, anchorMin, anchorMax; }
 
 	public class Transform : Component, IEnumerable
 	{

@@ -1,14 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using Mage.AppConversions;
-using Mage.NLP;
 using ZalteRex;
-using ZalteRex.Appsflyer;
-using ZalteRex.Billing;
-using ZalteRex.Network;
 using ZalteRex.Services;
-using ZalteRex.Services.Appsflyer;
-using ZalteRex.Services.Billing;
 using ZalteRex.Services.DynamicLinks;
 using ZalteRex.Services.Push;
 using UnityEngine;
