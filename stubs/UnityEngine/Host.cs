@@ -91,7 +91,7 @@ namespace UnityEngine
 		{
 			if (!(c is Behaviour b) || b.awoken) return;
 			b.awoken = true;
-			if (c is MonoBehaviour) Call(c, "Awake", null);
+			Call(c, "Awake", null);
 			if (b.enabled && c.gameObject.activeInHierarchy && !c.destroyed) Enable(b);
 		}
 		internal static void Enable(Behaviour b)

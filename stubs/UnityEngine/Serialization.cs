@@ -32,8 +32,21 @@ namespace UnityEngine
 		}
 		static bool IsSerialized(FieldInfo f)
 		{
-			if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || f.Name.Contains("<")) return false;
-			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
+			if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || f.Name.Contains("<") || f.IsDefined(typeof(FullInspector.NotSerializedAttribute), true)) return false;
+			return f.IsPublic || f.IsDefined(typeof(SerializeField), true) || f.IsDefined(typeof(FullInspector.ShowInInspectorAttribute), true);
+		}
+		// FullInspector also serializes properties marked [ShowInInspector] (or [SerializeField]) that can be set.
+		static bool IsSerialized(PropertyInfo p)
+		{
+			return p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && !p.IsDefined(typeof(FullInspector.NotSerializedAttribute), true)
+				&& (p.IsDefined(typeof(FullInspector.ShowInInspectorAttribute), true) || p.IsDefined(typeof(SerializeField), true));
+		}
+		// The engine's own components are written in prefabs by their public properties (sharedMaterial, enabled, ...).
+		static bool EngineProperty(PropertyInfo p)
+		{
+			return p.DeclaringType.Assembly == typeof(Object).Assembly && p.GetSetMethod() != null && p.GetGetMethod() != null
+				&& p.GetIndexParameters().Length == 0 && typeof(Object).IsAssignableFrom(p.DeclaringType) && p.DeclaringType != typeof(Object)
+				&& p.DeclaringType != typeof(Component) && p.Name != "material" && p.Name != "materials" && p.Name != "mesh";
 		}
 		static bool IsSerializableClass(Type t)
 		{
@@ -104,8 +117,12 @@ namespace UnityEngine
 				{
 					var members = new List<MemberInfo>();
 					for (var t = objectType; t != null && t != typeof(object); t = t.BaseType)
+					{
 						foreach (var f in t.GetFields(All))
 							if (IsSerialized(f) && !members.Any(m => m.Name == f.Name)) members.Add(f);
+						foreach (var p in t.GetProperties(All))
+							if ((IsSerialized(p) || EngineProperty(p)) && !members.Any(m => m.Name == p.Name)) members.Add(p);
+					}
 					if (members.Count > 0 || !objectType.IsValueType) return members;
 				}
 				return base.GetSerializableMembers(objectType);
@@ -113,7 +130,7 @@ namespace UnityEngine
 			protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
 			{
 				var p = base.CreateProperty(member, memberSerialization);
-				if (member is FieldInfo) { p.Readable = true; p.Writable = true; }
+				p.Readable = true; p.Writable = true;
 				return p;
 			}
 			protected override JsonContract CreateContract(Type objectType)

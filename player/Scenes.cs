@@ -1,0 +1,72 @@
+/*
+ * The build's scenes as the Unity player would load them: 0 the logo scene, 1 Menu_Start (the
+ * engine scene every game runs in), 2 the push banner scene. Each puts in place the root objects
+ * and components that scene holds.
+ */
+using EngineObjects;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Scenes
+{
+	public static void Register()
+	{
+		SceneManager.Build.Clear();
+		SceneManager.Build.Add(("Logo", Logo));
+		SceneManager.Build.Add(("Menu_Start", MenuStart));
+		SceneManager.Build.Add(("PushBanner", PushBanner));
+	}
+
+	static GameObject MainCamera(float size, float z)
+	{
+		var go = new GameObject("Main Camera");
+		go.tag = "MainCamera";
+		var cam = go.AddComponent<Camera>();
+		cam.orthographic = true;
+		cam.orthographicSize = size;
+		cam.farClipPlane = 2000f;
+		go.transform.position = new Vector3(0f, 0f, z);
+		go.AddComponent<AudioListener>();
+		return go;
+	}
+
+	static void Logo()
+	{
+		MainCamera(384f, -10f);
+		new GameObject("ChoesSceneLoad").AddComponent<ChoesSceneLoad>();
+		var logo = new GameObject("Logo");
+		logo.SetActive(false);
+		logo.AddComponent<MeshFilter>().sharedMesh = EngineUtils.CreateRectMesh(512f, 256f);
+		logo.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent")) { mainTexture = Resources.Load<Texture2D>("Logo/logo") };
+		var anim = logo.AddComponent<Animation>();
+		anim.clip = new AnimationClip { name = "logo", length = 3f };
+		logo.AddComponent<LoadSceneMage>();
+		logo.SetActive(true);
+	}
+
+	static void MenuStart()
+	{
+		var cam = MainCamera(768f, -100f);
+		var ui = new GameObject("UIContainer");
+		ui.transform.SetParent(cam.transform, false);
+		ui.transform.localPosition = new Vector3(0f, 0f, 10f);
+		cam.AddComponent<SoundObject>();
+		ButtonsImportExport.SetSceneSettings(EngineUtils.LoadText("ButtonsSettings/Menu_Start", EngineUtils.LoadingMethod.FromResources));
+		var quitMenu = Object.Instantiate(Resources.Load<GameObject>("Prefabs/quit_menu"), GameObject.Find("QuitMenuHolder").transform);
+		quitMenu.name = "quit_menu";
+		quitMenu.SetActive(false);
+		new GameObject("EngineScript").AddComponent<EngineScript>();
+		new GameObject("ButtonReactionsSetter").AddComponent<ButtonReactionsSetter>();
+	}
+
+	static void PushBanner()
+	{
+		var cam = MainCamera(384f, -10f);
+		cam.AddComponent<CameraSizeToUIView>();
+		var banner = new GameObject("Banner");
+		banner.AddComponent<MeshFilter>().sharedMesh = EngineUtils.CreateRectMesh(1f, 1f);
+		banner.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
+		banner.AddComponent<MagePushGetTexure>();
+		banner.AddComponent<MagePushAdaptiveSize>();
+	}
+}
