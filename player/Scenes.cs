@@ -52,7 +52,7 @@ public static class Scenes
 		ui.transform.localPosition = new Vector3(0f, 0f, 10f);
 		cam.AddComponent<SoundObject>();
 		ButtonsImportExport.SetSceneSettings(EngineUtils.LoadText("ButtonsSettings/Menu_Start", EngineUtils.LoadingMethod.FromResources));
-		var quitMenu = Object.Instantiate(Resources.Load<GameObject>("Prefabs/quit_menu"), GameObject.Find("QuitMenuHolder").transform);
+		var quitMenu = Object.Instantiate(Resources.Load<GameObject>("Prefabs/quit_menu"), new GameObject("QuitMenuHolder").transform);
 		quitMenu.name = "quit_menu";
 		quitMenu.SetActive(false);
 		new GameObject("EngineScript").AddComponent<EngineScript>();

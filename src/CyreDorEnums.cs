@@ -23,7 +23,7 @@ public enum CyreDorType
 [Flags]
 public enum CyreDorUIViewMode
 {
-	None = 0, NONE = None,
+	None = 0, NONE = None, Unknown = None,
 	DummyView = 1 << 0,
 	FadingView = 1 << 1,
 	ParentalGateView = 1 << 2,
@@ -35,7 +35,6 @@ public enum CyreDorUIViewMode
 	InfoWithInAppView = 1 << 8,
 	AppLinksView = 1 << 9,
 	PlayMakerView = 1 << 10,
-	Unknown = 1 << 11,
 }
 
 public enum CyreDorAspectRatio { Aspect4x3, Aspect3x2, Aspect16x10, Aspect16x9, AspectOthers }

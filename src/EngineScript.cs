@@ -9,8 +9,8 @@ using Directory = System.IO.Directory;
 public class EngineScript : MonoBehaviour {
     #region Check_Rate_This_App_Variables
     public static int firstStart;
-    public static int runRateThisApp;
-    public static int runRateThisAppless;
+    public static int runRateThisApp = -1;
+    public static int runRateThisAppless = -1;
     public static int counterRateThisApp;
     public static int counterOffer;
     public static int onRateThisApp;

@@ -1,0 +1,55 @@
+/*
+ * Runs the player as its own process (the game keeps its state in statics, as in Unity, so each
+ * run starts clean) with a script of commands, and gives back what it printed.
+ */
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+public class PlayerRun
+{
+	public readonly string Data = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
+	public string Output { get; private set; } = "";
+
+	public PlayerRun Run(string script, params string[] args)
+	{
+		var dll = Path.Combine(AppContext.BaseDirectory, "player.dll");
+		var psi = new ProcessStartInfo("dotnet", "\"" + dll + "\" --data \"" + Data + "\" " + string.Join(" ", args))
+		{ RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+		using (var p = Process.Start(psi))
+		{
+			p.StandardInput.Write(script.Replace(";", "\n") + "\nquit\n");
+			p.StandardInput.Close();
+			var err = p.StandardError.ReadToEndAsync();
+			Output = p.StandardOutput.ReadToEnd();
+			Assert.True(p.WaitForExit(120000), "the player did not finish");
+			Output += err.Result;
+		}
+		Assert.DoesNotContain("exception:", Output);
+		return this;
+	}
+
+	/// <summary>The output from the last line that contains the marker on.</summary>
+	public string After(string marker)
+	{
+		int i = Output.LastIndexOf(marker, StringComparison.Ordinal);
+		Assert.True(i >= 0, "no \"" + marker + "\" in the output:\n" + Output);
+		return Output.Substring(i);
+	}
+
+	/// <summary>The lines of the last "show" screen.</summary>
+	public string LastScreen { get { return After("screen "); } }
+
+	public void InOrder(params string[] lines)
+	{
+		int at = 0;
+		foreach (var l in lines)
+		{
+			int i = Output.IndexOf(l, at, StringComparison.Ordinal);
+			Assert.True(i >= 0, "\"" + l + "\" not found in order in:\n" + Output);
+			at = i + l.Length;
+		}
+	}
+}
