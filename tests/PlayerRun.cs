@@ -39,8 +39,9 @@ public class PlayerRun
 		return Output.Substring(i);
 	}
 
-	/// <summary>The lines of the last "show" screen.</summary>
-	public string LastScreen { get { return After("screen "); } }
+	/// <summary>The lines of each "show" screen in turn (what follows it up to the next one).</summary>
+	public string[] Screens { get { return Output.Split("\nscreen ").Skip(1).ToArray(); } }
+	public string LastScreen { get { return Screens.Last(); } }
 
 	public void InOrder(params string[] lines)
 	{

@@ -222,7 +222,7 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1); }
 		public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Host.Print("audio: play " + (c.path ?? c.name)); }
 		public void Stop() { if (startedAt >= 0 && clip != null) Host.Print("audio: stop " + (clip.path ?? clip.name)); startedAt = -1; }
-		public void Pause() { paused = true; }
+		public void Pause() { if (isPlaying) Host.Print("audio: pause " + (clip.path ?? clip.name)); paused = true; }
 		public void UnPause() { paused = false; }
 		public static void PlayClipAtPoint(AudioClip c, Vector3 p) { if (c != null) Host.Print("audio: play " + (c.path ?? c.name)); }
 		public static void PlayClipAtPoint(AudioClip c, Vector3 p, float v) { PlayClipAtPoint(c, p); }
