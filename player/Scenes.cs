@@ -57,6 +57,7 @@ public static class Scenes
 		quitMenu.SetActive(false);
 		new GameObject("EngineScript").AddComponent<EngineScript>();
 		new GameObject("ButtonReactionsSetter").AddComponent<ButtonReactionsSetter>();
+		new GameObject("RZ_RateWindowRemoteController").AddComponent<RZ_RateWindowRemoteController>();
 	}
 
 	static void PushBanner()

@@ -72,6 +72,42 @@ public abstract class DLCLoader : MonoBehaviour
     private float _waitAfterComplete = 0.2f; // Таймаут после завершения загрузки
 
 
+    // The driver: reads the settings from DLCParams, requests every item in turn, runs the whole
+    // package again while a hook asks for a retry (up to the retry count, waiting after an
+    // error), hands over to DoAfterLoadingPackage and then removes the loader's object.
+    IEnumerator Start()
+    {
+        var prm = GetComponent<DLCParams>();
+        _loaderParams = prm.loaderParams;
+        _maxRetryLoadCount = prm.maxRetryLoadCount;
+        _waitAfterWWWerror = prm.waitAfterWWWerror;
+        _waitBeforeComplete = prm.waitBeforeComplete;
+        _waitBetweenRequest = prm.waitBetweenRequest;
+        _waitAfterComplete = prm.waitAfterComplete;
+
+        DoBeforeLoadingPackage();
+        while (true)
+        {
+            _isRetryLoad = false;
+            foreach (var item in new List<KeyValuePair<string, string>>(_loaderParams))
+            {
+                if (_isBreakPackRequest)
+                    break;
+                yield return StartCoroutine(MakeRequest(item.Key, item.Value));
+            }
+            if (!_isRetryLoad || _isBreakPackRequest || ++_retryLoadCount >= _maxRetryLoadCount)
+                break;
+            yield return new WaitForSeconds(_waitAfterWWWerror);
+            DoBeforeRetryLoadingPackage();
+        }
+
+        if (_waitBeforeComplete > 0)
+            yield return new WaitForSeconds(_waitBeforeComplete);
+        DoAfterLoadingPackage();
+        yield return new WaitForSeconds(_waitAfterComplete);
+        Destroy(gameObject);
+    }
+
     IEnumerator MakeRequest(string key, string uri)
     {
         Debug.Log(MgUnityExtension.AddTime("DLCLoader: BeforeMakeRequest: " + uri));

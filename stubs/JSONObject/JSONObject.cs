@@ -1,6 +1,7 @@
 /*
  * Stand-in for the JSONObject asset: a JSON tree with the members the game calls. Parsing is
- * handed on to Newtonsoft.Json; malformed text yields an empty object instead of throwing.
+ * handed on to Newtonsoft.Json; malformed text yields an empty object of type NULL instead of
+ * throwing.
  */
 using System;
 using System.Collections.Generic;
@@ -31,7 +32,7 @@ public class JSONObject
 		JToken token;
 		try { token = string.IsNullOrWhiteSpace(text) ? null : JToken.Parse(text); }
 		catch (JsonException) { token = null; }
-		if (token == null) { type = Type.OBJECT; return; }
+		if (token == null) { type = Type.NULL; return; }
 		Fill(this, token);
 	}
 
