@@ -58,7 +58,7 @@ public class ParentalGateView : MonoBehaviour
 	{
 		var go = new GameObject(name);
 		go.transform.SetParent(transform, false);
-		go.transform.localPosition = pos - new Vector3(0f, 0f, depth);
+		go.transform.localPosition = pos + new Vector3(0f, 0f, depth);
 		go.transform.localScale = size;
 		go.AddComponent<MeshFilter>().sharedMesh = EngineObjects.EngineUtils.CreateRectMesh(1f, 1f);
 		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent")) { mainTexture = Texture2D.whiteTexture };

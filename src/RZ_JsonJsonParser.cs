@@ -23,6 +23,8 @@ public class RZ_JSONParser
         RWSwithcerData config = new RWSwithcerData();
         try {
             JSONObject jsonData = new JSONObject(jsonString);
+            if (jsonData.IsNull)
+                throw new System.FormatException("not JSON");
 
             if(jsonData.HasField("firstStart"))
                 config.firstStart = (int)jsonData["firstStart"].i;
