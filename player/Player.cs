@@ -161,6 +161,12 @@ public static class Player
 		var r = go.GetComponent<Renderer>();
 		var c = go.GetComponent<Collider>();
 		Vector3 world = r != null && r.bounds.size != Vector3.zero ? r.bounds.center : c != null ? c.bounds.center : go.transform.position;
+		// The camera that shows it: the deepest one that has the point on the screen.
+		foreach (var cam in Camera.allCameras.OrderByDescending(k => k.depth))
+		{
+			var p = cam.WorldToScreenPoint(world);
+			if (p.x >= 0 && p.y >= 0 && p.x <= Screen.width && p.y <= Screen.height && p.z > 0) return p;
+		}
 		return Camera.main.WorldToScreenPoint(world);
 	}
 

@@ -62,12 +62,32 @@ public static class Scenes
 
 	static void PushBanner()
 	{
-		var cam = MainCamera(384f, -10f);
-		cam.AddComponent<CameraSizeToUIView>();
-		var banner = new GameObject("Banner");
-		banner.AddComponent<MeshFilter>().sharedMesh = EngineUtils.CreateRectMesh(1f, 1f);
-		banner.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
+		var cam = MainCamera(550f, -10f);
+		cam.AddComponent<MagePushAdaptiveSize>();
+		var banner = Quad("Banner", cam.transform.position + new Vector3(0f, 0f, 20f), 1400f, 1000f, null);
 		banner.AddComponent<MagePushGetTexure>();
-		banner.AddComponent<MagePushAdaptiveSize>();
+		var open = banner.AddComponent<MagePushOpenButton>();
+
+		var ui = new GameObject("UICamera");
+		var uiCam = ui.AddComponent<Camera>();
+		uiCam.orthographic = true;
+		uiCam.depth = 1f;
+		uiCam.clearFlags = CameraClearFlags.Depth;
+		ui.transform.position = new Vector3(10000f, 0f, -10f);
+		ui.AddComponent<CameraSizeToUIView>();
+		var close = Quad("btn_close", ui.transform.position + new Vector3(430f, 300f, 20f), 150f, 150f, Resources.Load<Texture2D>("UI/Textures/btn_close"));
+		close.AddComponent<MagePushCloseButton>().openButton = open;
+	}
+
+	static GameObject Quad(string name, Vector3 position, float width, float height, Texture texture)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		go.transform.position = position;
+		go.AddComponent<MeshFilter>().sharedMesh = EngineUtils.CreateRectMesh(width, height);
+		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent")) { mainTexture = texture };
+		go.AddComponent<BoxCollider>().size = new Vector3(width, height, 0f);
+		go.SetActive(true);
+		return go;
 	}
 }

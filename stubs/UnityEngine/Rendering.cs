@@ -274,8 +274,16 @@ namespace UnityEngine
 			pixels = new Color32[Math.Max(0, width * height)];
 			for (int i = 0; i < pixels.Length; i++) pixels[i] = new Color32(255, 255, 255, 255);
 		}
-		public static Texture2D whiteTexture { get { return new Texture2D(4, 4) { name = "white" }; } }
-		public static Texture2D blackTexture { get { var t = new Texture2D(4, 4) { name = "black" }; t.SetPixels32(Enumerable.Repeat(new Color32(0, 0, 0, 255), 16).ToArray()); return t; } }
+		static Texture2D white, black;
+		public static Texture2D whiteTexture { get { return white ?? (white = new Texture2D(4, 4) { name = "white" }); } }
+		public static Texture2D blackTexture
+		{
+			get
+			{
+				if (black == null) { black = new Texture2D(4, 4) { name = "black" }; black.SetPixels32(Enumerable.Repeat(new Color32(0, 0, 0, 255), 16).ToArray()); }
+				return black;
+			}
+		}
 
 		internal override Object CloneObject() { var t = (Texture2D)base.CloneObject(); t.pixels = (Color32[])pixels.Clone(); return t; }
 

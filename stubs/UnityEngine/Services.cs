@@ -180,7 +180,8 @@ namespace UnityEngine
 		public int bytesDownloaded { get { return data.Length; } }
 		public int size { get { return data.Length; } }
 		public ThreadPriority threadPriority { get; set; }
-		public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(data); return t; } }
+		// Null when the download failed; a texture of the image otherwise.
+		public Texture2D texture { get { if (error != null) return null; var t = new Texture2D(2, 2) { name = url }; t.LoadImage(data); return t; } }
 		public Texture2D textureNonReadable { get { return texture; } }
 		public AudioClip audioClip { get { return AudioClip.FromWav(data, url, url); } }
 		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(data); }
