@@ -6,7 +6,8 @@
  *   key NAME                a key (Escape, UpArrow, Return, ...)
  *   wait SECONDS            run frames for that long
  *   show                    print the screen: each active object with a renderer
- *   add OBJECT COMPONENT    put a component on an object (a new root object if none is named so)
+ *   add OBJECT COMPONENT    put a component on an object (a new root object if none is named so);
+ *                           it wakes at the next frame, so set can fill its fields first
  *   set OBJECT COMPONENT FIELD VALUE
  *   push JSON               a push notification arriving and opened
  *   quit
@@ -225,7 +226,7 @@ public static class Player
 		var go = GameObject.Find(objectName) ?? new GameObject(objectName);
 		var type = Serialization.FindType(componentName);
 		if (type == null || !typeof(Component).IsAssignableFrom(type)) throw new ArgumentException("no component type " + componentName);
-		var c = go.AddComponent(type);
+		var c = Host.AddInEditor(go, type);
 		Host.Print("added " + componentName + " to " + objectName);
 		return c;
 	}
@@ -257,7 +258,8 @@ public static class Player
 		throw new ArgumentException(target.GetType().Name + " has no member " + name);
 	}
 
-	/// <summary>A value from the command line: numbers as "x,y,z" for vectors and colours, an object's name for objects, else JSON.</summary>
+	/// <summary>A value from the command line: numbers as "x,y,z" for vectors and colours, an object's name for objects
+	/// (also as the values of a JSON object for a dictionary of objects), else JSON.</summary>
 	static object Parse(string value, Type type)
 	{
 		float[] Nums() { return value.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray(); }
@@ -267,6 +269,13 @@ public static class Player
 		if (type == typeof(GameObject)) return Find(value);
 		if (typeof(Component).IsAssignableFrom(type)) return Find(value).GetComponent(type);
 		if (typeof(UnityEngine.Object).IsAssignableFrom(type)) return Resources.Load(value, type);
+		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>) && typeof(UnityEngine.Object).IsAssignableFrom(type.GetGenericArguments()[1]))
+		{
+			var dict = (System.Collections.IDictionary)Activator.CreateInstance(type);
+			foreach (var kv in JObject.Parse(value))
+				dict[Parse(kv.Key, type.GetGenericArguments()[0])] = Parse((string)kv.Value, type.GetGenericArguments()[1]);
+			return dict;
+		}
 		if (type == typeof(string)) return value;
 		if (type.IsEnum) return Enum.Parse(type, value, true);
 		return JToken.Parse(value).ToObject(type, JsonSerializer.Create(Serialization.Settings));

@@ -208,10 +208,25 @@ namespace UnityEngine
 			}
 		}
 
+		static readonly List<Component> edited = new List<Component>();
+		/// <summary>
+		/// Adds a component as a designer does in the editor: its fields can be set before it wakes,
+		/// at the start of the next frame (not part of Unity's API).
+		/// </summary>
+		public static Component AddInEditor(GameObject go, Type type)
+		{
+			var c = go.AddComponent(type, false);
+			edited.Add(c);
+			return c;
+		}
+
 		/// <summary>Runs one frame: scene load, Start, Update, coroutines, Invoke, LateUpdate, end of frame.</summary>
 		public static void Frame()
 		{
 			Time.Advance();
+			foreach (var c in edited.ToArray())
+				if (Object.Alive(c) && c.gameObject.activeInHierarchy) Awaken(c);
+			edited.Clear();
 			if (pendingScene >= 0) SceneManager.DoLoad();
 			for (int pass = 0; pass < 10; pass++)
 			{

@@ -137,14 +137,15 @@ namespace UnityEngine
 		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(Type type)
+		public Component AddComponent(Type type) { return AddComponent(type, true); }
+		internal Component AddComponent(Type type, bool awake)
 		{
 			if (type == typeof(Transform)) return transform;
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.Attach(this);
 			Serialization.FillSerializableFields(c);
 			components.Add(c);
-			if (!isAsset && activeInHierarchy) Host.Awaken(c);
+			if (!isAsset && activeInHierarchy && awake) Host.Awaken(c);
 			return c;
 		}
 
