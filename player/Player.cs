@@ -208,6 +208,8 @@ public static class Player
 			if (!go.activeInHierarchy) continue;
 			var r = go.GetComponent<Renderer>();
 			var text = go.GetComponent<TextMesh>();
+			var gui = go.GetComponent<GUITexture>();
+			if (gui != null && gui.enabled) Host.Print("  " + go.name + " screen-overlay colour=" + gui.color);
 			if ((r == null || !r.enabled) && text == null) continue;
 			var line = "  " + go.name + " pos=" + go.transform.position.ToString("0");
 			if (r != null && r.enabled)
