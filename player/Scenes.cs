@@ -58,6 +58,7 @@ public static class Scenes
 		new GameObject("EngineScript").AddComponent<EngineScript>();
 		new GameObject("ButtonReactionsSetter").AddComponent<ButtonReactionsSetter>();
 		new GameObject("RZ_RateWindowRemoteController").AddComponent<RZ_RateWindowRemoteController>();
+		new GameObject("CyreDorUIEventProxy").AddComponent<CyreDorUIEventProxy>();
 	}
 
 	static void PushBanner()

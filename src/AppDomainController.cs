@@ -295,9 +295,9 @@ public class AppDomainController : GlobalSingletonBehaviour<AppDomainController>
     /// Через 7 секунд после старта обновляем состояние приложений.
     /// </summary>
     private void Start () {
-    MgCoroutineHelper.WaitThenCallback(7, () => {
+    StartCoroutine(MgCoroutineHelper.WaitThenCallback(7, () => {
       RefreshAppLinks();
-    });
+    }));
     }
 
     //при возврате из паузы обновляем состояние приложений, если это включено в настройках
@@ -306,8 +306,8 @@ public class AppDomainController : GlobalSingletonBehaviour<AppDomainController>
       return;
 	}
 
-    MgCoroutineHelper.WaitThenCallback(3, () => {
+    StartCoroutine(MgCoroutineHelper.WaitThenCallback(3, () => {
 		    RefreshAppLinks();
-	    });
+	    }));
     }
 }

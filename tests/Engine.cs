@@ -14,6 +14,7 @@ public static class Engine
 	{
 		Host.Reset();
 		Messenger.eventTable.Clear();
+		DeviceOS.installedApps.Clear();
 		Player.Setup(new[] { "--data", Path.Combine(Path.GetTempPath(), "engine-test-" + Guid.NewGuid().ToString("N")) });
 	}
 }
