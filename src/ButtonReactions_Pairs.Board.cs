@@ -8,8 +8,8 @@ using EngineObjects;
 public partial class ButtonReactions_Pairs
 {
 	/// <summary>
-	/// Takes the cards of the shown board back to CUBES, moves the size marker, and deals a board
-	/// of NumOfCards cards.
+	/// Takes the cards of the shown board back to CUBES (put away, as DuplicateCubes leaves them),
+	/// moves the size marker, and deals a board of NumOfCards cards.
 	/// </summary>
 	private IEnumerator ChangeCardsSet(int NumOfCards)
 	{
@@ -17,7 +17,10 @@ public partial class ButtonReactions_Pairs
 		cardClickAllowed = false;
 		foreach (Transform slot in CardsSet.transform) {
 			if (slot.childCount > 0) {
-				slot.GetChild(0).parent = CUBES.transform;
+				Transform card = slot.GetChild(0);
+				card.parent = CUBES.transform;
+				card.localPosition = Vector3.zero;
+				card.gameObject.SetActive(false);
 			}
 		}
 		CardsSet.SetActive(false);
@@ -45,7 +48,7 @@ public partial class ButtonReactions_Pairs
 		foreach (Transform slot in Set.transform) {
 			if (slot.childCount > 0) {
 				GameObject cubes = EngineUtils.GetChild(slot.GetChild(0), "cubes");
-				AlphaObj.CreateAlphaObj(cubes, 1, true, appearingInterval);
+				AlphaObj.CreateAlphaObj(cubes, 1, true, appearingInterval, true, false);
 			}
 			yield return new WaitForSeconds(appearingInterval);
 		}

@@ -249,7 +249,7 @@ namespace UnityEngine
 	public class AnimationState
 	{
 		internal Animation owner;
-		internal float startedAt = -1;
+		internal float startedAt = -1, baseTime;
 		public AnimationClip clip;
 		public string name;
 		public float speed = 1, weight = 1;
@@ -257,21 +257,19 @@ namespace UnityEngine
 		public WrapMode wrapMode;
 		public int layer;
 		public float length { get { return clip != null ? clip.length : 0; } }
+		// The time a play started from, moving at speed (backwards when negative) while playing.
 		public float time
 		{
-			get { return startedAt < 0 ? 0 : (Time.time - startedAt) * speed; }
-			set { startedAt = Time.time - value / (speed == 0 ? 1 : speed); }
+			get { return startedAt < 0 ? baseTime : baseTime + (Time.time - startedAt) * speed; }
+			set { baseTime = value; if (startedAt >= 0) startedAt = Time.time; }
 		}
 		public float normalizedTime { get { return length > 0 ? time / length : 1; } set { time = value * length; } }
-		internal bool Playing
+		internal bool Looping
 		{
-			get
-			{
-				if (startedAt < 0) return false;
-				var w = wrapMode != WrapMode.Default ? wrapMode : clip != null ? clip.wrapMode : WrapMode.Once;
-				return w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever || time < length;
-			}
+			get { var w = wrapMode != WrapMode.Default ? wrapMode : clip != null ? clip.wrapMode : WrapMode.Once; return w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever; }
 		}
+		internal bool Playing { get { return startedAt >= 0 && (Looping || (speed >= 0 ? time < length : time > 0)); } }
+		internal void Stop() { startedAt = -1; baseTime = 0; }
 	}
 	/// <summary>Legacy Animation: clips play for their length by simulated time; nothing moves.</summary>
 	public class Animation : Behaviour, IEnumerable
@@ -286,7 +284,7 @@ namespace UnityEngine
 		void Update()
 		{
 			foreach (var s in states.Values)
-				if (s.startedAt >= 0 && !s.Playing) s.startedAt = -1;
+				if (s.startedAt >= 0 && !s.Playing) s.Stop();
 		}
 		IEnumerable<AnimationState> All()
 		{
@@ -307,17 +305,17 @@ namespace UnityEngine
 		{
 			var s = this[name];
 			if (s == null) return false;
-			foreach (var o in All()) o.startedAt = -1;
-			s.startedAt = Time.time;
+			foreach (var o in All()) if (o != s) o.Stop();
+			if (!s.Playing) { if (s.startedAt >= 0) s.Stop(); s.startedAt = Time.time; }
 			Host.Print("animation: " + gameObject.name + " plays " + name);
 			return true;
 		}
 		public void CrossFade(string name) { Play(name); }
 		public void CrossFade(string name, float fadeLength) { Play(name); }
 		public AnimationState PlayQueued(string name) { Play(name); return this[name]; }
-		public void Stop() { foreach (var s in All()) s.startedAt = -1; }
-		public void Stop(string name) { var s = this[name]; if (s != null) s.startedAt = -1; }
-		public void Rewind() { foreach (var s in All()) if (s.startedAt >= 0) s.startedAt = Time.time; }
+		public void Stop() { foreach (var s in All()) s.Stop(); }
+		public void Stop(string name) { var s = this[name]; if (s != null) s.Stop(); }
+		public void Rewind() { foreach (var s in All()) s.time = 0; }
 		public void Sample() { }
 	}
 	public sealed class AnimationEvent

@@ -213,11 +213,25 @@ namespace UnityEngine
 		public Vector2 mainTextureScale { get { return Get("_MainTex_ST_S", Vector2.one); } set { props["_MainTex_ST_S"] = value; } }
 		public Vector2 mainTextureOffset { get { return Get("_MainTex_ST_O", Vector2.zero); } set { props["_MainTex_ST_O"] = value; } }
 		public Color color { get { return Get("_Color", Color.white); } set { props["_Color"] = value; } }
-		// The JSON form of a material in prefabs: {"texture": "path", "color": {...}}.
+		// The JSON form of a material in prefabs: {"texture": "path", "color": {...}, "shaderName": "Unlit/Texture"}.
 		[SerializeField] Texture texture { set { mainTexture = value; } get { return mainTexture; } }
+		[SerializeField] string shaderName { set { shader = Shader.Find(value); } get { return shader != null ? shader.name : null; } }
 
-		public bool HasProperty(string n) { return true; }
-		public bool HasProperty(int id) { return true; }
+		// The shaders the game names, by the properties they declare; others (and the default) have a colour too.
+		static readonly Dictionary<string, string[]> shaderProps = new Dictionary<string, string[]>
+		{
+			{ "Unlit/Texture", new[] { "_MainTex" } },
+			{ "Unlit/Transparent", new[] { "_MainTex" } },
+			{ "Unlit/AndroidTransparentMorgan", new[] { "_MainTex", "_Color", "_AlphaMap" } },
+			{ "Unlit/AndroidTransparentCaltavel", new[] { "_MainTex", "_Color", "_AlphaMap" } },
+		};
+		public bool HasProperty(string n)
+		{
+			string[] declared;
+			if (shader != null && shader.name != null && shaderProps.TryGetValue(shader.name, out declared)) return Array.IndexOf(declared, n) >= 0;
+			return n == "_MainTex" || n == "_Color" || props.ContainsKey(n);
+		}
+		public bool HasProperty(int id) { return HasProperty(Shader.IDToName(id)); }
 		public void SetColor(string n, Color c) { props[n] = c; }
 		public void SetColor(int id, Color c) { props[Shader.IDToName(id)] = c; }
 		public Color GetColor(string n) { return Get(n, n == "_Color" || n == "_TintColor" ? Color.white : Color.clear); }

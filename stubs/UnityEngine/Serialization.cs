@@ -45,7 +45,7 @@ namespace UnityEngine
 		static bool EngineProperty(PropertyInfo p)
 		{
 			return p.DeclaringType.Assembly == typeof(Object).Assembly && p.GetSetMethod() != null && p.GetGetMethod() != null
-				&& p.GetIndexParameters().Length == 0 && typeof(Object).IsAssignableFrom(p.DeclaringType) && p.DeclaringType != typeof(Object)
+				&& p.GetIndexParameters().Length == 0 && typeof(Object).IsAssignableFrom(p.DeclaringType) && (p.DeclaringType != typeof(Object) || p.Name == "name")
 				&& p.DeclaringType != typeof(Component) && p.Name != "material" && p.Name != "materials" && p.Name != "mesh";
 		}
 		static bool IsSerializableClass(Type t)
@@ -135,7 +135,8 @@ namespace UnityEngine
 			}
 			protected override JsonContract CreateContract(Type objectType)
 			{
-				var c = base.CreateContract(objectType);
+				// Unity objects are always objects in JSON, also those that can be enumerated (Animation, Transform).
+				var c = typeof(Object).IsAssignableFrom(objectType) ? CreateObjectContract(objectType) : base.CreateContract(objectType);
 				if (typeof(Object).IsAssignableFrom(objectType)) c.Converter = new ObjectRefConverter();
 				return c;
 			}
