@@ -12,7 +12,8 @@
  *   push JSON               a push notification arriving and opened
  *   quit
  * Options: --screen WxH, --data DIR (saved data), --seed N, --server (start the content-server
- * stand-in), --lang LANGUAGE, --offline, --installed ID,ID, --tv, --free-disk BYTES.
+ * stand-in), --lang LANGUAGE, --offline, --installed ID,ID, --tv, --free-disk BYTES, --resources DIR
+ * (another Assets/Resources folder, e.g. with other settings).
  */
 using System;
 using System.Collections.Generic;
@@ -44,6 +45,7 @@ public static class Player
 			while ((line = Console.ReadLine()) != null)
 				if (!Command(line)) break;
 			Host.Broadcast("OnApplicationQuit", null);
+			Host.Reset();
 			PlayerPrefs.Save();
 		}
 		finally { StopServer(); }
@@ -72,6 +74,7 @@ public static class Player
 				case "--tv": DeviceOS.isTV = true; break;
 				case "--free-disk": DeviceOS.freeDiskSpace = long.Parse(next); i++; break;
 				case "--server": StartServer(Path.Combine(repo, "stubs", "server")); break;
+				case "--resources": Resources.Root = Path.GetFullPath(next); i++; break;
 				default: Console.Error.WriteLine("unknown option " + args[i]); break;
 			}
 		}

@@ -129,7 +129,7 @@ public class ButtonReactions_Select_Content : MonoBehaviour
             OnUnlockProduct(true);
         }
     }
-    private void OnIdleRestored(string a_productId, bool didSucceed, string error)
+    private void OnIdleRestored(bool checkProductId, string a_productId, bool didSucceed, string error)
     {
         if (!didSucceed)
         {
@@ -352,7 +352,7 @@ public class ButtonReactions_Select_Content : MonoBehaviour
         {
             Messenger.AddListener<bool>("mg_iapUIViewAfterClose", OnUnlockProduct);
             Messenger.AddListener<IAPAction, string, bool, string>("mg_iapActionComplete", OnActionComplete);
-            Messenger.AddListener<string, bool, string>("mg_iapIdleRestored", OnIdleRestored);
+            Messenger.AddListener<bool, string, bool, string>("mg_iapIdleRestored", OnIdleRestored);
         }
     }
     bool activatebuttons;
@@ -428,7 +428,7 @@ public class ButtonReactions_Select_Content : MonoBehaviour
             }
             if (Messenger.eventTable.ContainsKey("mg_iapIdleRestored"))
             {
-                Messenger.RemoveListener<string, bool, string>("mg_iapIdleRestored", OnIdleRestored);
+                Messenger.RemoveListener<bool, string, bool, string>("mg_iapIdleRestored", OnIdleRestored);
             }
         }
     }
