@@ -883,13 +883,13 @@ public class ButtonReactions_Questions :ButtonReactions
         var OrigScale = btnObj.gObj.transform.parent.localScale;
         float xShift = 0f;
         
-        // скрываем остальные пэрсы
+        // скрываем остальные пэрсы (они и подложки нужны следующему вопросу, поэтому не уничтожаются)
 
-        AlphaObj.CreateAlphaObj(SelectedQuestion.WrongPerses[0].gObj.transform.parent.gameObject,0f,true,ScalingTime*0.5f);
-        AlphaObj.CreateAlphaObj(SelectedQuestion.WrongPerses[1].gObj.transform.parent.gameObject,0f,true,ScalingTime*0.5f);
+        AlphaObj.CreateAlphaObj(SelectedQuestion.WrongPerses[0].gObj.transform.parent.gameObject,0f,true,ScalingTime*0.5f,true,false);
+        AlphaObj.CreateAlphaObj(SelectedQuestion.WrongPerses[1].gObj.transform.parent.gameObject,0f,true,ScalingTime*0.5f,true,false);
 
-        AlphaObj.CreateAlphaObj(SelectedQuestion.WrongPerses[0].gObj,0f,true,ScalingTime*0.5f);
-        AlphaObj.CreateAlphaObj(SelectedQuestion.WrongPerses[1].gObj,0f,true,ScalingTime*0.5f);
+        AlphaObj.CreateAlphaObj(SelectedQuestion.WrongPerses[0].gObj,0f,true,ScalingTime*0.5f,true,false);
+        AlphaObj.CreateAlphaObj(SelectedQuestion.WrongPerses[1].gObj,0f,true,ScalingTime*0.5f,true,false);
 
         yield return new WaitForSeconds(ScalingTime*0.4f);
 
@@ -944,8 +944,8 @@ public class ButtonReactions_Questions :ButtonReactions
         yield return new WaitForSeconds(1.3f);
         
         // скрываем и правильный пэрс
-        AlphaObj.CreateAlphaObj(btnObj.gObj.transform.parent.gameObject,0f,true,ScalingTime);
-        AlphaObj.CreateAlphaObj(btnObj.gObj,0f,true,ScalingTime);
+        AlphaObj.CreateAlphaObj(btnObj.gObj.transform.parent.gameObject,0f,true,ScalingTime,true,false);
+        AlphaObj.CreateAlphaObj(btnObj.gObj,0f,true,ScalingTime,true,false);
         
         yield return new WaitForSeconds(ScalingTime);
         
