@@ -273,7 +273,7 @@ public static class Player
 		if (type == typeof(Color)) { var n = Nums(); return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1); }
 		if (type == typeof(GameObject)) return Find(value);
 		if (typeof(Component).IsAssignableFrom(type)) return Find(value).GetComponent(type);
-		if (typeof(UnityEngine.Object).IsAssignableFrom(type)) return Resources.Load(value, type);
+		if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !value.StartsWith("{")) return Resources.Load(value, type);
 		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>) && typeof(UnityEngine.Object).IsAssignableFrom(type.GetGenericArguments()[1]))
 		{
 			var dict = (System.Collections.IDictionary)Activator.CreateInstance(type);
