@@ -8,7 +8,8 @@ public class WhoIsWhoAndPoemsTests
 	[Fact]
 	public void WhoIsWhoSaysTheNameThenAFactAndLocksThePictureWhileSpeaking()
 	{
-		var run = new PlayerRun().Run("wait 6;tap butt_who_is_who;wait 3;tap DOM;wait 3;tap chair;wait 0.5;tap chair;wait 4;tap table;wait 4;show");
+		var run = new PlayerRun().Run("wait 6;tap butt_who_is_who;wait 3;tap DOM;wait 3;tap chair;wait 0.3;show;tap chair;wait 4;tap table;wait 4;show");
+		Assert.Contains("Small(Clone) pos=(-450, 0,", run.Screens[0]);
 		run.InOrder("audio: play Sounds/ObjectsInfo/chair", "audio: play Sounds/ObjectsInfo/chair_", "audio: play Sounds/ObjectsInfo/table", "audio: play Sounds/ObjectsInfo/table_");
 		Assert.Equal(2, run.Output.Split("play Sounds/ObjectsInfo/chair").Length - 1);
 		Assert.DoesNotContain("chair_copy pos=", run.LastScreen);

@@ -67,4 +67,17 @@ public class PurchaseTests
 		Assert.DoesNotContain("parental gate", run.Output);
 		Assert.Contains("open-app: com.example.kidsgames", run.Output);
 	}
+
+	[Fact]
+	public void ALockButtonOpensThePurchaseForItsProductAndGoesWithItsLinkedLockOncePurchased()
+	{
+		var run = new PlayerRun().Run("wait 6;add LockBtn MeshFilter;set LockBtn MeshFilter sharedMesh {\"size\":[200,200]};add LockBtn MeshRenderer;add LockBtn BoxCollider;set LockBtn BoxCollider size 200,200,1;" +
+			"set LockBtn Transform localPosition 0,-650,0;add LockBtn IAPUILockButton;set LockBtn IAPUILockButton productId com.example.kidsgameslite.Colors;" +
+			"add Linked MeshFilter;set Linked MeshFilter sharedMesh {\"size\":[100,100]};add Linked MeshRenderer;set Linked Transform localPosition 300,-650,0;add Linked IAPUILinkedLock;set Linked IAPUILinkedLock lockButton LockBtn;" +
+			"wait 0.5;tap LockBtn;wait 1;tap gate_answer_5;wait 2;show;tap btn_purchase;wait 1;tap gate_answer_15;wait 3;show");
+		Assert.Contains("btn_purchase pos=", run.Screens[0]);
+		Assert.Contains("LockBtn pos=", run.Screens[0]);
+		Assert.DoesNotContain("LockBtn pos=", run.Screens[1]);
+		Assert.DoesNotContain("Linked pos=", run.Screens[1]);
+	}
 }
