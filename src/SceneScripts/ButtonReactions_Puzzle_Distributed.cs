@@ -48,7 +48,7 @@ namespace SceneScripts {
 		
 		private void ReadKnivesInfo() {
 			string FilePath ="KnivesData/KnivesInfo";
-			string Line = EngineUtils.LoadText(FilePath);
+			string Line = EngineUtils.LoadText(FilePath, EngineUtils.LoadingMethod.FromResources);
 			Infos = Line.Split("\n".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
 		}
 		
@@ -111,7 +111,7 @@ namespace SceneScripts {
 			// Fill from resources
 			string FilePath = "PuzzleKnivesCoords/" + this.CurrentDeviceType;
 			// 1) Parent object information
-			string[] lines = EngineUtils.LoadText(FilePath + "/" + ObjectName).Split("\n".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
+			string[] lines = EngineUtils.LoadText(FilePath + "/" + ObjectName, EngineUtils.LoadingMethod.FromResources).Split("\n".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
 			if (lines.Length < 1) {	return; }
 			
 			PrepareMainObj(lines[0]);
@@ -314,7 +314,7 @@ namespace SceneScripts {
 			// Fill from resources
 			string FilePath = "PuzzleKnivesCoords/" + this.CurrentDeviceType;
 			// 1) Parent object information
-			string[] lines = EngineUtils.LoadText(FilePath + "/" + ObjectName).Split("\n".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
+			string[] lines = EngineUtils.LoadText(FilePath + "/" + ObjectName, EngineUtils.LoadingMethod.FromResources).Split("\n".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
 			if (lines.Length < 1) {	return Vector3.zero; }
 			
 			string[] data = lines[0].Split(";".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
