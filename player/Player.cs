@@ -12,7 +12,8 @@
  *   push JSON               a push notification arriving and opened
  *   quit
  * Options: --screen WxH, --data DIR (saved data), --seed N, --server (start the content-server
- * stand-in), --lang LANGUAGE, --offline, --installed ID,ID, --tv, --free-disk BYTES, --resources DIR
+ * stand-in; the device counts as online with it), --online, --offline, --lang LANGUAGE, --installed ID,ID,
+ * --tv, --free-disk BYTES, --resources DIR
  * (another Assets/Resources folder, e.g. with other settings).
  */
 using System;
@@ -59,6 +60,7 @@ public static class Player
 		Resources.Root = Path.Combine(repo, "Assets", "Resources");
 		Application.persistentDataPath = Path.Combine(repo, ".player-data");
 		UnityEngine.Random.InitState(1);
+		bool? network = null;
 		for (int i = 0; i < args.Length; i++)
 		{
 			string next = i + 1 < args.Length ? args[i + 1] : "";
@@ -69,15 +71,18 @@ public static class Player
 				case "--data": Application.persistentDataPath = Path.GetFullPath(next); i++; break;
 				case "--seed": UnityEngine.Random.InitState(int.Parse(next)); i++; break;
 				case "--lang": Application.systemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), next, true); i++; break;
-				case "--offline": Application.internetReachability = NetworkReachability.NotReachable; break;
+				case "--offline": network = false; break;
+				case "--online": network = true; break;
 				case "--installed": foreach (var a in next.Split(',')) DeviceOS.installedApps.Add(a); i++; break;
 				case "--tv": DeviceOS.isTV = true; break;
 				case "--free-disk": DeviceOS.freeDiskSpace = long.Parse(next); i++; break;
-				case "--server": StartServer(Path.Combine(repo, "stubs", "server")); break;
+				case "--server": StartServer(Path.Combine(repo, "stubs", "server")); network = network ?? true; break;
 				case "--resources": Resources.Root = Path.GetFullPath(next); i++; break;
 				default: Console.Error.WriteLine("unknown option " + args[i]); break;
 			}
 		}
+		// This machine has no network: the device is online only with the content-server stand-in or when told so.
+		Application.internetReachability = network == true ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 		Directory.CreateDirectory(Application.persistentDataPath);
 	}
 

@@ -59,6 +59,7 @@ public static class Scenes
 		new GameObject("ButtonReactionsSetter").AddComponent<ButtonReactionsSetter>();
 		new GameObject("RZ_RateWindowRemoteController").AddComponent<RZ_RateWindowRemoteController>();
 		new GameObject("CyreDorUIEventProxy").AddComponent<CyreDorUIEventProxy>();
+		Object.Instantiate(Resources.Load<GameObject>("UI/CP/CPStamp")).name = "CPStamp";
 	}
 
 	static void PushBanner()

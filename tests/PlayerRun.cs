@@ -13,6 +13,24 @@ public class PlayerRun
 	public readonly string Data = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
 	public string Output { get; private set; } = "";
 
+	public PlayerRun() { }
+	/// <summary>A run whose saved data starts with these PlayerPrefs (JSON).</summary>
+	public PlayerRun(string prefs)
+	{
+		Directory.CreateDirectory(Data);
+		File.WriteAllText(Path.Combine(Data, "playerprefs.json"), prefs);
+	}
+
+	/// <summary>The right answer to the last parental-gate question printed ("parental gate: A + B = ?").</summary>
+	public int GateAnswer
+	{
+		get
+		{
+			var q = After("parental gate: ").Substring("parental gate: ".Length).Split(" = ?")[0].Split(" + ");
+			return int.Parse(q[0]) + int.Parse(q[1]);
+		}
+	}
+
 	public PlayerRun Run(string script, params string[] args)
 	{
 		var dll = Path.Combine(AppContext.BaseDirectory, "player.dll");

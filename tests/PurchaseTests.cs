@@ -7,7 +7,22 @@ using Xunit;
 
 public class PurchaseTests
 {
-	const string ToLockedPack = "wait 6;tap butt_pazles;wait 3;tap SEA;wait 2;";
+	const string ToLockedPack = "wait 10;tap butt_pazles;wait 3;tap SEA;wait 2;";
+
+	/// <summary>Runs the script up to a parental gate, then again with the right answer and the rest.</summary>
+	static PlayerRun ThroughGate(string before, string after, params string[] args)
+	{
+		return ThroughGates(new[] { before, after }, args);
+	}
+
+	/// <summary>Runs the parts in turn, each time up to the next gate, answering each gate rightly.</summary>
+	static PlayerRun ThroughGates(string[] parts, params string[] args)
+	{
+		var script = parts[0];
+		foreach (var part in parts[1..])
+			script += "tap gate_answer_" + new PlayerRun().Run(script, args).GateAnswer + ";" + part;
+		return new PlayerRun().Run(script, args);
+	}
 
 	/// <summary>A copy of Assets/Resources whose settings have in-app purchases off.</summary>
 	static string WithoutInAppPurchases()
@@ -29,7 +44,7 @@ public class PurchaseTests
 	[Fact]
 	public void APurchaseBehindTheGateUnlocksThePackAndIsKeptInPlayerPrefs()
 	{
-		var run = new PlayerRun().Run(ToLockedPack + "show;tap btn_purchase;wait 1;tap gate_answer_5;wait 3;show;tap SEA;wait 3");
+		var run = ThroughGate(ToLockedPack + "show;tap btn_purchase;wait 1;", "wait 3;show;tap SEA;wait 3", "--online");
 		Assert.Contains("btn_purchase pos=", run.Screens[0]);
 		Assert.DoesNotContain("btn_purchase pos=", run.Screens[1]);
 		Assert.DoesNotContain("SEA_lock pos=", run.Screens[1]);
@@ -41,7 +56,7 @@ public class PurchaseTests
 	[Fact]
 	public void WithoutNetworkTheViewSaysSoAndClosesByItself()
 	{
-		var run = new PlayerRun().Run(ToLockedPack + "show;wait 4;show;tap DOM;wait 3", "--offline");
+		var run = new PlayerRun().Run(ToLockedPack.Replace("wait 10", "wait 6") + "show;wait 4;show;tap DOM;wait 3", "--offline");
 		Assert.Contains("TextIAPMessage pos=", run.Screens[0]);
 		Assert.Contains("Cannot connect to Google Play!", run.Screens[0]);
 		Assert.DoesNotContain("TextIAPMessage", run.Screens[1]);
@@ -52,7 +67,8 @@ public class PurchaseTests
 	[Fact]
 	public void WithPurchasesOffTheFullVersionViewOpensItsStorePageBehindTheGateAndCloses()
 	{
-		var run = new PlayerRun().Run(ToLockedPack + "show;tap btn_full;wait 1;tap gate_answer_5;wait 1;tap btn_close_gfv;wait 2;show;tap DOM;wait 3", "--resources " + WithoutInAppPurchases());
+		var resources = "--resources " + WithoutInAppPurchases();
+		var run = ThroughGate(ToLockedPack + "show;tap btn_full;wait 1;", "wait 1;tap btn_close_gfv;wait 2;show;tap DOM;wait 3", resources, "--online");
 		Assert.Contains("btn_full pos=", run.Screens[0]);
 		Assert.Contains("open-url: market://details?id=com.example.kidsgames", run.Output);
 		Assert.DoesNotContain("btn_full pos=", run.Screens[1]);
@@ -62,7 +78,7 @@ public class PurchaseTests
 	[Fact]
 	public void AnInstalledFullVersionIsOfferedAndOpened()
 	{
-		var run = new PlayerRun().Run(ToLockedPack + "tap btn_full;wait 1;show;tap btn_open_full;wait 2", "--resources " + WithoutInAppPurchases(), "--installed com.example.kidsgames");
+		var run = new PlayerRun().Run(ToLockedPack + "tap btn_full;wait 1;show;tap btn_open_full;wait 2", "--resources " + WithoutInAppPurchases(), "--installed com.example.kidsgames", "--online");
 		Assert.Contains("btn_open_full pos=", run.LastScreen);
 		Assert.DoesNotContain("parental gate", run.Output);
 		Assert.Contains("open-app: com.example.kidsgames", run.Output);
@@ -71,10 +87,10 @@ public class PurchaseTests
 	[Fact]
 	public void ALockButtonOpensThePurchaseForItsProductAndGoesWithItsLinkedLockOncePurchased()
 	{
-		var run = new PlayerRun().Run("wait 6;add LockBtn MeshFilter;set LockBtn MeshFilter sharedMesh {\"size\":[200,200]};add LockBtn MeshRenderer;add LockBtn BoxCollider;set LockBtn BoxCollider size 200,200,1;" +
+		var run = ThroughGates(new[] { "wait 10;add LockBtn MeshFilter;set LockBtn MeshFilter sharedMesh {\"size\":[200,200]};add LockBtn MeshRenderer;add LockBtn BoxCollider;set LockBtn BoxCollider size 200,200,1;" +
 			"set LockBtn Transform localPosition 0,-650,0;add LockBtn IAPUILockButton;set LockBtn IAPUILockButton productId com.example.kidsgameslite.Colors;" +
 			"add Linked MeshFilter;set Linked MeshFilter sharedMesh {\"size\":[100,100]};add Linked MeshRenderer;set Linked Transform localPosition 300,-650,0;add Linked IAPUILinkedLock;set Linked IAPUILinkedLock lockButton LockBtn;" +
-			"wait 0.5;tap LockBtn;wait 1;tap gate_answer_5;wait 2;show;tap btn_purchase;wait 1;tap gate_answer_15;wait 3;show");
+			"wait 0.5;tap LockBtn;wait 1;", "wait 2;show;tap btn_purchase;wait 1;", "wait 3;show" }, "--online");
 		Assert.Contains("btn_purchase pos=", run.Screens[0]);
 		Assert.Contains("LockBtn pos=", run.Screens[0]);
 		Assert.DoesNotContain("LockBtn pos=", run.Screens[1]);

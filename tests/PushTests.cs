@@ -27,8 +27,9 @@ public class PushTests
 	[Fact]
 	public void TheBannerOpensTheAppsStorePageBehindTheGateAndCloseReturnsToTheStart()
 	{
-		var run = new PlayerRun().Run("wait 6;" + Push.Replace("BANNER", "banner_en") + ";wait 1;tap Banner;wait 1;tap gate_answer_5;wait 1", "--server");
-		run.InOrder("parental gate: 3 + 2 = ?", "\"state\":\"banner_open\"", "open-url: market://details?id=com.example.newgame", "scene: Logo");
+		var script = "wait 6;" + Push.Replace("BANNER", "banner_en") + ";wait 1;tap Banner;wait 1;";
+		var run = new PlayerRun().Run(script + "tap gate_answer_" + new PlayerRun().Run(script, "--server").GateAnswer + ";wait 1", "--server");
+		run.InOrder("parental gate: ", "\"state\":\"banner_open\"", "open-url: market://details?id=com.example.newgame", "scene: Logo");
 		run.Run("wait 6;" + Push.Replace("BANNER", "banner_en") + ";wait 1;tap btn_close;wait 6;show", "--server");
 		run.InOrder("scene: PushBanner", "\"state\":\"banner_close\"", "scene: Logo", "scene: Menu_Start");
 		Assert.Contains("butt_pazles pos=", run.LastScreen);

@@ -371,7 +371,11 @@ namespace UnityEngine
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		public void SetTrigger(string name) { Host.Print("animator: " + gameObject.name + " trigger " + name); }
 		public void ResetTrigger(string name) { }
-		public void SetBool(string name, bool v) { parameters[name] = v; }
+		public void SetBool(string name, bool v)
+		{
+			if (!parameters.TryGetValue(name, out var was) || (bool)was != v) Host.Print("animator: " + gameObject.name + " " + name + "=" + v);
+			parameters[name] = v;
+		}
 		public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && (bool)v; }
 		public void SetInteger(string name, int v) { parameters[name] = v; }
 		public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) ? (int)v : 0; }
