@@ -356,13 +356,18 @@ namespace UnityEngine
 		public static AnimationCurve Linear(float t0, float v0, float t1, float v1) { return new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1)); }
 		public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) { return Linear(t0, v0, t1, v1); }
 	}
-	public class RuntimeAnimatorController : Object { }
+	/// <summary>The controller's states in order: the current one is the first whose bool conditions all hold.</summary>
+	public class RuntimeAnimatorController : Object
+	{
+		public List<State> states = new List<State>();
+		[Serializable] public class State { public string name; public Dictionary<string, bool> when = new Dictionary<string, bool>(); }
+	}
 	public struct AnimatorStateInfo
 	{
 		internal string name;
 		public float normalizedTime, length;
 		public bool loop;
-		public bool IsName(string n) { return name == n; }
+		public bool IsName(string n) { return name == n || "Base Layer." + name == n; }
 	}
 	public class Animator : Behaviour
 	{
@@ -384,7 +389,11 @@ namespace UnityEngine
 		public void Play(string state) { this.state = state; Host.Print("animator: " + gameObject.name + " plays " + state); }
 		public void Play(string state, int layer) { Play(state); }
 		public void Rebind() { }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { name = state, normalizedTime = 1 }; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
+		{
+			var current = runtimeAnimatorController?.states.FirstOrDefault(s => s.when.All(c => GetBool(c.Key) == c.Value));
+			return new AnimatorStateInfo { name = current?.name ?? state, normalizedTime = 1 };
+		}
 		string state = "";
 	}
 
