@@ -269,7 +269,7 @@ public static class Player
 	}
 
 	/// <summary>A value from the command line: numbers as "x,y,z" for vectors and colours, an object's name for objects
-	/// (also as the values of a JSON object for a dictionary of objects), else JSON.</summary>
+	/// ("A,B" for an array of them; also as the values of a JSON object for a dictionary of objects), else JSON.</summary>
 	static object Parse(string value, Type type)
 	{
 		float[] Nums() { return value.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray(); }
@@ -277,6 +277,7 @@ public static class Player
 		if (type == typeof(Vector2)) { var n = Nums(); return new Vector2(n[0], n[1]); }
 		if (type == typeof(Color)) { var n = Nums(); return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1); }
 		if (type == typeof(GameObject)) return Find(value);
+		if (type == typeof(GameObject[])) return value.Split(',').Select(Find).ToArray();
 		if (typeof(Component).IsAssignableFrom(type)) return Find(value).GetComponent(type);
 		if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !value.StartsWith("{")) return Resources.Load(value, type);
 		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>) && typeof(UnityEngine.Object).IsAssignableFrom(type.GetGenericArguments()[1]))

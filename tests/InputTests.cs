@@ -1,7 +1,9 @@
 /*
- * Input: InputMT's virtual mouse and its messages, menus for remotes and pads, button widgets.
+ * Input: InputMT's virtual mouse and its messages, menus for remotes and pads, button widgets, the carousel.
  */
+using System.Collections.Generic;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 public class InputTests
@@ -37,5 +39,41 @@ public class InputTests
 			"set ItemA UriOpenButton widgetSettings.canExecute true;tap ItemA;wait 0.5");
 		Assert.Equal(1, run.Output.Split("open-url: http://a.example").Length - 1);
 		Assert.Contains("audio: play UI/Sounds/SingleClick", run.Output);
+	}
+
+	// A carousel strip of 600-unit items, with a tap area to its right.
+	const string Strip = "wait 6;add Strip MeshFilter;set Strip MeshFilter sharedMesh {\"size\":[600,300]};add Strip MeshRenderer;" +
+		"add Right MeshFilter;set Right MeshFilter sharedMesh {\"size\":[200,200]};add Right MeshRenderer;add Right BoxCollider;set Right BoxCollider size 200,200,1;" +
+		"set Right Transform localPosition 800,-500,-10;add Strip HScrollProxyWidget;" +
+		"set Strip HScrollProxyWidget settings {\"moving\":{\"type\":\"CircOut\"},\"tapObjects\":{\"tapCenter\":[]},\"boundFrameData\":{\"toTapFrame\":{},\"toPanFrame\":{}}};" +
+		"set Strip HScrollProxyWidget settings.tapObjects.tapRight Right;wait 0.5;";
+
+	[Fact]
+	public void TheCarouselMovesAnItemForATapBesideItAndSnapsToAnItemAfterADrag()
+	{
+		var run = new PlayerRun().Run(Strip + "show;tap Right;wait 1;show;drag Strip 100 50;wait 1;show");
+		Assert.Contains("Strip pos=(0, 0, 0)", run.Screens[0]);
+		Assert.Contains("Strip pos=(600, 0, 0)", run.Screens[1]);
+		Assert.Contains("Strip pos=(-600, 0, 0)", run.Screens[2]);
+	}
+
+	[Fact]
+	public void ACarouselTapOnTheActiveItemSelectsItAndALongPressBesideItMovesOnUntilReleased()
+	{
+		Engine.Fresh();
+		Player.Start();
+		var script = Strip.Replace("wait 0.5;", "add Center BoxCollider;set Center BoxCollider size 300,300,1;set Center Transform localPosition 0,-500,-10;" +
+			"set Strip HScrollProxyWidget settings.tapObjects.tapCenter Center;wait 0.5;");
+		foreach (var line in script.Split(';')) Player.Command(line);
+		var selected = new List<int>();
+		Messenger.AddListener<int, int>("mg_uiSPTapActiveItem", (item, i) => selected.Add(item));
+		Player.Tap("Center");
+		Host.Run(1);
+		Input.Press(Player.ScreenPoint(GameObject.Find("Right")));
+		Host.Run(2);
+		Input.Release();
+		Host.Run(2);
+		Assert.Equal(new[] { 0 }, selected);
+		Assert.True(GameObject.Find("Strip").transform.localPosition.x >= 1200, "a long press moves more than one item");
 	}
 }
