@@ -76,4 +76,26 @@ public class InputTests
 		Assert.Equal(new[] { 0 }, selected);
 		Assert.True(GameObject.Find("Strip").transform.localPosition.x >= 1200, "a long press moves more than one item");
 	}
+
+	[Fact]
+	public void TheTouchEffectFollowsTheFingerAndGoesHalfASecondAfterIt()
+	{
+		Engine.Fresh();
+		Player.Start();
+		Host.Run(6);
+		foreach (var line in ("add Spark MeshFilter;add Spark MeshRenderer;set Spark MeshFilter sharedMesh {\"size\":[50,50]};" +
+			"add FxCam Camera;set FxCam Camera orthographic true;add FxCam TouchEffect;set FxCam TouchEffect effectTouch Spark;wait 0.1").Split(';'))
+			Player.Command(line);
+		var fx = GameObject.Find("FxCam").transform;
+		Input.Press(new Vector2(512, 384));
+		Host.Frame();
+		Input.Move(new Vector2(612, 384));
+		Host.Frame();
+		Assert.Equal(1, fx.childCount);
+		Assert.Equal(new Vector3(200, 0, 5), fx.GetChild(0).position);
+		Input.Release();
+		Host.Frame();
+		Host.Run(0.6f);
+		Assert.Equal(0, fx.childCount);
+	}
 }
