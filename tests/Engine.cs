@@ -15,6 +15,6 @@ public static class Engine
 		Host.Reset();
 		Messenger.eventTable.Clear();
 		DeviceOS.installedApps.Clear();
-		Player.Setup(new[] { "--data", Path.Combine(Path.GetTempPath(), "engine-test-" + Guid.NewGuid().ToString("N")) });
+		Player.Setup(new[] { "--screen", "1024x768", "--data", Path.Combine(Path.GetTempPath(), "engine-test-" + Guid.NewGuid().ToString("N")) });
 	}
 }

@@ -180,8 +180,10 @@ namespace UnityEngine
 		public static Shader Find(string name) { return new Shader { name = name }; }
 		public static int PropertyToID(string name) { int i = ids.IndexOf(name); if (i < 0) { ids.Add(name); i = ids.Count - 1; } return i; }
 		internal static string IDToName(int id) { return id >= 0 && id < ids.Count ? ids[id] : id.ToString(); }
-		public static void SetGlobalVector(string name, Vector4 v) { }
-		public static void SetGlobalVector(int id, Vector4 v) { }
+		static readonly Dictionary<string, Vector4> globalVectors = new Dictionary<string, Vector4>();
+		public static void SetGlobalVector(string name, Vector4 v) { globalVectors[name] = v; }
+		public static void SetGlobalVector(int id, Vector4 v) { SetGlobalVector(IDToName(id), v); }
+		public static Vector4 GetGlobalVector(string name) { return globalVectors.TryGetValue(name, out var v) ? v : Vector4.zero; }
 		public static void SetGlobalFloat(string name, float v) { }
 		public static void SetGlobalColor(string name, Color v) { }
 		public static void SetGlobalTexture(string name, Texture v) { }
