@@ -207,3 +207,175 @@ public class EngineObjectsTests
 		Assert.All(balls, b => Assert.True(b.transform.position.y > DeviceObj.WorldScreenRect.yMax));
 	}
 }
+
+public class BelderoUtilsTests
+{
+	static bool Overlap(Rect a, Rect b) { return a.xMin < b.xMax && b.xMin < a.xMax && a.yMin < b.yMax && b.yMin < a.yMax; }
+
+	[Fact]
+	public void RectanglesArePackedWithoutOverlapInAFixedOrAGrowingArea()
+	{
+		var sizes = new[] { new Vector2(32, 32), new Vector2(64, 64), new Vector2(32, 32), new Vector2(64, 32) };
+		var fixedRects = TreeBinPacker.Pack(sizes, 128, 64);
+		var grown = TreeBinPacker.Pack(sizes, out int w, out int h);
+		foreach (var rects in new[] { fixedRects, grown })
+		{
+			for (int i = 0; i < rects.Length; i++)
+			{
+				Assert.Equal(sizes[i], rects[i].size);
+				for (int j = i + 1; j < rects.Length; j++) Assert.False(Overlap(rects[i], rects[j]));
+			}
+		}
+		Assert.All(fixedRects, r => Assert.True(r.xMax <= 128 && r.yMax <= 64));
+		Assert.All(grown, r => Assert.True(r.xMax <= w && r.yMax <= h));
+	}
+
+	[Fact]
+	public void RectanglesThatDoNotFitTheAreaAreRefused()
+	{
+		var e = Assert.Throws<TreeBinPacker.PackerException>(() => TreeBinPacker.Pack(new[] { new Vector2(64, 64), new Vector2(64, 64) }, 100, 64));
+		Assert.Contains("do not fit into a 100x64", e.Message);
+	}
+
+	[Fact]
+	public void ResamplingWeightsCoverTheSourceAndSumToOneBothWays()
+	{
+		foreach (var (from, to) in new[] { (2, 5), (8, 3) })
+		{
+			MagicKernel.CalcKernels(from, from, to, to);
+			for (int i = 0; i < to; i++)
+			{
+				var k = MagicKernel.kx[i];
+				Assert.InRange(k.min, 0, from - 1);
+				Assert.InRange(k.max, k.min, from - 1);
+				float sum = 0;
+				for (int s = 0; s <= k.max - k.min; s++) sum += MagicKernel.wx[k.ki + s];
+				Assert.Equal(1f, sum, 4);
+			}
+		}
+	}
+
+	[Fact]
+	public void TheBrushSkipmapMarksWhatAStrokeStepMustStillPaint()
+	{
+		var brush = PixmapPainter.CircleBrush(7);
+		var cache = new SkipmapCache(brush, 1, 1);
+		Assert.Equal(0u, cache[0, 0][3 * 7 + 3]);
+		Assert.NotEqual(0u, cache[0, 0][0]);
+		Assert.NotEqual(0u, cache[1, 0][3 * 7 + 3]);
+		var painter = new PixmapPainter();
+		painter.SetBrush(brush, cache);
+		painter.Move(5, 5);
+		painter.Move(6, 5);
+		Assert.Same(cache[1, 0], painter.Skipmap);
+		painter.Move(20, 5);
+		Assert.Same(cache[0, 0], painter.Skipmap);
+		painter.EndStroke();
+		Assert.False(painter.IsStroke);
+	}
+
+	[Fact]
+	public void StringHelpersSliceSplitJoinAndParseWithFallbacks()
+	{
+		Assert.Equal("ell", "hello".Slice(1, -1));
+		Assert.Equal("", "hi".Slice(5));
+		Assert.True("key=value=x".SplitBy("=", out var k, out var v));
+		Assert.Equal(("key", "value=x"), (k, v));
+		Assert.False("plain".SplitBy("=", out k, out v));
+		Assert.Equal(new[] { "a", "b", "c" }, "a\r\nb\nc".SplitLines());
+		Assert.Equal("1, 2", ", ".Join(new[] { 1, 2 }));
+		Assert.Equal(2.5f, StringUtils.ParseFloat("2.5"));
+		Assert.Equal(7, StringUtils.ParseInt("x", 7));
+		Assert.Equal("a", StringUtils.StringMinusCodepoint("a\U0001F600"));
+	}
+
+	[Fact]
+	public void TheTokenizerSplitsCodeAndReadsBlocksUpToTheirEnd()
+	{
+		var blocks = new[] { new StringUtils.BlockToken("\"", null, "\\\""), new StringUtils.BlockToken("/*", "*/") };
+		var tokens = StringUtils.IterTokens("x = 1.5e3 + \"a\\\"b\" /* c\nd */", 0, blocks, StringUtils.TokenType.Whitespace).ToList();
+		Assert.Equal(new[] { "x", "=", "1.5e3", "+", "\"a\\\"b\"", "/* c\nd */" }, tokens.Select(t => t.Data));
+		Assert.Equal(new[] { StringUtils.TokenType.Identifier, StringUtils.TokenType.Symbol, StringUtils.TokenType.Number, StringUtils.TokenType.Symbol, StringUtils.TokenType.String, StringUtils.TokenType.Comment },
+			tokens.Select(t => t.type));
+		Assert.Equal("a\\\"b", tokens[4].Body);
+	}
+
+	enum Kind { First = 1, Second = 4 }
+
+	[Fact]
+	public void ReflectionFindsTypesDelegatesAndEnumFields()
+	{
+		Assert.Equal(typeof(StringUtils), ReflectionUtils.FindType("Beldero.Utils.StringUtils"));
+		Assert.Null(ReflectionUtils.FindType("No.Such.Type"));
+		Assert.Contains(typeof(ButtonReactions_Pairs), ReflectionUtils.Subclasses<ButtonReactions>());
+		Assert.Equal(new[] { ("First", 1), ("Second", 4) }, ReflectionUtils.IterEnumFields(typeof(Kind)).Select(p => (p.Key, p.Value)));
+		var typeCode = ReflectionUtils.GetDelegate<Func<TypeCode>>("abc", "gettypecode");
+		Assert.Equal(TypeCode.String, typeCode());
+		Assert.Equal("Dictionary<String, Int32>", ReflectionUtils.CSharpName(typeof(Dictionary<string, int>)));
+	}
+
+	[Fact]
+	public void OnlyObjectsMadeAtRunTimeAreMarkedAndCollected()
+	{
+		Engine.Fresh();
+		var made = new GameObject("Made").MarkGC();
+		var asset = Resources.Load<Texture2D>("UI/Textures/stamp").MarkGC();
+		Assert.Equal(RuntimeAssets.GC_NAME, made.name);
+		Assert.Equal("stamp", asset.name);
+		RuntimeAssets.GCCollect();
+		Host.Frame();
+		Assert.True(made == null);
+		Assert.False(asset == null);
+	}
+
+	[Fact]
+	public void SceneObjectsAreFoundActiveOrNotByNameTagAndComponent()
+	{
+		Engine.Fresh();
+		var root = new GameObject("Root");
+		var hidden = new GameObject("Hidden") { tag = "Player" };
+		hidden.transform.parent = root.transform;
+		hidden.AddComponent<BoxCollider>();
+		hidden.SetActive(false);
+		Assert.Contains(hidden, SceneObjects.ByName("Hidden"));
+		Assert.Contains(hidden, SceneObjects.ByTag("Player"));
+		Assert.Equal(hidden.GetComponent<BoxCollider>(), SceneObjects.FirstComponent<BoxCollider>());
+		Assert.Null(SceneObjects.FirstComponent<BoxCollider>(false));
+		Assert.Contains(root.transform, SceneObjects.Roots());
+		Assert.DoesNotContain(hidden.transform, SceneObjects.Roots());
+	}
+
+	[Fact]
+	public void PixelsPerCmComeFromTheScreensDpi()
+	{
+		Screen.dpi = 254;
+		Assert.Equal(100f, PlatformUtils.PixelsPerCm, 3);
+		Assert.True(PlatformUtils.ScreenResolutionX > 0 && PlatformUtils.ScreenResolutionY > 0);
+	}
+
+	[Fact]
+	public void ShaderInfosLoadFromResourcesAndSetTheirPropertiesOnMaterials()
+	{
+		Engine.Fresh();
+		var root = Path.Combine(Path.GetTempPath(), "shaderinfo-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(root, "ShaderInfos"));
+		File.WriteAllText(Path.Combine(root, "ShaderInfos", "Fade.asset"), "{\"m_Script\": \"ShaderInfo\", \"shader_name\": \"Unlit/AlphaSelfIllumWithFade\", \"prop_infos\": [" +
+			"{\"name\": \"_Fade\", \"description\": \"Fade\", \"value\": \"0.5\", \"meta\": \"0,1\", \"valueType\": \"Float\", \"context\": \"Range\"}," +
+			"{\"name\": \"_Color\", \"description\": \"Tint\", \"value\": \"1,0,0,1\", \"valueType\": \"Color\", \"context\": \"Color\"}]}");
+		var was = Resources.Root;
+		Resources.Root = root;
+		try
+		{
+			var info = ShaderInfo.Find("Unlit/AlphaSelfIllumWithFade");
+			Assert.Equal(new[] { "_Fade", "_Color" }, info.Select(p => p.name));
+			Assert.Null(ShaderInfo.Find("Unlit/None"));
+			var mat = new Material(info.shader);
+			var fade = (ShaderInfo.FloatProperty)info["_Fade"];
+			fade.Reset(mat);
+			Assert.Equal(0.5f, mat.GetFloat("_Fade"));
+			fade.Set(mat, 0.25f);
+			Assert.Equal(0.25f, fade.Get(mat));
+		}
+		finally { Resources.Root = was; }
+	}
+}

@@ -18,16 +18,18 @@ namespace UnityEngine
 
 	public class Object
 	{
+		// As in Unity, objects made at run time have negative ids and loaded assets positive ones.
 		static int lastId;
-		int id = ++lastId;
+		int id = --lastId;
+		internal void MarkAsset() { id = -id; }
 		internal bool destroyed;
 		string _name;
 		public virtual string name { get { return _name; } set { _name = value; } }
 		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID() { return id; }
-		internal virtual Object CloneObject() { var c = (Object)MemberwiseClone(); c.id = ++lastId; c.destroyed = false; return c; }
-		public override int GetHashCode() { return id; }
+		internal virtual Object CloneObject() { var c = (Object)MemberwiseClone(); c.id = --lastId; c.destroyed = false; return c; }
+		public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override bool Equals(object other) { return other is Object o ? this == o : (other == null && destroyed); }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
