@@ -379,3 +379,86 @@ public class BelderoUtilsTests
 		finally { Resources.Root = was; }
 	}
 }
+
+public class HelperTests
+{
+	[Fact]
+	public void PathsSplitIntoFolderNameAndExtension()
+	{
+		IM_FileUtils.SplitPath("Assets/UI/btn.png", out var dir, out var file, out var ext);
+		Assert.Equal(("Assets/UI/", "btn", ".png"), (dir, file, ext));
+		IM_FileUtils.SplitPath("", out dir, out file, out ext);
+		Assert.Equal(("", "", ""), (dir, file, ext));
+		Assert.Equal("Assets/UI/", IM_FileUtils.StripFilename("Assets/UI/btn.png", true));
+	}
+
+	[Fact]
+	public void SpriteMeshesCoverTheirRectAndSubregionsScaleWithTheTexture()
+	{
+		var mesh = IM_MeshUtils.SpriteMesh(new Rect(-50, -20, 100, 40));
+		var bounds = IM_MeshUtils.CalculateBounds(mesh);
+		Assert.Equal(new Vector3(100, 40, 0), bounds.size);
+		Assert.Equal(new Rect(-50, -20, 100, 40), IM_MeshUtils.SpriteRect(bounds));
+		Assert.Equal(new Rect(0, -20, 50, 20), IM_MeshUtils.SpriteSubregion(bounds, new Rect(128, 0, 128, 128), new Vector2(256, 256)));
+		var copy = IM_MeshUtils.CopyMesh(mesh);
+		Assert.Equal(mesh.vertices, copy.vertices);
+		Assert.Equal(mesh.triangles, copy.triangles);
+	}
+
+	[Fact]
+	public void HierarchyHelpersWalkTagAndNameThePath()
+	{
+		Engine.Fresh();
+		var root = new GameObject("Root").transform;
+		var a = new GameObject("A").transform; a.parent = root;
+		var b = new GameObject("B").transform; b.parent = a;
+		b.gameObject.AddComponent<BoxCollider>();
+		var seen = new List<string>();
+		root.WalkHierarchy(t => seen.Add(t.name));
+		Assert.Equal(new[] { "Root", "A", "B" }, seen);
+		root.RecursiveSetTag("Player");
+		Assert.Equal("Player", b.tag);
+		Assert.Equal("A/B", b.HierarchyPath(root));
+		Assert.Null(root.HierarchyPath(b));
+		root.gameObject.EnableAllComponents(false, true);
+		Assert.False(b.GetComponent<BoxCollider>().enabled);
+		Assert.Same(b.GetComponent<BoxCollider>(), b.gameObject.EnsureComponent<BoxCollider>());
+		b.ResetToParent(root);
+		Assert.Equal(root, b.parent);
+		Assert.Contains(b.gameObject, IM_SceneObjects.ByName("B"));
+		Assert.Contains(root, IM_SceneObjects.Roots());
+		Assert.Equal(3, IEnumerableExtensions.First(new[] { 3, 4 }));
+	}
+
+	[Fact]
+	public void APngFileLoadsIntoATextureAndABadOneGivesTheBlackTexture()
+	{
+		Engine.Fresh();
+		var dir = Path.Combine(Path.GetTempPath(), "dlc-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		var png = new Texture2D(4, 2);
+		File.WriteAllBytes(Path.Combine(dir, "a.png"), png.EncodeToPNG());
+		File.WriteAllText(Path.Combine(dir, "bad.png"), "not a picture");
+		var tex = DLCUtils.LocalLoadPNGTexture(Path.Combine(dir, "a.png"));
+		Assert.Equal((4, 2), (tex.width, tex.height));
+		Assert.Same(Texture2D.blackTexture, DLCUtils.LocalLoadPNGTexture(Path.Combine(dir, "bad.png")));
+		Assert.Same(Texture2D.blackTexture, DLCUtils.LocalLoadPNGTexture(Path.Combine(dir, "none.png")));
+		Assert.True(DLCUtils.LocalSaveStringData(Path.Combine(dir, "s.txt"), "данные"));
+		Assert.Equal("данные", DLCUtils.LocalLoadStringData(Path.Combine(dir, "s.txt")));
+		Assert.Equal("", DLCUtils.LocalLoadStringData(Path.Combine(dir, "none.txt")));
+	}
+
+	[Fact]
+	public void TextFieldsKeepTheirTagsAndDataAndALineSplitsIntoCharactersAndFields()
+	{
+		var field = TextWithFields.MakeMeta(TextWithFields.TAG_FOLD + "BodyB:0");
+		Assert.True(TextWithFields.IsMeta(field));
+		Assert.True(TextWithFields.IsTag(field, TextWithFields.TAG_FOLD));
+		Assert.False(TextWithFields.IsTag(field, TextWithFields.TAG_COLOR));
+		Assert.Equal("BodyB:0", TextWithFields.GetMetaData(field));
+		var s = field;
+		Assert.Equal(TextWithFields.TAG_FOLD, TextWithFields.TagAndData(ref s));
+		Assert.Equal("BodyB:0", s);
+		Assert.Equal(new[] { "a", field, "b" }, TextWithFields.ParseElements("a" + field + "b"));
+	}
+}
