@@ -462,3 +462,44 @@ public class HelperTests
 		Assert.Equal(new[] { "a", field, "b" }, TextWithFields.ParseElements("a" + field + "b"));
 	}
 }
+
+public class PackerTests
+{
+	[Fact]
+	public void ThePackerLaysTheCutSheetsBesideThePictureAndWritesTheirCoordinates()
+	{
+		Engine.Fresh();
+		var root = Path.Combine(Path.GetTempPath(), "packer-" + Guid.NewGuid().ToString("N"));
+		void Write(string path, string text) { Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, path))); File.WriteAllText(Path.Combine(root, path), text); }
+		void Png(string path, int w, int h) { Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, path))); File.WriteAllBytes(Path.Combine(root, path), new Texture2D(w, h).EncodeToPNG()); }
+		Write("Res/KnivesData/KnivesInfo.txt", "pic;1_a;0;0,0,0;1,1,1\n");
+		Write("Res/KnivesData/Knife_1.txt", "s1\ns2\n");
+		Write("Res/CropData/pic.txt", "s1;0,0,100,100;-100,0,0\ns2;0,0,100,100;100,0,0\n");
+		Png("Res/PuzzleData/KnivesTextures/s1.png", 100, 100);
+		Png("Res/PuzzleData/KnivesTextures/s2.png", 100, 100);
+		Png("Res/pic.png", 400, 400);
+		var was = (Resources.Root, Application.dataPath);
+		Resources.Root = Path.Combine(root, "Res");
+		Application.dataPath = Path.Combine(root, "Out");
+		try
+		{
+			var cam = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+			cam.orthographic = true; cam.orthographicSize = 384; cam.farClipPlane = 2000;
+			cam.transform.position = new Vector3(0, 0, -100);
+			var main = new GameObject("MainSceneObject");
+			var objects = new GameObject("_OBJECTS_"); objects.transform.parent = main.transform;
+			var pic = ButtonObj.CreateObjectFromTexture("pic", "pic");
+			pic.transform.parent = objects.transform;
+			var home = new GameObject("HomeBtn");
+			home.transform.position = new Vector3(-450, 330, 0);
+			home.AddComponent<BoxCollider>().size = new Vector3(80, 80, 1);
+			Host.AddInEditor(new GameObject("Packer"), typeof(Packer));
+			Host.Frame();
+			var lines = File.ReadAllLines(Path.Combine(root, "Out", "PuzzleKnivesCoords", "iPod4", "pic.txt"));
+			Assert.StartsWith("pic;", lines[0]);
+			Assert.Equal(new[] { "s1", "s2" }, lines.Skip(1).Select(l => l.Split(';')[0]).OrderBy(n => n));
+			Assert.Equal("pic\n", File.ReadAllText(Path.Combine(root, "Out", "PuzzleKnivesCoords", "iPod4", "PlacedObjects.txt")));
+		}
+		finally { (Resources.Root, Application.dataPath) = was; }
+	}
+}

@@ -25,6 +25,9 @@ namespace UnityEngine
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (ReferenceEquals(p, _parent)) return;
+			// As in Unity, an object can't become its own parent or its descendant's child.
+			for (var t = p; t != null; t = t._parent)
+				if (ReferenceEquals(t, this)) { Debug.LogError("Cannot set the parent of " + name + " to itself or its child"); return; }
 			Vector3 pos = position, scale = lossyScale; Quaternion rot = rotation;
 			bool wasActive = gameObject.activeInHierarchy;
 			if (_parent != null) _parent.children.Remove(this);
