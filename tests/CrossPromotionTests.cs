@@ -11,8 +11,7 @@ public class CrossPromotionTests
 	public void TheStampShowsAnAppIconInTheMenuOnlyAndInChineseOpensTheViewBehindTheGate()
 	{
 		const string toGate = "wait 10;show;tap CPStampController;wait 1;";
-		var answer = new PlayerRun().Run(toGate, "--lang Chinese").GateAnswer;
-		var run = new PlayerRun().Run(toGate + "tap gate_answer_" + answer + ";wait 2;show;tap btn_close_cp;wait 2;tap butt_pazles;wait 3", "--lang Chinese");
+		var run = new PlayerRun().ThroughGate(toGate, "wait 2;show;tap btn_close_cp;wait 2;tap butt_pazles;wait 3", "--lang Chinese");
 		Assert.Contains("icon pos=(-936, -742, -796) size=150x150 tex=smartkid", run.Screens[0]);
 		Assert.Contains("\"action\":\"open\"", run.Output);
 		Assert.Contains("textHot pos=", run.Screens[1]);
@@ -23,8 +22,7 @@ public class CrossPromotionTests
 	public void InALanguageWithoutCrossPromotionTheStampOpensTheDeveloperPageBehindTheGate()
 	{
 		const string toGate = "wait 10;tap CPStampController;wait 1;";
-		var answer = new PlayerRun().Run(toGate).GateAnswer;
-		var run = new PlayerRun().Run(toGate + "tap gate_answer_" + answer + ";wait 2;show");
+		var run = new PlayerRun().ThroughGate(toGate, "wait 2;show");
 		Assert.Contains("open-url: https://play.google.com/store/apps/dev?id=", run.Output);
 		Assert.DoesNotContain("textHot", run.LastScreen);
 	}

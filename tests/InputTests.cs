@@ -80,9 +80,7 @@ public class InputTests
 	[Fact]
 	public void TheTouchEffectFollowsTheFingerAndGoesHalfASecondAfterIt()
 	{
-		Engine.Fresh();
-		Player.Start();
-		Host.Run(6);
+		Engine.Menu();
 		foreach (var line in ("add Spark MeshFilter;add Spark MeshRenderer;set Spark MeshFilter sharedMesh {\"size\":[50,50]};" +
 			"add FxCam Camera;set FxCam Camera orthographic true;add FxCam TouchEffect;set FxCam TouchEffect effectTouch Spark;wait 0.1").Split(';'))
 			Player.Command(line);

@@ -51,8 +51,7 @@ public class AppLinksTests
 	public void UrlButtonsOpenTheirAddressBehindTheGateWithTheirEvents()
 	{
 		var script = "wait 6;add Mail BoxCollider;set Mail BoxCollider size 300,300,1;add Mail SupportButton;add Web BoxCollider;set Web BoxCollider size 200,200,1;set Web Transform localPosition 0,-650,0;add Web UrlHomeButton;set Web UrlHomeButton widgetSettings.parentalGate false;wait 0.1;tap Web;wait 0.5;tap Mail;wait 0.5;";
-		var answer = new PlayerRun().Run(script).GateAnswer;
-		var run = new PlayerRun().Run(script + "tap gate_answer_" + answer + ";wait 0.5");
+		var run = new PlayerRun().ThroughGate(script, "wait 0.5");
 		run.InOrder("analytics: UrlHomeButton {\"action\":\"touch\"", "analytics: UrlHomeButton {\"action\":\"open\"", "open-url: http://app-studio.example",
 			"analytics: SupportButton {\"action\":\"touch\"", "parental gate:", "analytics: SupportButton {\"action\":\"open\"", "open-url: mailto:");
 	}

@@ -12,11 +12,14 @@ public class PlayerRun
 {
 	public readonly string Data = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
 	public string Output { get; private set; } = "";
+	readonly string prefs;
 
-	public PlayerRun() { }
+	public PlayerRun() : this(null) { }
 	/// <summary>A run whose saved data starts with these PlayerPrefs (JSON).</summary>
 	public PlayerRun(string prefs)
 	{
+		this.prefs = prefs;
+		if (prefs == null) return;
 		Directory.CreateDirectory(Data);
 		File.WriteAllText(Path.Combine(Data, "playerprefs.json"), prefs);
 	}
@@ -30,6 +33,17 @@ public class PlayerRun
 			return int.Parse(q[0]) + int.Parse(q[1]);
 		}
 	}
+
+	/// <summary>Runs the parts in turn: a first run (with the same PlayerPrefs) up to each parental gate
+	/// reads its question, and the right answer is tapped before the next part.</summary>
+	public PlayerRun ThroughGates(string[] parts, params string[] args)
+	{
+		var script = parts[0];
+		foreach (var part in parts[1..])
+			script += "tap gate_answer_" + new PlayerRun(prefs).Run(script, args).GateAnswer + ";" + part;
+		return Run(script, args);
+	}
+	public PlayerRun ThroughGate(string before, string after, params string[] args) { return ThroughGates(new[] { before, after }, args); }
 
 	public PlayerRun Run(string script, params string[] args)
 	{

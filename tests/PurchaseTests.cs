@@ -9,21 +9,6 @@ public class PurchaseTests
 {
 	const string ToLockedPack = "wait 10;tap butt_pazles;wait 3;tap SEA;wait 2;";
 
-	/// <summary>Runs the script up to a parental gate, then again with the right answer and the rest.</summary>
-	static PlayerRun ThroughGate(string before, string after, params string[] args)
-	{
-		return ThroughGates(new[] { before, after }, args);
-	}
-
-	/// <summary>Runs the parts in turn, each time up to the next gate, answering each gate rightly.</summary>
-	static PlayerRun ThroughGates(string[] parts, params string[] args)
-	{
-		var script = parts[0];
-		foreach (var part in parts[1..])
-			script += "tap gate_answer_" + new PlayerRun().Run(script, args).GateAnswer + ";" + part;
-		return new PlayerRun().Run(script, args);
-	}
-
 	/// <summary>A copy of Assets/Resources whose settings have in-app purchases off.</summary>
 	static string WithoutInAppPurchases()
 	{
@@ -44,7 +29,7 @@ public class PurchaseTests
 	[Fact]
 	public void APurchaseBehindTheGateUnlocksThePackAndIsKeptInPlayerPrefs()
 	{
-		var run = ThroughGate(ToLockedPack + "show;tap btn_purchase;wait 1;", "wait 3;show;tap SEA;wait 3", "--online");
+		var run = new PlayerRun().ThroughGate(ToLockedPack + "show;tap btn_purchase;wait 1;", "wait 3;show;tap SEA;wait 3", "--online");
 		Assert.Contains("btn_purchase pos=", run.Screens[0]);
 		Assert.DoesNotContain("btn_purchase pos=", run.Screens[1]);
 		Assert.DoesNotContain("SEA_lock pos=", run.Screens[1]);
@@ -68,7 +53,7 @@ public class PurchaseTests
 	public void WithPurchasesOffTheFullVersionViewOpensItsStorePageBehindTheGateAndCloses()
 	{
 		var resources = "--resources " + WithoutInAppPurchases();
-		var run = ThroughGate(ToLockedPack + "show;tap btn_full;wait 1;", "wait 1;tap btn_close_gfv;wait 2;show;tap DOM;wait 3", resources, "--online");
+		var run = new PlayerRun().ThroughGate(ToLockedPack + "show;tap btn_full;wait 1;", "wait 1;tap btn_close_gfv;wait 2;show;tap DOM;wait 3", resources, "--online");
 		Assert.Contains("btn_full pos=", run.Screens[0]);
 		Assert.Contains("open-url: market://details?id=com.example.kidsgames", run.Output);
 		Assert.DoesNotContain("btn_full pos=", run.Screens[1]);
@@ -87,7 +72,7 @@ public class PurchaseTests
 	[Fact]
 	public void ALockButtonOpensThePurchaseForItsProductAndGoesWithItsLinkedLockOncePurchased()
 	{
-		var run = ThroughGates(new[] { "wait 10;add LockBtn MeshFilter;set LockBtn MeshFilter sharedMesh {\"size\":[200,200]};add LockBtn MeshRenderer;add LockBtn BoxCollider;set LockBtn BoxCollider size 200,200,1;" +
+		var run = new PlayerRun().ThroughGates(new[] { "wait 10;add LockBtn MeshFilter;set LockBtn MeshFilter sharedMesh {\"size\":[200,200]};add LockBtn MeshRenderer;add LockBtn BoxCollider;set LockBtn BoxCollider size 200,200,1;" +
 			"set LockBtn Transform localPosition 0,-650,0;add LockBtn IAPUILockButton;set LockBtn IAPUILockButton productId com.example.kidsgameslite.Colors;" +
 			"add Linked MeshFilter;set Linked MeshFilter sharedMesh {\"size\":[100,100]};add Linked MeshRenderer;set Linked Transform localPosition 300,-650,0;add Linked IAPUILinkedLock;set Linked IAPUILinkedLock lockButton LockBtn;" +
 			"wait 0.5;tap LockBtn;wait 1;", "wait 2;show;tap btn_purchase;wait 1;", "wait 3;show" }, "--online");

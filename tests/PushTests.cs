@@ -28,7 +28,7 @@ public class PushTests
 	public void TheBannerOpensTheAppsStorePageBehindTheGateAndCloseReturnsToTheStart()
 	{
 		var script = "wait 6;" + Push.Replace("BANNER", "banner_en") + ";wait 1;tap Banner;wait 1;";
-		var run = new PlayerRun().Run(script + "tap gate_answer_" + new PlayerRun().Run(script, "--server").GateAnswer + ";wait 1", "--server");
+		var run = new PlayerRun().ThroughGate(script, "wait 1", "--server");
 		run.InOrder("parental gate: ", "\"state\":\"banner_open\"", "open-url: market://details?id=com.example.newgame", "scene: Logo");
 		run.Run("wait 6;" + Push.Replace("BANNER", "banner_en") + ";wait 1;tap btn_close;wait 6;show", "--server");
 		run.InOrder("scene: PushBanner", "\"state\":\"banner_close\"", "scene: Logo", "scene: Menu_Start");

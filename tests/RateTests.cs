@@ -25,8 +25,7 @@ public class RateTests
 	public void TheReviewButtonOpensTheStorePageBehindTheGateAndIsRemembered()
 	{
 		var script = ToGame + "key Escape;wait 2;tap Review;wait 1;";
-		var answer = new PlayerRun(Counts(0, 7)).Run(script, "--online").GateAnswer;
-		var run = new PlayerRun(Counts(0, 7)).Run(script + "tap gate_answer_" + answer + ";wait 1", "--online");
+		var run = new PlayerRun(Counts(0, 7)).ThroughGate(script, "wait 1", "--online");
 		Assert.Contains("open-url: market://details?id=com.example.kidsgameslite&reviewId=0", run.Output);
 		run.Run(ToGame + "key Escape;wait 4;show", "--online");
 		Assert.DoesNotContain("Review pos=", run.Output);

@@ -11,38 +11,14 @@ using Xunit;
 
 public class SceneComponentTests
 {
-	/// <summary>The game started and standing in its main menu.</summary>
-	static void Menu()
-	{
-		Engine.Fresh();
-		Player.Start();
-		Host.Run(6);
-	}
-
-	static GameObject Quad(string name)
-	{
-		var go = new GameObject(name);
-		go.AddComponent<MeshFilter>().sharedMesh = EngineUtils.CreateRectMesh(100f, 100f);
-		go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/AlphaSelfIllumWithFade"));
-		return go;
-	}
-
-	/// <summary>A component whose fields are set before it wakes at the next frame.</summary>
-	static T Put<T>(GameObject go, Action<T> fields) where T : Component
-	{
-		var c = (T)Host.AddInEditor(go, typeof(T));
-		fields(c);
-		Host.Frame();
-		return c;
-	}
 
 	// ---- effects ----
 
 	[Fact]
 	public void APingPongSwingsToTheLeftThenTheRightAndEndsWhereItStarted()
 	{
-		Menu();
-		var go = Quad("Swing");
+		Engine.Menu();
+		var go = Engine.Quad("Swing");
 		PingPongObject.CreatePingPongObject(go, new Vector3(-100, 0, 0), new Vector3(100, 0, 0), 1, 2f, PingPongObject.PingPongObj.ParamSelector.Position);
 		Host.Run(0.45f);
 		Assert.InRange(go.transform.position.x, -100f, -70f);
@@ -58,10 +34,10 @@ public class SceneComponentTests
 	public void TheButtonEffectSwapsMaterialAndMeshEverySoManySeconds()
 	{
 		Engine.Fresh();
-		var go = Quad("Btn");
+		var go = Engine.Quad("Btn");
 		var first = go.GetComponent<MeshFilter>().mesh;
 		var other = new Material(Shader.Find("Unlit/Transparent")) { mainTexture = Texture2D.whiteTexture };
-		Put<Rendania_BtnEffect>(go, c => { c.changeMat = other; c.changeMesh = EngineUtils.CreateRectMesh(50f, 50f); c.seconds = 1f; });
+		Engine.Put<Rendania_BtnEffect>(go, c => { c.changeMat = other; c.changeMesh = EngineUtils.CreateRectMesh(50f, 50f); c.seconds = 1f; });
 		Host.Run(1.05f);
 		Assert.Equal(Texture2D.whiteTexture, go.GetComponent<Renderer>().material.mainTexture);
 		Assert.NotEqual(first, go.GetComponent<MeshFilter>().mesh);
@@ -76,7 +52,7 @@ public class SceneComponentTests
 		Engine.Fresh();
 		ButtonsGroup.LockAllGroups();
 		var go = new GameObject("Cross");
-		Put<Rendania_CrossScale>(go, c => { c.localScaleX = 2; c.localScaleY = 3; c.localScaleZ = 1; });
+		Engine.Put<Rendania_CrossScale>(go, c => { c.localScaleX = 2; c.localScaleY = 3; c.localScaleZ = 1; });
 		Assert.Equal(new Vector3(2, 3, 1), go.transform.localScale);
 		Assert.True(ButtonsGroup.bAllLocked);
 		UnityEngine.Object.Destroy(go);
@@ -91,7 +67,7 @@ public class SceneComponentTests
 		var fx = new GameObject("Fx");
 		var ps = fx.AddComponent<ParticleSystem>();
 		new GameObject("Sub").AddComponent<ParticleSystem>().transform.parent = fx.transform;
-		Put<Rendania_Part_Alpha>(new GameObject("Fader"), c => { c.controlGo = new[] { fx }; c.circlesBeforeHide = 3; c.timeBeforeShow = 1f; });
+		Engine.Put<Rendania_Part_Alpha>(new GameObject("Fader"), c => { c.controlGo = new[] { fx }; c.circlesBeforeHide = 3; c.timeBeforeShow = 1f; });
 		Messenger.Broadcast("CircleComplete");
 		Assert.True(ps.startColor.a < 1f);
 		for (int i = 0; i < 5; i++) Messenger.Broadcast("CircleComplete");
@@ -110,7 +86,7 @@ public class SceneComponentTests
 		go.transform.parent = parent.transform;
 		var ps = go.AddComponent<ParticleSystem>();
 		ps.startSize = 2;
-		Put<Rendania_Particle_Scale>(go, c => c.scalevalue = 7);
+		Engine.Put<Rendania_Particle_Scale>(go, c => c.scalevalue = 7);
 		Assert.Equal(2f, ps.startSize);
 		parent.transform.localScale = new Vector3(1.2f, 1.2f, 1);
 		Host.Frame();
@@ -123,11 +99,11 @@ public class SceneComponentTests
 	[Fact]
 	public void TheTransparentEffectFadesTheNamedObjectOverTheEventsFrames()
 	{
-		Menu();
-		var go = Quad("Glow");
-		var other = Quad("Other");
-		Put<MgTransparentEffect>(go, c => { });
-		Put<MgTransparentEffect>(other, c => { });
+		Engine.Menu();
+		var go = Engine.Quad("Glow");
+		var other = Engine.Quad("Other");
+		Engine.Put<MgTransparentEffect>(go, c => { });
+		Engine.Put<MgTransparentEffect>(other, c => { });
 		Messenger.Broadcast("AE_TransparentEffect", new AnimationEvent { stringParameter = "Glow", floatParameter = 0f, intParameter = 30 });
 		Host.Run(0.25f);
 		Assert.InRange(go.GetComponent<Renderer>().material.color.a, 0.3f, 0.7f);
@@ -144,7 +120,7 @@ public class SceneComponentTests
 		go.transform.position = new Vector3(1, 2, 3);
 		var light = go.AddComponent<Light>();
 		light.range = 10; light.color = new Color(1, 0.5f, 0, 1); light.intensity = 2;
-		Put<BelderoUberLight>(go, c => { });
+		Engine.Put<BelderoUberLight>(go, c => { });
 		Host.Frame();
 		Assert.Equal(new Vector4(1, 2, 3, 0.01f), Shader.GetGlobalVector("_LightPosSize"));
 		Assert.Equal(new Vector4(1, 0.5f, 0, 2), Shader.GetGlobalVector("_LightColor"));
@@ -153,8 +129,8 @@ public class SceneComponentTests
 	[Fact]
 	public void StarsArePlacedOverTheObjectInFrontOfTheCamera()
 	{
-		Menu();
-		var go = Quad("Card");
+		Engine.Menu();
+		var go = Engine.Quad("Card");
 		go.transform.position = new Vector3(300, -200, 50);
 		var stars = EffectsObj.StarsObj(EffectsObj.StarSize.Medium, go);
 		Assert.Equal(new Vector3(300, -200, Camera.main.transform.position.z + 100f), stars.transform.position);
@@ -165,9 +141,9 @@ public class SceneComponentTests
 	[Fact]
 	public void TheUIContainerScalesToTheCameraAndFollowsItsSize()
 	{
-		Menu();
+		Engine.Menu();
 		var ui = new GameObject("Container");
-		Put<AdaptUIContainer>(ui, c => { });
+		Engine.Put<AdaptUIContainer>(ui, c => { });
 		Host.Frame();
 		Assert.Equal(Camera.main.orthographicSize / 384f, ui.transform.localScale.x, 3);
 		Camera.main.orthographicSize = 960f;
@@ -182,17 +158,17 @@ public class SceneComponentTests
 		Screen.width = 768; Screen.height = 1024;
 		var cam = new GameObject("UICamera").AddComponent<Camera>();
 		cam.orthographic = true;
-		Put<CameraSizeToUIView>(cam.gameObject, c => { });
+		Engine.Put<CameraSizeToUIView>(cam.gameObject, c => { });
 		Assert.Equal(512f / 0.75f, cam.orthographicSize, 2);
 	}
 
 	[Fact]
 	public void TheResizerWidensOnlyForTheListedAspect()
 	{
-		Menu();
+		Engine.Menu();
 		var aspect = AppState.instance.aspect;
-		var listed = Put<MgResizerX>(new GameObject("Listed"), c => c.aspectScaleCorrect = new[] { aspect });
-		var other = Put<MgResizerX>(new GameObject("Other"), c => c.aspectScaleCorrect = new CyreDorAspectRatio[0]);
+		var listed = Engine.Put<MgResizerX>(new GameObject("Listed"), c => c.aspectScaleCorrect = new[] { aspect });
+		var other = Engine.Put<MgResizerX>(new GameObject("Other"), c => c.aspectScaleCorrect = new CyreDorAspectRatio[0]);
 		Assert.Equal(Camera.main.aspect / 1.5f, listed.transform.localScale.x, 3);
 		Assert.Equal(1f, other.transform.localScale.x);
 	}
@@ -200,14 +176,14 @@ public class SceneComponentTests
 	[Fact]
 	public void AnObjectFor4To3GoesOnAWideScreenOnlyAndTheOtherWay()
 	{
-		Menu();
+		Engine.Menu();
 		var go = new GameObject("Wide");
-		Put<GameObjectAspect43Destroyer>(go, c => { });
+		Engine.Put<GameObjectAspect43Destroyer>(go, c => { });
 		Host.Frame();
 		Assert.True(go == null);
 		Screen.width = 1920; Screen.height = 1080;
 		go = new GameObject("Wide");
-		Put<GameObjectAspect43Destroyer>(go, c => { });
+		Engine.Put<GameObjectAspect43Destroyer>(go, c => { });
 		Host.Frame();
 		Assert.False(go == null);
 	}
@@ -219,14 +195,14 @@ public class SceneComponentTests
 	{
 		foreach (var tv in new[] { false, true })
 		{
-			Menu();
+			Engine.Menu();
 			DeviceOS.isTV = tv;
 			var menu = new GameObject("TVMenu");
-			var item = Quad("Item");
+			var item = Engine.Quad("Item");
 			item.transform.parent = menu.transform;
 			item.AddComponent<InputMTButton>();
 			new GameObject("OnIt").transform.parent = item.transform;
-			Put<CleanTVComponents>(menu, c => c.cleanInAwake = true);
+			Engine.Put<CleanTVComponents>(menu, c => c.cleanInAwake = true);
 			Host.Frame();
 			Assert.Equal(tv, item.GetComponent<InputMTButton>() != null);
 			Assert.Equal(tv, item.transform.childCount == 1);
@@ -237,9 +213,9 @@ public class SceneComponentTests
 	[Fact]
 	public void AnObjectForAnotherAppTypeIsRemoved()
 	{
-		Menu();
-		var full = Put<JustToAppType>(new GameObject("ForFull"), c => c.appType = CyreDorType.Full).gameObject;
-		var lite = Put<JustToAppType>(new GameObject("ForLite"), c => c.appType = CyreDorType.Lite).gameObject;
+		Engine.Menu();
+		var full = Engine.Put<JustToAppType>(new GameObject("ForFull"), c => c.appType = CyreDorType.Full).gameObject;
+		var lite = Engine.Put<JustToAppType>(new GameObject("ForLite"), c => c.appType = CyreDorType.Lite).gameObject;
 		Host.Frame();
 		Assert.True(full == null);
 		Assert.False(lite == null);
@@ -248,11 +224,11 @@ public class SceneComponentTests
 	[Fact]
 	public void TheCloseViewPartBroadcastsOnPressAndWhenItGoes()
 	{
-		Menu();
+		Engine.Menu();
 		int closes = 0;
 		Messenger.AddListener("t_close", () => closes++);
 		PlayerPrefs.SetInt("runRateThisApp", 3);
-		var go = Put<Caltavel_DestroyView>(Quad("Close"), c => c.EventName = "t_close").gameObject;
+		var go = Engine.Put<Caltavel_DestroyView>(Engine.Quad("Close"), c => c.EventName = "t_close").gameObject;
 		go.SendMessage("OnMouseDownMT");
 		Assert.Equal(1, closes);
 		UnityEngine.Object.Destroy(go);
@@ -279,13 +255,13 @@ public class SceneComponentTests
 	[Fact]
 	public void TheBackgroundMusicPausesOutsideItsSceneAndPlaysOnBackInIt()
 	{
-		Menu();
+		Engine.Menu();
 		var go = new GameObject("Music");
 		UnityEngine.Object.DontDestroyOnLoad(go);
 		var audio = go.AddComponent<AudioSource>();
 		audio.clip = Resources.Load<AudioClip>("Sounds/Music/Music");
 		audio.Play();
-		Put<RestartFonAudio>(go, c => c.foneAudioLevel = 1);
+		Engine.Put<RestartFonAudio>(go, c => c.foneAudioLevel = 1);
 		SceneManager.LoadScene(2);
 		Host.Run(0.5f);
 		Assert.False(audio.isPlaying);
@@ -297,7 +273,7 @@ public class SceneComponentTests
 	[Fact]
 	public void TheClickSoundAndAOneShotSoundPlayAndTheOneShotGoesAfterItsClip()
 	{
-		Menu();
+		Engine.Menu();
 		MgAudioHelper.ResetAudioClick();
 		MgAudioHelper.Click();
 		var click = GameObject.Find("_auto_AudioClick").GetComponent<AudioSource>();
@@ -321,7 +297,7 @@ public class SceneComponentTests
 		var a = new GameObject("A");
 		var b = new GameObject("B");
 		b.SetActive(false);
-		var wait = Put<WaitForSplashScreen>(new GameObject("Wait"), c => c.objects = new[] { a, b });
+		var wait = Engine.Put<WaitForSplashScreen>(new GameObject("Wait"), c => c.objects = new[] { a, b });
 		Host.Frame();
 		Assert.False(a.activeSelf);
 		Assert.Equal(0f, Time.timeScale);
@@ -372,7 +348,7 @@ public class SceneComponentTests
 		var main = new GameObject("MainSceneObject");
 		GameObject Child(string name, Transform parent, Texture tex = null)
 		{
-			var go = Quad(name);
+			var go = Engine.Quad(name);
 			go.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent")) { mainTexture = tex };
 			go.transform.parent = parent;
 			return go;
@@ -386,7 +362,7 @@ public class SceneComponentTests
 		for (int i = 1; i <= 6; i++) Child("wrk_" + i, wrk);
 		var empty = new Texture2D(2, 2) { name = "empty" };
 		Child("EmptyCard", cards, empty);
-		var game = Put<TotalScript>(new GameObject("Game"), c => { });
+		var game = Engine.Put<TotalScript>(new GameObject("Game"), c => { });
 		game.InitializeGame("a b c+, a -b c", 0);
 		string Tex(string name) { return GameObject.Find(name).GetComponent<Renderer>().sharedMaterial.mainTexture.name; }
 		Assert.Equal(new[] { "fig1", "fig2", "empty", "fig1", "fig2", "fig3" }, new[] { Tex("wrk_1"), Tex("wrk_2"), Tex("wrk_3"), Tex("wrk_4"), Tex("wrk_5"), Tex("wrk_6") });

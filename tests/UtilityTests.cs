@@ -13,22 +13,6 @@ using Xunit;
 
 public class EngineObjectsTests
 {
-	static void Menu()
-	{
-		Engine.Fresh();
-		Player.Start();
-		Host.Run(6);
-	}
-
-	static GameObject Quad(string name, Vector3 at, float size = 100f)
-	{
-		var go = new GameObject(name);
-		go.transform.position = at;
-		go.AddComponent<MeshFilter>().sharedMesh = EngineUtils.CreateRectMesh(size, size);
-		go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/AlphaSelfIllumWithFade"));
-		return go;
-	}
-
 	const string Layout = "Scene:TestScene\n" +
 		"Name%Panel;Pos%0,0,50;Scale%1,1,1;Tex%Assets/Resources/UI/Textures/stamp.png;Width%400;Height%300\n" +
 		"Name%Ok;Pos%100,-50,40;Scale%1,1,1;Tex%Assets/Resources/UI/Textures/stamp.png;Width%120;Height%80;Parent%Panel;Btn%Button,Common,PushButton\n";
@@ -36,7 +20,7 @@ public class EngineObjectsTests
 	[Fact]
 	public void ALayoutMakesTexturedObjectsUnderTheirParentsAndRegistersTheirButtons()
 	{
-		Menu();
+		Engine.Menu();
 		ButtonsImportExport.SetSceneSettings(Layout);
 		var ok = GameObject.Find("Ok");
 		Assert.Equal("Panel", ok.transform.parent.name);
@@ -49,11 +33,11 @@ public class EngineObjectsTests
 	[Fact]
 	public void ATapFindsTheNearestButtonUnderTheFingerAndALockedOneIsSkipped()
 	{
-		Menu();
+		Engine.Menu();
 		var clicked = new List<string>();
 		Messenger.AddListener<ButtonObjParams>("ButtonClicked", b => clicked.Add(b.gObj.name));
-		var back = Quad("Back", new Vector3(0, -400, 60), 300);
-		var front = Quad("Front", new Vector3(0, -400, 40), 100);
+		var back = Engine.Quad("Back", new Vector3(0, -400, 60), 300);
+		var front = Engine.Quad("Front", new Vector3(0, -400, 40), 100);
 		front.AddComponent<BoxCollider>().size = new Vector3(100, 100, 0);
 		ButtonObj.CreateButtonObj(back, ButtonAreaType.Button, ButtonGroupType.Common, ButtonType.PushButton);
 		var frontButton = ButtonObj.CreateButtonObj(front, ButtonAreaType.Button, ButtonGroupType.Common, ButtonType.PushButton);
@@ -100,11 +84,11 @@ public class EngineObjectsTests
 	[Fact]
 	public void TweensReachTheirEndInTheirTime()
 	{
-		Menu();
-		var moved = Quad("Moved", Vector3.zero);
-		var scaled = Quad("Scaled", Vector3.zero);
-		var turned = Quad("Turned", Vector3.zero);
-		var faded = Quad("Faded", Vector3.zero);
+		Engine.Menu();
+		var moved = Engine.Quad("Moved", Vector3.zero);
+		var scaled = Engine.Quad("Scaled", Vector3.zero);
+		var turned = Engine.Quad("Turned", Vector3.zero);
+		var faded = Engine.Quad("Faded", Vector3.zero);
 		MovingObj.CreateMovingObject(moved, new Vector3(200, 100, 0), false, false, 0.5f);
 		ScalingObj.CreateScalingObj(scaled, new Vector3(2, 2, 1), false, 0.5f);
 		new RotatingObj(turned, new Vector3(0, 0, 90), false, 0.5f);
@@ -122,9 +106,9 @@ public class EngineObjectsTests
 	[Fact]
 	public void AFadeThatDeletesDestroysItsObjectAndABounceComesBackToItsScale()
 	{
-		Menu();
-		var faded = Quad("Faded", Vector3.zero);
-		var bounced = Quad("Bounced", Vector3.zero);
+		Engine.Menu();
+		var faded = Engine.Quad("Faded", Vector3.zero);
+		var bounced = Engine.Quad("Bounced", Vector3.zero);
 		AlphaObj.CreateAlphaObj(faded, 0f, true, 0.3f);
 		BouncingObj.CreateStandardBounceObj(bounced);
 		Host.Run(0.1f);
@@ -137,7 +121,7 @@ public class EngineObjectsTests
 	[Fact]
 	public void TheScreenTypeAndTheWorldRectComeFromTheScreenAndTheCamera()
 	{
-		Menu();
+		Engine.Menu();
 		DeviceObj.Initialize();
 		Assert.Equal(DeviceObj.ScreenType.iPad, DeviceObj.DeviceScreen);
 		Assert.Equal(new Rect(-1024, -768, 2048, 1536), DeviceObj.WorldScreenRect);
@@ -169,10 +153,10 @@ public class EngineObjectsTests
 	[Fact]
 	public void ADraggableButtonFollowsTheFingerAndIsReportedWhenLetGo()
 	{
-		Menu();
+		Engine.Menu();
 		var released = new List<string>();
 		Messenger.AddListener<ButtonObjParams>("DraggedObjReleased", b => released.Add(b.gObj.name));
-		var piece = Quad("Piece", new Vector3(0, -400, 40));
+		var piece = Engine.Quad("Piece", new Vector3(0, -400, 40));
 		piece.AddComponent<BoxCollider>().size = new Vector3(100, 100, 0);
 		ButtonObj.CreateButtonObj(piece, ButtonAreaType.Button, ButtonGroupType.Draggable, ButtonType.TactButton);
 		Player.Drag("Piece", new Vector2(712, 284));
@@ -184,13 +168,11 @@ public class EngineObjectsTests
 	[Fact]
 	public void AButtonCreatorRegistersItsObjectByItsColliderWhenItHasNoTexture()
 	{
-		Menu();
+		Engine.Menu();
 		var go = new GameObject("Zone");
 		go.transform.position = new Vector3(100, 100, 0);
 		go.AddComponent<BoxCollider>().size = new Vector3(200, 100, 1);
-		var creator = (ButtonCreator)Host.AddInEditor(go, typeof(ButtonCreator));
-		creator.ButtonGroup = ButtonGroupType.Common;
-		Host.Frame();
+		Engine.Put<ButtonCreator>(go, c => c.ButtonGroup = ButtonGroupType.Common);
 		Assert.Equal(new Rect(0, 50, 200, 100), ButtonObj.ButtonsList[go].ButtonRect);
 		Assert.Equal(ButtonGroupType.Common, ButtonObj.ButtonsList[go].ButtonGroupType);
 	}
@@ -198,7 +180,7 @@ public class EngineObjectsTests
 	[Fact]
 	public void CelebrationParticlesAreMadeAboveTheScreenFromEveryPicture()
 	{
-		Menu();
+		Engine.Menu();
 		DeviceObj.Initialize();
 		var main = new GameObject("Main");
 		var balls = ServiceFunctions.CreateParticles(ParticliesKind.Balls, main);
@@ -493,8 +475,7 @@ public class PackerTests
 			var home = new GameObject("HomeBtn");
 			home.transform.position = new Vector3(-450, 330, 0);
 			home.AddComponent<BoxCollider>().size = new Vector3(80, 80, 1);
-			Host.AddInEditor(new GameObject("Packer"), typeof(Packer));
-			Host.Frame();
+			Engine.Put<Packer>(new GameObject("Packer"), c => { });
 			var lines = File.ReadAllLines(Path.Combine(root, "Out", "PuzzleKnivesCoords", "iPod4", "pic.txt"));
 			Assert.StartsWith("pic;", lines[0]);
 			Assert.Equal(new[] { "s1", "s2" }, lines.Skip(1).Select(l => l.Split(';')[0]).OrderBy(n => n));
