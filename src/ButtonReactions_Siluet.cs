@@ -392,8 +392,8 @@ public class ButtonReactions_Siluet : ButtonReactions
                     wgo.OrigPos = tmpPos;
                 }
 
-                RectTransform tr;
-                tr = ((btnObj.gObj.transform.GetChild(0)).gameObject).GetComponent<RectTransform>(); //Correction for "Game complete" button
+                Transform tr;
+                tr = ((btnObj.gObj.transform.GetChild(0)).gameObject).GetComponent<Transform>(); //Correction for "Game complete" button
                 tr.localScale = new Vector3(1 / tr.localScale.x / 2, 1 / tr.localScale.y / 2, 0);
                 tr.localPosition = new Vector3(0, 0, 10);
 
@@ -545,7 +545,7 @@ public class ButtonReactions_Siluet : ButtonReactions
             ScalingObj.Stop(GGO.sObj);
             SoundObject.PlaySound("Service/Slide");
 
-            ScalingObj.CreateScalingObj(gObj, GGO.OrigScale, true, MovingInterval);
+            ScalingObj.CreateScalingObj(gObj, OrigScale, true, MovingInterval);
 
             MovingObj.CreateMovingObject(gObj, GGO.OrigPos, false, true, MovingInterval);
         }
