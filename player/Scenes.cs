@@ -49,7 +49,8 @@ public static class Scenes
 		var cam = MainCamera(768f, -100f);
 		var ui = new GameObject("UIContainer");
 		ui.transform.SetParent(cam.transform, false);
-		ui.transform.localPosition = new Vector3(0f, 0f, 10f);
+		// Silhouettes puts the rate window 10 nearer than its container: it stays beyond the camera's near plane.
+		ui.transform.localPosition = new Vector3(0f, 0f, 12f);
 		cam.AddComponent<SoundObject>();
 		ButtonsImportExport.SetSceneSettings(EngineUtils.LoadText("ButtonsSettings/Menu_Start", EngineUtils.LoadingMethod.FromResources));
 		var quitMenu = Object.Instantiate(Resources.Load<GameObject>("Prefabs/quit_menu"), new GameObject("QuitMenuHolder").transform);

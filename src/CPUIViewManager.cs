@@ -1,7 +1,8 @@
 /*
  * The cross-promotion view: when it opens it fills each of its CPAppHotInfo items (icon, title,
  * description, screenshot, store link) from the cross-promotion data; an item that lacks its
- * icon or title object is hidden.
+ * icon or title object is hidden. On the view's close button it asks CPStateController to close
+ * the view when tapped.
  */
 using UnityEngine;
 
@@ -15,5 +16,10 @@ public class CPUIViewManager : MonoBehaviour
 			if (result > 0) item.gameObject.SetActive(false);
 			Debug.Log("CPUIViewManager: " + item.name + " -> " + item.shortBundleId + " (" + result + ")");
 		}
+	}
+
+	void OnMouseDownMT()
+	{
+		Messenger.Broadcast("mg_cpCloseUIView");
 	}
 }

@@ -31,9 +31,9 @@ public class CrossPromotionTests
 	public void TheInfoButtonOpensTheViewInTheCurrentLanguageWhoseItemOpensTheStorePage()
 	{
 		var run = new PlayerRun().Run("wait 10;tap info;wait 2;show;tap CPAppItem;wait 1;tap btn_close_cp;wait 2;show", "--lang English");
-		Assert.Contains("iconHot pos=(-300, 0, -806) size=200x200 tex=smartkid_hot", run.Screens[0]);
-		Assert.Contains("textHot pos=(0, 250, -806) text=\"SmartKid\"", run.Screens[0]);
-		Assert.Contains("screenshot pos=(200, 0, -806) size=400x300 tex=smartkid_shot", run.Screens[0]);
+		Assert.Contains("iconHot pos=(-300, 0, -804) size=200x200 tex=smartkid_hot", run.Screens[0]);
+		Assert.Contains("textHot pos=(0, 250, -804) text=\"SmartKid\"", run.Screens[0]);
+		Assert.Contains("screenshot pos=(200, 0, -804) size=400x300 tex=smartkid_shot", run.Screens[0]);
 		Assert.Contains("open-url: market://details?id=com.example.smartkid", run.Output);
 		Assert.DoesNotContain("CPAppItem", run.LastScreen);
 		Assert.Contains("stamp pos=", run.LastScreen);
@@ -48,7 +48,7 @@ public class CrossPromotionTests
 		Assert.True(File.Exists(Path.Combine(saved, "newgame.png")));
 		run.Run("wait 10;tap info;wait 2;show", "--lang English");
 		Assert.Contains("CPUIViewManager: CPAppItem -> newgame", run.Output);
-		Assert.Contains("textHot pos=(0, 250, -806) text=\"NewGame\"", run.LastScreen);
+		Assert.Contains("textHot pos=(0, 250, -804) text=\"NewGame\"", run.LastScreen);
 	}
 
 	[Fact]
@@ -57,6 +57,6 @@ public class CrossPromotionTests
 		var run = new PlayerRun().Run("wait 12;tap info;wait 2;show", "--online", "--lang English");
 		Assert.Contains("cp31a.json failed", run.Output);
 		Assert.False(Directory.Exists(Path.Combine(run.Data, "Lite")));
-		Assert.Contains("textHot pos=(0, 250, -806) text=\"SmartKid\"", run.LastScreen);
+		Assert.Contains("textHot pos=(0, 250, -804) text=\"SmartKid\"", run.LastScreen);
 	}
 }

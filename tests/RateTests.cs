@@ -22,6 +22,23 @@ public class RateTests
 	}
 
 	[Fact]
+	public void ClosingTheWindowSendsTheGameBackToThePicker()
+	{
+		const string toSilhouettes = "wait 10;tap but_siluets;wait 3;tap DOM;wait 6;";
+		var run = new PlayerRun(Counts(1, 9)).Run(toSilhouettes + "key Escape;wait 4;tap DOM;wait 6;key Escape;wait 3;show;tap Close;wait 4;show", "--online");
+		Assert.Contains("Review pos=", run.Screens[0]);
+		Assert.Contains("SEA_lock pos=", run.LastScreen);
+	}
+
+	[Fact]
+	public void ClosingTheCrossPromotionViewLeavesTheRateWindowOn()
+	{
+		var run = new PlayerRun(Counts(1, 9)).Run("wait 10;tap info;wait 2;tap btn_close_cp;wait 2;" + ToGame.Substring("wait 10;".Length) + "key Escape;wait 4;tap DOM;wait 3;key Escape;wait 2;show", "--online");
+		Assert.DoesNotContain("fon_cp pos=", run.LastScreen);
+		Assert.Contains("Review pos=", run.LastScreen);
+	}
+
+	[Fact]
 	public void TheReviewButtonOpensTheStorePageBehindTheGateAndIsRemembered()
 	{
 		var script = ToGame + "key Escape;wait 2;tap Review;wait 1;";

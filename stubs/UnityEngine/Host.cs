@@ -228,17 +228,7 @@ namespace UnityEngine
 				if (Object.Alive(c) && c.gameObject.activeInHierarchy) Awaken(c);
 			edited.Clear();
 			if (pendingScene >= 0) SceneManager.DoLoad();
-			for (int pass = 0; pass < 10; pass++)
-			{
-				var toStart = LiveBehaviours().Where(b => !b.started).ToList();
-				if (toStart.Count == 0) break;
-				foreach (var b in toStart)
-				{
-					if (b.started || b.destroyed || !b.isActiveAndEnabled) continue;
-					b.started = true;
-					Call(b, "Start", null);
-				}
-			}
+			StartNew();
 			Input.BeginFrame();
 			foreach (var b in LiveBehaviours().Where(x => x.started).ToList())
 				if (!b.destroyed && b.isActiveAndEnabled) Call(b, "FixedUpdate", null);
@@ -251,6 +241,8 @@ namespace UnityEngine
 				if (Object.Alive(i.target)) Call(i.target, i.method, null);
 				else invokes.Remove(i);
 			}
+			// What Update, coroutines and Invoke made starts before LateUpdate, within the frame, as in Unity.
+			StartNew();
 			foreach (var b in LiveBehaviours().Where(x => x.started).ToList())
 				if (!b.destroyed && b.isActiveAndEnabled) Call(b, "LateUpdate", null);
 			RunCoroutines(true);
@@ -260,6 +252,21 @@ namespace UnityEngine
 				DestroyNow(d.obj);
 			}
 			Input.EndFrame();
+		}
+
+		static void StartNew()
+		{
+			for (int pass = 0; pass < 10; pass++)
+			{
+				var toStart = LiveBehaviours().Where(b => !b.started).ToList();
+				if (toStart.Count == 0) break;
+				foreach (var b in toStart)
+				{
+					if (b.started || b.destroyed || !b.isActiveAndEnabled) continue;
+					b.started = true;
+					Call(b, "Start", null);
+				}
+			}
 		}
 
 		static void RunCoroutines(bool endOfFrame)
