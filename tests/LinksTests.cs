@@ -1,5 +1,6 @@
 /*
- * Links to other apps and to the web: app links, partner-app buttons, app ids, URL buttons.
+ * Links to other apps and to the web: app links, partner-app buttons, app ids, URL buttons, the
+ * counter-offer menus.
  */
 using System.Collections.Generic;
 using System.IO;
@@ -32,6 +33,16 @@ public class AppLinksTests
 		run.InOrder("analytics: AppLink {\"action\":\"open\",\"app\":\"FunnyFoods\"}", "open-app: com.example.funnyfoods",
 			"analytics: AppLink {\"action\":\"touch\",\"app\":\"SmartKid\"}", "open-url: market://details?id=com.example.smartkid");
 		Assert.Contains("btn_get_SmartKid pos=", run.Screens[0]);
+		Assert.Contains("SEA_lock pos=", run.LastScreen);
+	}
+
+	[Fact]
+	public void WithACounterOfferOnlineTheWayHomeLeadsToItsMenuWhoseGamesStart()
+	{
+		var run = new PlayerRun("{\"counterOffer\":2}").Run("wait 10;tap butt_pazles;wait 3;tap home;wait 6;show;tap butt_stihi;wait 3;show", "--online");
+		Assert.Contains("analytics: Select_Content {\"game\":\"Puzzle\",\"content\":\"Menu_Start_2\"", run.Output);
+		Assert.Contains("butt_stihi pos=", run.Screens[0]);
+		Assert.Contains("stamp pos=", run.Screens[0]);
 		Assert.Contains("SEA_lock pos=", run.LastScreen);
 	}
 

@@ -371,4 +371,53 @@ public class SceneComponentTests
 		Array.Sort(dealt);
 		Assert.Equal(new[] { "fig1", "fig2", "fig3" }, dealt);
 	}
+
+	// ---- calls that no screen reaches ----
+
+	static CounterofferData Offer(string app, int priority, int after, int show = 1)
+	{
+		var go = new GameObject("banner_" + app);
+		Engine.Put<OpenAppLinkButton>(go, c => c.appKey = app);
+		Engine.Put<Select_Lang_GObj>(go, c => { c.ruGO = new GameObject("ru"); c.enGO = new GameObject("en"); c.chGO = new GameObject("ch"); });
+		return new CounterofferData { bannerGO = go, isShowBanner = show, priority = priority, showBannerAfter = after, openTime = "" };
+	}
+
+	[Fact]
+	public void CounterOfferBannersTakeTurnsBySkipCountAndKeepOrderAndCountAcrossStarts()
+	{
+		Engine.Menu();
+		CounterofferData a = Offer("SmartKid", 2, 2), b = Offer("FunnyFoods", 1, 1), off = Offer("NewGame", 0, 1, 0);
+		var offers = Engine.Put<BannerCounteroffer>(new GameObject("Offers"), c => c._banners = new List<CounterofferData> { a, b, off });
+		string Next() { var go = offers.ShowCounterofferBanner(); return go == null ? "none" : go.name; }
+		Assert.Equal(new[] { "banner_FunnyFoods", "none", "banner_SmartKid", "banner_FunnyFoods", "none" }, new[] { Next(), Next(), Next(), Next(), Next() });
+		Assert.DoesNotContain(off, offers._banners);
+		UnityEngine.Object.Destroy(offers.gameObject);
+		Host.Frame();
+		offers = Engine.Put<BannerCounteroffer>(new GameObject("Offers"), c => c._banners = new List<CounterofferData> { b, a });
+		Assert.Equal("banner_SmartKid", Next());
+		DeviceOS.installedApps.Add("com.example.funnyfoods");
+		AppDomainController.instance.AppIsInstalled("FunnyFoods", true);
+		Assert.Equal("none", Next());
+		Assert.Same(a.bannerGO, offers._banners[0].bannerGO);
+	}
+
+	[Fact]
+	public void AnInfoShadesTheMenuAndLocksItsGroupsUntilItClosesAndFreesThoseThatWereFree()
+	{
+		Engine.Menu();
+		ButtonsGroup.GroupsList[ButtonGroupType.Interface].bLocked = true;
+		InfoObj.CreateInfoObject("Prefabs/cubes_prefab", 1f, new Color(0, 0, 0, 0.5f));
+		Host.Frame();
+		var shade = Camera.main.transform.Find("sprite");
+		Assert.Equal("white_fon", shade.GetComponent<Renderer>().sharedMaterial.mainTexture.name);
+		Assert.Equal(new Color(0, 0, 0, 0.5f), shade.GetComponent<Renderer>().sharedMaterial.color);
+		Assert.True(GameObject.Find("cubes_prefab(Clone)").transform.position.z < shade.position.z);
+		Assert.True(ButtonsGroup.GroupsList[ButtonGroupType.PlayButton].bLocked);
+		InfoObj.CloseLastInfoObject();
+		Host.Frame();
+		Assert.Null(GameObject.Find("cubes_prefab(Clone)"));
+		Assert.True(shade == null);
+		Assert.False(ButtonsGroup.GroupsList[ButtonGroupType.PlayButton].bLocked);
+		Assert.True(ButtonsGroup.GroupsList[ButtonGroupType.Interface].bLocked);
+	}
 }

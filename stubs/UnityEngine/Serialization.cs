@@ -142,16 +142,27 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>A Unity object in JSON: a string is a Resources path; an object is read field by field.</summary>
+		/// <summary>A Unity object in JSON: a string is a Resources path; {"instanceID": N} a live object of this session,
+		/// as JsonUtility writes a reference; another object is read field by field.</summary>
 		class ObjectRefConverter : JsonConverter
 		{
 			public override bool CanConvert(Type objectType) { return typeof(Object).IsAssignableFrom(objectType); }
-			public override bool CanWrite { get { return false; } }
-			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { }
+			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+			{
+				new JObject { ["instanceID"] = ((Object)value).GetInstanceID() }.WriteTo(writer);
+			}
 			public override object ReadJson(JsonReader reader, Type objectType, object existing, JsonSerializer serializer)
 			{
 				var token = JToken.Load(reader);
 				if (token.Type == JTokenType.Null) return null;
+				if (token.Type == JTokenType.Object && token["instanceID"] != null)
+				{
+					int id = (int)token["instanceID"];
+					foreach (var go in Host.AllObjects())
+						foreach (var o in go.components.Cast<Object>().Prepend(go))
+							if (o.GetInstanceID() == id) return o;
+					return null;
+				}
 				if (token.Type == JTokenType.String)
 				{
 					string path = (string)token;
