@@ -33,7 +33,7 @@ public class RateTests
 	[Fact]
 	public void ClosingTheCrossPromotionViewLeavesTheRateWindowOn()
 	{
-		var run = new PlayerRun(Counts(1, 9)).Run("wait 10;tap info;wait 2;tap btn_close_cp;wait 2;" + ToGame.Substring("wait 10;".Length) + "key Escape;wait 4;tap DOM;wait 3;key Escape;wait 2;show", "--online");
+		var run = new PlayerRun(Counts(1, 9)).Run("wait 10;tap info;wait 2;tap btn_close_cp;" + ToGame + "key Escape;wait 4;tap DOM;wait 3;key Escape;wait 2;show", "--online");
 		Assert.DoesNotContain("fon_cp pos=", run.LastScreen);
 		Assert.Contains("Review pos=", run.LastScreen);
 	}
