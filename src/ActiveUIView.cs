@@ -99,10 +99,11 @@ public class ActiveUIView : ButtonWidgetStd
                 },
                 (r) =>
                 {
-                    if (makeActive && Messenger.eventTable.ContainsKey("CyreDorUIViewEvent.CancelCreateUIView"))
+                    if (makeActive)
                     {
                         _appState.uiViewMode &= ~modeUIView;
-                        Messenger.Broadcast<CyreDorUIViewMode>("CyreDorUIViewEvent.CancelCreateUIView", modeUIView);
+                        if (Messenger.eventTable.ContainsKey("CyreDorUIViewEvent.CancelCreateUIView"))
+                            Messenger.Broadcast<CyreDorUIViewMode>("CyreDorUIViewEvent.CancelCreateUIView", modeUIView);
                     }
                 });
         }

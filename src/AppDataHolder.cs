@@ -88,7 +88,7 @@ public class CP31CfgInfo
 					for (int i = 0; i < j.keys.Count; ++i)
 					{
 						JSONObject js = j.GetField(j.keys[i]);
-						if (js != null || js.IsObject)
+						if (js != null && js.IsObject)
 							cfg.apps.Add(CP31AppInfo.FromJSON(j.keys[i], js));
 					}
 				}

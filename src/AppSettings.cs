@@ -705,7 +705,7 @@ public class AppSettings : BaseScriptableObject<FullSerializerSerializer>
 				if(this._shortBundleIds == null)
 					this.__InitShortBundlesId();
 
-				if(this._usingLiteFullModel && this._activeAppType == CyreDorType.Original)
+				if(!this._usingLiteFullModel && this._activeAppType == CyreDorType.Original)
 				{
 					return this._shortBundleIds[CyreDorType.Original];
 				}

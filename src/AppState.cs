@@ -544,10 +544,10 @@ public class AppState : GlobalSingletonBehaviour<AppState>
         }
     }
 
-    [System.Obsolete("use property isShowUIView")]
+    [System.Obsolete("use property isShowDummyView")]
     public bool IsShowDummyView {
         get {
-            return isShowUIView;
+            return isShowDummyView;
         }
     }
 

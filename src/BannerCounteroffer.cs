@@ -131,14 +131,15 @@ public class BannerCounteroffer : BaseBehavior
     {
         for(int i = 0; i < _banners.Count; i++)
         {
-            appKey = _banners[0].bannerGO.GetComponentInChildren<OpenAppLinkButton>().appKey;
-            _appIsInstalled = AppDomainController.instance.AppIsInstalled(appKey, false);
-
             if(_banners[0] == null || _banners[0].isShowBanner == 0)
             {
                 _banners.RemoveAt(0);
+                i--;
                 continue;
             }
+
+            appKey = _banners[0].bannerGO.GetComponentInChildren<OpenAppLinkButton>().appKey;
+            _appIsInstalled = AppDomainController.instance.AppIsInstalled(appKey, false);
 
             if(!CheckLan() || _appIsInstalled)
             {
@@ -148,7 +149,7 @@ public class BannerCounteroffer : BaseBehavior
                 continue;
             }
 
-            if(_banners[0].showBannerAfter == _countSkip)
+            if(_banners[0].showBannerAfter <= _countSkip)
             {
                 _countSkip = 1;
                 return _banners[0].bannerGO;
@@ -212,13 +213,13 @@ public class BannerCounteroffer : BaseBehavior
     }
 
     /// <summary>
-    /// Removes the stored JSON entries for indices 0 to 2, writes one entry per current banner
+    /// Removes every stored JSON entry "banner i" from 0 up, writes one entry per current banner
     /// under "banner i", and saves the skip counter for the next Awake.
     /// </summary>
     void OnDestroy()
     {
         _jsonBanners = new List<string>();
-        for(int i = 0; i < 3; i++)
+        for(int i = 0; PlayerPrefs.HasKey("banner " + i); i++)
         {
             PlayerPrefs.DeleteKey("banner " + i);
         }

@@ -639,7 +639,7 @@ public class ButtonReactions_Logic : ButtonReactions {
 
         if (SelectedNumOfCards == 0)
         {
-            int OrigCardNum = PosOfQuestionMark;
+            int OrigCardNum = PosOfQuestionMark + CardsNum_shift;
 
             if (OrigCardNum == 0)
                 OrigCardNum = CardsNum_shift;
@@ -793,7 +793,7 @@ public class ButtonReactions_Logic : ButtonReactions {
         PrevNumOfCardsInWindow = NumOfCardsInWindow;
         int CurrNumOfCardsInWindow = -1;
 
-        bool b1 = Random.Range(0, 1) == 1;
+        bool b1 = Random.Range(0, 2) == 1;
         if (b1 == true)
             CurrNumOfCardsInWindow = MaxNumOfCardsInWindow;
         else
@@ -1043,6 +1043,7 @@ public class ButtonReactions_Logic : ButtonReactions {
         {
             QuestionMark.transform.parent = null;
             QuestionMark.SetActive(false);
+            bStopGlowing = true;
             
             string[] wss = gObj.name.Split("_".ToCharArray());
             string CardNum = wss[wss.Length - 1];
@@ -1411,6 +1412,7 @@ public class ButtonReactions_Logic : ButtonReactions {
 
         yield return new WaitForSeconds(0.3f);
 
+        bStopGlowing = false;
         GameObject quest_shine = EngineUtils.GetChild(QuestionMark.transform, "quest_shine");
         float interval = 2.5f;
         float alphaMin = 0.3f;

@@ -414,6 +414,7 @@ public class ButtonReactions_Menu_Start : MonoBehaviour {
         if (Messenger.eventTable.ContainsKey("ButtonClicked_InfoButton_3")) {
             Messenger.RemoveListener<EngineObjects.ButtonObjParams>("ButtonClicked_InfoButton_3", new Callback<EngineObjects.ButtonObjParams>(InterfaceReactions));
         }
+        interfaceListenerInitialized = Messenger.eventTable.ContainsKey("InterfaceButtonClicked");
     }
 
     static private bool musicPosFixed = false;

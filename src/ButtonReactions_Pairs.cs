@@ -360,11 +360,11 @@ public partial class ButtonReactions_Pairs : ButtonReactions
 			Animation anim = cubes.GetComponent<Animation>();
 			anim.Stop();
 			int idx = RotatedObjects.IndexOf(cubes);
-			if (idx > 0) {
+			if (idx >= 0) {
 				RotatedObjects.RemoveAt(idx);
 			}
 			
-			if (PreviousCard != null) {
+			if (FirstCard != null) {
 				cubes = EngineUtils.GetChild(FirstCard.transform, "cubes");
 				Animation anim1 = cubes.GetComponent<Animation>();
 				anim1.Stop();

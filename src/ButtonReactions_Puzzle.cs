@@ -144,7 +144,7 @@ public class ButtonReactions_Puzzle : ButtonReactions
             while (TimeCntr <= MuteLength)
             {
                 TimeCntr += Time.deltaTime;
-                PlayedSoundInfo.source.volume -= OrigVol * (1 - TimeCntr / MuteLength);
+                PlayedSoundInfo.source.volume = OrigVol * (1 - TimeCntr / MuteLength);
                 yield return null;
             }
             PlayedSoundInfo.source.volume = 0;

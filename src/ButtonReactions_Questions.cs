@@ -100,6 +100,10 @@ public class ButtonReactions_Questions :ButtonReactions
         Bckg.GetComponent<Renderer>().enabled = true;
         yield return null;
         var ws = EngineScript.CurrentSceneName;
+        if (string.IsNullOrEmpty(ws))
+        {
+            ws = "DVOR";
+        }
         ReadQuestionTable(ws);
         yield return null;
         var tex = Resources.Load<Texture>("Scenes/All_Images/big_white");
@@ -117,10 +121,6 @@ public class ButtonReactions_Questions :ButtonReactions
         yield return null;
         
         
-        if (string.IsNullOrEmpty(ws))
-        {
-            ws = "DVOR";
-        }
 
         QM = GameObject.Find("QuestionMark");
         GameObject SettingsBtn = GameObject.Find("Settings");
@@ -501,7 +501,7 @@ public class ButtonReactions_Questions :ButtonReactions
         SelectedQuestion = null;
         var array = wQuestions.ToArray();
 
-        int QuestionIdx = UnityEngine.Random.Range(0,array.Length-1);
+        int QuestionIdx = UnityEngine.Random.Range(0,array.Length);
         SelectedQuestion = array[QuestionIdx];
         wQuestions.RemoveAt(QuestionIdx);
         if (wQuestions.Count == 0)

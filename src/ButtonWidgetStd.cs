@@ -354,6 +354,19 @@ public class ButtonWidgetStd : MonoBehaviour {
 		}
 	}
 
+	// a widget hidden during its reaction ends that touch, as its coroutines and LateUpdate stop
+	private void OnDisable() {
+
+		if (!this._isWidgetTouchComplete) {
+			this._isWidgetTouchComplete = true;
+			this._isReaction = false;
+			ButtonWidgetStd.__countTouchInProcess--;
+			if (ButtonWidgetStd.__countTouchInProcess < 0) {
+				ButtonWidgetStd.__countTouchInProcess = 0;
+			}
+		}
+	}
+
 	private void OnDestroy() {
 
 		if (!this._isWidgetTouchComplete) {

@@ -113,6 +113,7 @@ public class CPAppInfoLoader : DLCLoader
     {
         Dictionary<string, string> _requestToDownloadContent = new Dictionary<string, string>(3);
         _requestToDownloadContent.Add(sectionAppConfig, uriAppConfig);
+        _requestToDownloadContent.Add(sectionCatConfig, uriCatConfig);
         _requestToDownloadContent.Add(sectionCommonConfig, uriCommonConfig);
         RunLoader<CPAppInfoLoader>(_requestToDownloadContent, 200e-3f, 5, 5.0f);
     }

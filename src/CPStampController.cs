@@ -394,8 +394,8 @@ public class CPStampController : ButtonWidgetStd
 				if (_animator != null)
 				{
 					_animator.enabled = true;
-					DoCreateCPView();
 				}
+				DoCreateCPView();
 			},(MonoBehaviour r)=>
 			{
 				if (_animator != null)

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using System.Collections.Generic;
+using System.Globalization;
 
 public class ControllerReseter : MonoBehaviour {
 
@@ -75,22 +76,22 @@ public class ControllerReseter : MonoBehaviour {
             {
             case "p":
                 p_apply = true;
-                p.x = float.Parse(values[0].Trim());
-                p.y = float.Parse(values[1].Trim());
-                p.z = float.Parse(values[2].Trim());
+                p.x = float.Parse(values[0].Trim(), CultureInfo.InvariantCulture);
+                p.y = float.Parse(values[1].Trim(), CultureInfo.InvariantCulture);
+                p.z = float.Parse(values[2].Trim(), CultureInfo.InvariantCulture);
                 break;
             case "r":
                 r_apply = true;
-                r.x = float.Parse(values[0].Trim());
-                r.y = float.Parse(values[1].Trim());
-                r.z = float.Parse(values[2].Trim());
-                r.w = float.Parse(values[3].Trim());
+                r.x = float.Parse(values[0].Trim(), CultureInfo.InvariantCulture);
+                r.y = float.Parse(values[1].Trim(), CultureInfo.InvariantCulture);
+                r.z = float.Parse(values[2].Trim(), CultureInfo.InvariantCulture);
+                r.w = float.Parse(values[3].Trim(), CultureInfo.InvariantCulture);
                 break;
             case "s":
                 s_apply = true;
-                s.x = float.Parse(values[0].Trim());
-                s.y = float.Parse(values[1].Trim());
-                s.z = float.Parse(values[2].Trim());
+                s.x = float.Parse(values[0].Trim(), CultureInfo.InvariantCulture);
+                s.y = float.Parse(values[1].Trim(), CultureInfo.InvariantCulture);
+                s.z = float.Parse(values[2].Trim(), CultureInfo.InvariantCulture);
                 break;
             }
         }
@@ -132,13 +133,13 @@ public class ControllerReseter : MonoBehaviour {
 
         var controller_name = controller.name + ":";
         var lP = controller.localPosition;
-        var pStr = string.Format("p={0},{1},{2}", lP.x, lP.y, lP.z);
+        var pStr = string.Format(CultureInfo.InvariantCulture, "p={0},{1},{2}", lP.x, lP.y, lP.z);
 
         var lR = controller.localRotation;
-        var rStr = string.Format("r={0},{1},{2},{3}", lR.x, lR.y, lR.z, lR.w);
+        var rStr = string.Format(CultureInfo.InvariantCulture, "r={0},{1},{2},{3}", lR.x, lR.y, lR.z, lR.w);
 
         var lS = controller.localScale;
-        var sStr = string.Format("s={0},{1},{2}", lS.x, lS.y, lS.z);
+        var sStr = string.Format(CultureInfo.InvariantCulture, "s={0},{1},{2}", lS.x, lS.y, lS.z);
 
         string ret = controller_name;
         if (p_apply)

@@ -119,8 +119,8 @@ public class EngineScript : MonoBehaviour {
 
     // создаем словари по шаблонам описанным в классах
     private void LoadSettings() {
-        LoadCamSettings("Camera/StandardCameraSettings", StandardCamDeviceSettings);
-        LoadCamSettings("Camera/ProjectCameraSettings", ProjSpecificCamDeviceSettings);
+        LoadCamSettings("Camera/StandardCameraSettings", ref StandardCamDeviceSettings);
+        LoadCamSettings("Camera/ProjectCameraSettings", ref ProjSpecificCamDeviceSettings);
         Camera.main.backgroundColor = Color.white;
         LoadScenesCamDevSettings();
         Camera.main.backgroundColor = Color.white;
@@ -128,12 +128,12 @@ public class EngineScript : MonoBehaviour {
 
     bool bValueOk(string Value, string ParNameAndValue_0, string DevScreenType, out float Val) {
         float result;
-        bool bValOk = float.TryParse(Value, out result);
+        bool bValOk = float.TryParse(Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result);
         Val = result;
         return bValOk;
     }
 
-    void LoadCamSettings(string SettingsPath, List<CameraDeviceSettings> SettingsList) {
+    void LoadCamSettings(string SettingsPath, ref List<CameraDeviceSettings> SettingsList) {
         string Settings = EngineObjects.EngineUtils.LoadText(SettingsPath, EngineObjects.EngineUtils.LoadingMethod.FromResources);
         if (string.IsNullOrEmpty(Settings)) {
             return;
@@ -326,6 +326,7 @@ public class EngineScript : MonoBehaviour {
                     devSpecificCamObjSettings.ObjSettingsList = new List<ObjectSettings>();
                     var SubStrings = scenes[parLine].Split(ObjectsSeparator.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
                     CameraDeviceSettings camDevSettings = ParseCamSettings(SubStrings[0]);
+                    if (camDevSettings == null) continue;
                     devSpecificCamObjSettings.CamSettings = camDevSettings.CamSettings;
                     EngineObjects.DeviceObj.ScreenType deviceScreenType = camDevSettings.DeviceScreenType;
                     List<ObjectSettings> objSettingsLst = new List<ObjectSettings>();

@@ -123,6 +123,7 @@ public class FVTSwitchAppButton : MonoBehaviour
     void Awake()
     {
         _initialScale = transform.localScale;
+        __multiTouchState = Input.multiTouchEnabled;
         _collider = GetComponent<Collider>();
         if (workCamera == null && Camera.allCamerasCount >= 1)
             workCamera = Camera.allCameras[0];

@@ -679,8 +679,8 @@ public class HScrollProxyWidget : MonoBehaviour {
 	{
 		if (_itemMoving || _smoothMoving || lockScroll || !gameObject.activeSelf) return;
 
-		if (settings.tapObjects.tapCenter == null) return;
 		RaycastHit hit = new RaycastHit();
+		if (settings.tapObjects.tapCenter != null)
 		for (int i = 0; i < _tapCenterCollider.Count; i++)
 		{
 			if (_tapCenterCollider[i].Raycast(
@@ -742,7 +742,7 @@ public class HScrollProxyWidget : MonoBehaviour {
 	private float _Back(float t)
 	{
 		float back = settings.moving.backCoef;
-		return t * t * (back + 1.0f) * t - back;
+		return t * t * ((back + 1.0f) * t - back);
 	}
 	private Vector3 MovingBackIn(Vector3 start, Vector3 move, float time) 
 	{
@@ -863,7 +863,7 @@ public class HScrollProxyWidget : MonoBehaviour {
 				if (checkSmooth && ! _smoothMoving) yield break;
 				t += Time.smoothDeltaTime * f;
 
-				v = Fmoving(start, move, t);
+				v = Fmoving(start, move, Mathf.Min(t, 1.0f));
 				if (v.x < end.x)
 				{
 					Vector3 deltaJump = 0.5f * (end - transform.localPosition);
@@ -887,7 +887,7 @@ public class HScrollProxyWidget : MonoBehaviour {
 				if (checkSmooth && ! _smoothMoving) yield break;
 				t += Time.smoothDeltaTime * f;
 				
-				v = Fmoving(start, move, t);
+				v = Fmoving(start, move, Mathf.Min(t, 1.0f));
 				if (v.x > end.x)
 				{
 					Vector3 deltaJump = 0.5f * (end - transform.localPosition);

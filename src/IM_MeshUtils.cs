@@ -176,6 +176,7 @@ public static class IM_MeshUtils
     mesh.uv3 = src.uv3;
     mesh.uv4 = src.uv4;
     mesh.triangles = src.triangles;
+    mesh.subMeshCount = src.subMeshCount;
     for (int i = 0; i < src.subMeshCount; ++i) {
       mesh.SetIndices(src.GetIndices(i), src.GetTopology(i), i);
     }

@@ -73,7 +73,7 @@ public static class IM_SceneObjects
     {
         return Components<Transform>(include_inactive);
     }
-    /// Возвращает множество компонентов Transform в сцене.
+    /// Возвращает множество корневых компонентов Transform в сцене.
 
     public static HashSet<Transform> Roots(bool include_inactive = true)
     {
@@ -81,7 +81,7 @@ public static class IM_SceneObjects
 
         foreach (var transform in Components<Transform>(include_inactive))
         {
-            transforms.Add(transform);
+            if (transform.parent == null) transforms.Add(transform);
         }
 
         return transforms;

@@ -56,6 +56,8 @@ public class MgScreenFaderController : GlobalSingletonBehaviour <MgScreenFaderCo
 		if(controller != null){
 			if(duration >	0){
 				controller.fadingParams.duration = duration;
+			}else{
+				controller.fadingParams.duration = AppSettings.instance.effect.fading.duration;
 			}
 			controller.OnFading(mode);
 		}else{

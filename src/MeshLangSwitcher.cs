@@ -56,6 +56,7 @@ public class MeshLangSwitcher : BaseLangSwitcher
       {
         var m_mat = _renderer.material;
 
+        langStr = newLang == CyreDorUILang.none ? "uni" : newLang.ToString();
         string suffixTextureUri = _suffixTextureUri + langStr;
         Texture2D m_tex = Resources.Load<Texture2D> (suffixTextureUri);
         if (m_tex == null) {

@@ -527,9 +527,9 @@ public class Packer : MonoBehaviour
         Bounds bounds = bc.bounds;
         return new Rect()
         {
-            center = bounds.center,
             height = bounds.size.y,
-            width = bounds.size.x
+            width = bounds.size.x,
+            center = bounds.center
         };
     }
 

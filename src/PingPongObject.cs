@@ -70,7 +70,7 @@ public class PingPongObject : MonoBehaviour
                     OrigState = gObj.transform.position;
                     break;
                 case ParamSelector.Rotation:
-                    OrigState = gObj.transform.localRotation.eulerAngles;
+                    OrigState = gObj.transform.eulerAngles;
                     break;
                 case ParamSelector.Scale:
                     OrigState = gObj.transform.localScale;
@@ -107,7 +107,7 @@ public class PingPongObject : MonoBehaviour
                     break;
             }
 
-            if ((FinalState - CurrentState).sqrMagnitude <= 10f) // затычка для вертикального переворота shift = {0,-180,0}
+            if (ParameterToChange == ParamSelector.Rotation && (FinalState - CurrentState).sqrMagnitude <= 10f) // затычка для вертикального переворота shift = {0,-180,0}
             {
                 timer = 1.01f;
             }

@@ -62,7 +62,7 @@ public class PrjSettings : BaseScriptableObject<FullSerializerSerializer>
         get
         {
             var activePlatform = MgUnityHelper.platform;
-            return _platformSettings[activePlatform];
+            return _platformSettings.SafeGet(activePlatform, _defaultSettings);
         }
         private set
         {

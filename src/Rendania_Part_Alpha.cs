@@ -27,7 +27,6 @@ public class Rendania_Part_Alpha : MonoBehaviour
 
         for(int i = 0; i < controlGo.Length; i++)
         {
-            _goPartSyst.Add(controlGo[i].GetComponent<ParticleSystem>());
             foreach(ParticleSystem tmp in controlGo[i].GetComponentsInChildren<ParticleSystem>())
             {
                 _goPartSyst.Add(tmp);
@@ -48,7 +47,7 @@ public class Rendania_Part_Alpha : MonoBehaviour
     {
         _countRound++;
 
-        for(int i = 0; i < _goPartSyst.Count - 1; i++)
+        for(int i = 0; i < _goPartSyst.Count; i++)
         {
             _goPartSyst[i].startColor = new Color(_goPartSyst[i].startColor.r, _goPartSyst[i].startColor.g, _goPartSyst[i].startColor.b, 
                                                 _goPartSyst[i].startColor.a - (_goAlphaStand[i] / circlesBeforeHide));
@@ -61,7 +60,7 @@ public class Rendania_Part_Alpha : MonoBehaviour
                 controlGo[i].SetActive(false);
             }
 
-            for(int i = 0; i < _goPartSyst.Count - 1; i++)
+            for(int i = 0; i < _goPartSyst.Count; i++)
             {
                 _goPartSyst[i].startColor = new Color(_goPartSyst[i].startColor.r, _goPartSyst[i].startColor.g, _goPartSyst[i].startColor.b, 
                                                     _goAlphaStand[i]);

@@ -202,7 +202,8 @@ namespace EngineObjects
                     CurObj.timer = 1f;
                     bNullObjMet = true;
                     CurObj.bBadObject = true;
-                    return;
+                    AlphaObjects.RemoveAt(i);
+                    continue;
                 }
                 else if (!CurObj.bBadObject)
                 {

@@ -165,7 +165,7 @@ namespace EngineObjects
 						{
 						case BounceParam.Scale:
 							CurBouncingObj.CurrentParamValue.x = CurBouncingObj.InitialParamValue.x * (1 + CurBounceFactor);
-							CurBouncingObj.CurrentParamValue.y = CurBouncingObj.InitialParamValue.x * (1 + CurBounceFactor1);
+							CurBouncingObj.CurrentParamValue.y = CurBouncingObj.InitialParamValue.y * (1 + CurBounceFactor1);
 							break;
 						case BounceParam.Position:
 							CurBouncingObj.CurrentParamValue.x = CurBouncingObj.InitialParamValue.x + CurBounceFactor;

@@ -98,7 +98,7 @@ public class ButtonCreator : MonoBehaviour
             }
         }
 
-        if (btnObj.ButtonGroupType == ButtonGroupType.SliderBase)
+        if (btnObj != null && btnObj.ButtonGroupType == ButtonGroupType.SliderBase)
         {
             bWaitingForSliderCreation = true;
         }

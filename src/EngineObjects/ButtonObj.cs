@@ -255,9 +255,9 @@ namespace  EngineObjects
 		// Switching radio buttons with the same radio group, deactivating their locking
 		public static void SwitchRadioButton(ButtonObjParams btnObj)
 		{
-			List<ButtonObjParams> RadioBtns = RadioButtons[btnObj.RadioButtonGroupName];
+			List<ButtonObjParams> RadioBtns = RadioButtons.SafeGet(btnObj.RadioButtonGroupName);
 			Messenger.Broadcast <ButtonObjParams> ("RadioButtonReleased", btnObj);
-			foreach (ButtonObjParams RadioButton in RadioBtns)	RadioButton.bLocked = false;
+			if (RadioBtns != null) foreach (ButtonObjParams RadioButton in RadioBtns)	RadioButton.bLocked = false;
 			btnObj.bLocked = true;
 		}//SwitchRadioButton
 

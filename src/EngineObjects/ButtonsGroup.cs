@@ -39,6 +39,8 @@ namespace EngineObjects
 
 		public static void DisableAll (ButtonGroupType _GroupType)
 		{
+			if (GroupsList == null || !GroupsList.ContainsKey(_GroupType))
+				return;
 			ButtonsGroup btnGroup = ButtonsGroup.GroupsList[_GroupType];
 			btnGroup.bEnabled = false;
 			foreach (ButtonObjParams Btn in btnGroup.ButtonsInGroup) 
@@ -111,6 +113,8 @@ namespace EngineObjects
 
 		public static void ClearAllGroupsExceptInterface ()
 		{
+			if (GroupsList == null)
+				return;
 			foreach (KeyValuePair < ButtonGroupType, ButtonsGroup > Btngroup in ButtonsGroup.GroupsList) 
 			{
 				ButtonsGroup gr = Btngroup.Value;
@@ -147,6 +151,8 @@ namespace EngineObjects
 
 		public static void DeleteAllGroups ()
 		{
+			if (GroupsList == null)
+				return;
 			foreach (ButtonGroupType GroupKey in new List<ButtonGroupType> (ButtonsGroup.GroupsList.Keys)) 
 			{
 				DeleteGroup(GroupKey);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -48,19 +49,19 @@ namespace EngineObjects
                         string[] Cam = ParamName[1].Split(",".ToCharArray());
                         int idx = 0;
                         Color cameraBackgroundColor = new Color(
-                                        float.Parse(Cam[idx++]),
-                                        float.Parse(Cam[idx++]),
-                                        float.Parse(Cam[idx++]),
-                                        float.Parse(Cam[idx++]));
+                                        float.Parse(Cam[idx++], CultureInfo.InvariantCulture),
+                                        float.Parse(Cam[idx++], CultureInfo.InvariantCulture),
+                                        float.Parse(Cam[idx++], CultureInfo.InvariantCulture),
+                                        float.Parse(Cam[idx++], CultureInfo.InvariantCulture));
                         Vector3 CameraPos = new Vector3(
-                                        float.Parse(Cam[idx++]),
-                                        float.Parse(Cam[idx++]),
-                                        float.Parse(Cam[idx++]));
+                                        float.Parse(Cam[idx++], CultureInfo.InvariantCulture),
+                                        float.Parse(Cam[idx++], CultureInfo.InvariantCulture),
+                                        float.Parse(Cam[idx++], CultureInfo.InvariantCulture));
 
-                        cam.orthographicSize = float.Parse(Cam[idx++]);
-                        cam.nearClipPlane = float.Parse(Cam[idx++]);
-                        cam.farClipPlane = float.Parse(Cam[idx++]);
-                        cam.depth = float.Parse(Cam[idx++]);
+                        cam.orthographicSize = float.Parse(Cam[idx++], CultureInfo.InvariantCulture);
+                        cam.nearClipPlane = float.Parse(Cam[idx++], CultureInfo.InvariantCulture);
+                        cam.farClipPlane = float.Parse(Cam[idx++], CultureInfo.InvariantCulture);
+                        cam.depth = float.Parse(Cam[idx++], CultureInfo.InvariantCulture);
                         cam.backgroundColor = cameraBackgroundColor;
                         cam.transform.position = CameraPos;
 
@@ -145,7 +146,7 @@ namespace EngineObjects
                         }
 
                         EngineScript.DeviceSceneSettings DeviceSceneSett = KP.Value;
-                        EngineScript.SceneSpecificCamObjSettings SceneCamObjSettings = DeviceSceneSett.ScenesCamObjSettings[DeviceObj.DeviceScreen];
+                        EngineScript.SceneSpecificCamObjSettings SceneCamObjSettings = DeviceSceneSett.ScenesCamObjSettings[ScreenType];
 
 
                         EngineScript.CameraSettings CamSet = SceneCamObjSettings.CamSettings;
@@ -248,16 +249,16 @@ namespace EngineObjects
                 if (Params.Length > Idx)
                 {
                     string[] MinXStrArr = Params[Idx].Split(NameSeparator.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
-                    MinX = float.Parse(MinXStrArr[1]);
+                    MinX = float.Parse(MinXStrArr[1], CultureInfo.InvariantCulture);
                     Idx++;
                     MinXStrArr = Params[Idx].Split(NameSeparator.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
-                    MinY = float.Parse(MinXStrArr[1]);
+                    MinY = float.Parse(MinXStrArr[1], CultureInfo.InvariantCulture);
                     Idx++;
                     MinXStrArr = Params[Idx].Split(NameSeparator.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
-                    MaxX = float.Parse(MinXStrArr[1]);
+                    MaxX = float.Parse(MinXStrArr[1], CultureInfo.InvariantCulture);
                     Idx++;
                     MinXStrArr = Params[Idx].Split(NameSeparator.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
-                    MaxY = float.Parse(MinXStrArr[1]);
+                    MaxY = float.Parse(MinXStrArr[1], CultureInfo.InvariantCulture);
                     Idx++;
                     if (MaxX - MinX > 4 && MaxY - MinY > 4) bBoxColliderInfo = true;
                 }
@@ -336,7 +337,7 @@ namespace EngineObjects
                 }
             }
             string GroupName = string.Empty;
-            if (btnType == ButtonType.RadioButton) GroupName = Params[Idx];
+            if (btnType == ButtonType.RadioButton && Params.Length > Idx + 1) GroupName = Params[Idx + 1];
             ButtonObjParams Info = null;
             Info = ButtonObj.CreateButtonObj(gObj, btnAreaType, btnGroupType, btnType, new Rect(),  GroupName);
             return Info;
@@ -385,11 +386,11 @@ namespace EngineObjects
                 gObj.GetComponent<Renderer>().material = mat;
 
                 string[] posString = Pos.Split(",".ToCharArray());
-                gObj.transform.position = new Vector3(float.Parse(posString[0]), float.Parse(posString[1]), float.Parse(posString[2]));
+                gObj.transform.position = new Vector3(float.Parse(posString[0], CultureInfo.InvariantCulture), float.Parse(posString[1], CultureInfo.InvariantCulture), float.Parse(posString[2], CultureInfo.InvariantCulture));
                 if (Scale != string.Empty)
                 {
                     string[] scaleString = Scale.Split(",".ToCharArray());
-                    gObj.transform.localScale = new Vector3(float.Parse(scaleString[0]), float.Parse(scaleString[1]), float.Parse(scaleString[2]));
+                    gObj.transform.localScale = new Vector3(float.Parse(scaleString[0], CultureInfo.InvariantCulture), float.Parse(scaleString[1], CultureInfo.InvariantCulture), float.Parse(scaleString[2], CultureInfo.InvariantCulture));
                 }
                 if (!string.IsNullOrEmpty(PathToTexture))
                 {
@@ -414,11 +415,11 @@ namespace EngineObjects
             else
             {
                 string[] posString = Pos.Split(",".ToCharArray());
-                gObj.transform.position = new Vector3(float.Parse(posString[0]), float.Parse(posString[1]), float.Parse(posString[2]));
+                gObj.transform.position = new Vector3(float.Parse(posString[0], CultureInfo.InvariantCulture), float.Parse(posString[1], CultureInfo.InvariantCulture), float.Parse(posString[2], CultureInfo.InvariantCulture));
                 if (Scale != string.Empty)
                 {
                     string[] scaleString = Scale.Split(",".ToCharArray());
-                    gObj.transform.localScale = new Vector3(float.Parse(scaleString[0]), float.Parse(scaleString[1]), float.Parse(scaleString[2]));
+                    gObj.transform.localScale = new Vector3(float.Parse(scaleString[0], CultureInfo.InvariantCulture), float.Parse(scaleString[1], CultureInfo.InvariantCulture), float.Parse(scaleString[2], CultureInfo.InvariantCulture));
                 }
 
             }
@@ -448,7 +449,7 @@ namespace EngineObjects
                     if (Group.ButtonsInGroup != null) Group.ButtonsInGroup.Clear();
                 }
             }
-            GameObject.Destroy(MainObj);
+            GameObject.DestroyImmediate(MainObj);
             MainObj = null;
             MainObj = new GameObject("MainSceneObject");
             ImportButtons(SceneSettings, bHideObjects);

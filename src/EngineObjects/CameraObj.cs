@@ -83,6 +83,7 @@ namespace EngineObjects
             if (ScreenRatio >= 0.73f && ScreenRatio <= 0.8f) DeviceScreen = ScreenType.iPad;
             else if (ScreenRatio >= 0.61f && ScreenRatio < 0.73f) DeviceScreen = ScreenType.iPod4;
             else if (ScreenRatio >= 0.50f && ScreenRatio < 0.61f) DeviceScreen = ScreenType.iPod5;
+            else DeviceScreen = ScreenType.Unknown;
 
             bLowLevelDevice = false;
             CalculateScreenWorldBounds();

@@ -241,12 +241,12 @@ using EngineObjects;
 			Vector3 CurrentPos = SliderPointer.gObj.transform.position;
 			if (pos != default(Vector3)) CurrentPos = pos;
 			
-			if (Orientation == SliderOrientation.Horizontal) Value = ((CurrentPos.x - BaseReference_X)/Band_X)*Interval;
-			if (Orientation == SliderOrientation.Vertical) Value = ((CurrentPos.y - BaseReference_Y)/Band_Y)*Interval;
+			if (Orientation == SliderOrientation.Horizontal) Value = ((CurrentPos.x - BaseReference_X)/Band_X)*Interval + MinValue;
+			if (Orientation == SliderOrientation.Vertical) Value = ((CurrentPos.y - BaseReference_Y)/Band_Y)*Interval + MinValue;
 			
 			if (Symbol != null)
 			{
-				Color LerpedColor = Color_Min + (Color_Max - Color_Min)*Value/Interval;
+				Color LerpedColor = Color_Min + (Color_Max - Color_Min)*(Value - MinValue)/Interval;
 				Symbol.GetComponent<Renderer>().sharedMaterial.color = LerpedColor;
 			}
 		}
@@ -254,8 +254,8 @@ using EngineObjects;
 		void SetPointerPosition()
 		{
 			Vector3 NewPos = SliderPointer.gObj.transform.position;
-			if (Orientation == SliderOrientation.Horizontal) NewPos.x = (Band_X*Value)/Interval + BaseReference_X;
-			if (Orientation == SliderOrientation.Vertical) NewPos.y = (Band_Y*Value)/Interval + BaseReference_Y;
+			if (Orientation == SliderOrientation.Horizontal) NewPos.x = (Band_X*(Value - MinValue))/Interval + BaseReference_X;
+			if (Orientation == SliderOrientation.Vertical) NewPos.y = (Band_Y*(Value - MinValue))/Interval + BaseReference_Y;
 			SliderPointer.gObj.transform.position = NewPos;
 		}
 		
@@ -425,15 +425,15 @@ public class SoundObject : MonoBehaviour
 			float timeDelta = CommonVariables.TimeDelta / sfrs.TimeScale;
 			sfrs.timer += timeDelta;
 			sfrs.CurrentVol = sfrs.StartVol + sfrs.timer * sfrs.SoundDelta;
-			if (sfrs.CurrentVol >=0 && sfrs.CurrentVol <=1)
+			if (sfrs.timer < 1 && sfrs.CurrentVol >=0 && sfrs.CurrentVol <=1)
 			sfrs.source.volume = sfrs.CurrentVol;
 				else
 					{
 					sfrs.source.volume = sfrs.FinalVol;
 					sfrs.bActive = false;
+					SoundFaders.RemoveAt(i);
 					if (sfrs.bDestroyWhenFinish)
 					{
-						SoundFaders.RemoveAt(i);
 						GameObject.Destroy(sfrs.SndInfo.gObj);
 					}
 					}
@@ -463,11 +463,11 @@ public class SoundObject : MonoBehaviour
 			if (sfrs.SndInfo.gObj != null && SndInfo.gObj != null && sfrs.SndInfo.gObj.name == SndInfo.gObj.name)
 				{
 					SoundFaders.RemoveAt(i);
-					Destroy(SndInfo.gObj);
 					break;
 				}
 				
 		}
+		Destroy(SndInfo.gObj);
 	}
 	
 	public static bool bSoundExists(string audio_path)

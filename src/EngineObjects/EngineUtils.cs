@@ -86,7 +86,7 @@ namespace EngineObjects
         // Checks existence of directory and creates (if necessary) directory along a particular path
         public static void CheckDirectory(string DirectoryPath)
         {
-            if (!Directory.Exists(DirectoryPath))
+            if (!string.IsNullOrEmpty(DirectoryPath) && !Directory.Exists(DirectoryPath))
             {
                 Directory.CreateDirectory(DirectoryPath);
                 int numTries = 0;
@@ -220,11 +220,11 @@ namespace EngineObjects
 
                     if (!bBoundsInitialized)
                     {
-                        bounds = new Bounds(vertices[0], Vector3.zero); //initializing
+                        bounds = new Bounds(MainParent.InverseTransformPoint(Parent.TransformPoint(vertices[0])), Vector3.zero); //initializing
                         bBoundsInitialized = true;
                     }
 
-                    for (int i = 1; i < vertices.Length; i++)
+                    for (int i = 0; i < vertices.Length; i++)
                     {
                         Vector3 v_g = Parent.TransformPoint(vertices[i]); //coordinates in global stage
                         v_g = MainParent.InverseTransformPoint(v_g); //local coordinates according to the main parent frame of reference

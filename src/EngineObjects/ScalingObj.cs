@@ -148,6 +148,7 @@ namespace EngineObjects {
                         genObj.sObj = null;
                         GeneralGameObject.CheckAndDelete(Obj);
                     }
+                    else Stop(sObj);
                 }
             }
         }

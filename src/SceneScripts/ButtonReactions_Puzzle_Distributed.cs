@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using EngineObjects;
 
@@ -59,13 +60,13 @@ namespace SceneScripts {
 			Result.ObjName = data[0];
 			Result.ParentObj = ObjToShow;
 			// Read rotation
-			Result.rotation = float.Parse(data[2]);
+			Result.rotation = float.Parse(data[2], CultureInfo.InvariantCulture);
 			// Read pos
 			string[] pos = data[3].Split(",".ToCharArray());
-			Result.pos = new Vector3(float.Parse(pos[0]), float.Parse(pos[1]), float.Parse(pos[2]));
+			Result.pos = new Vector3(float.Parse(pos[0], CultureInfo.InvariantCulture), float.Parse(pos[1], CultureInfo.InvariantCulture), float.Parse(pos[2], CultureInfo.InvariantCulture));
 			// Read scale
 			pos = data[4].Split(",".ToCharArray());
-			Result.scale = new Vector3(float.Parse(pos[0]), float.Parse(pos[1]), float.Parse(pos[2]));
+			Result.scale = new Vector3(float.Parse(pos[0], CultureInfo.InvariantCulture), float.Parse(pos[1], CultureInfo.InvariantCulture), float.Parse(pos[2], CultureInfo.InvariantCulture));
 			
 			return Result;
 		}
@@ -86,14 +87,14 @@ namespace SceneScripts {
 			string[] data = Params.Split(";".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
 			// First goes pos info
 			int currIndex = 1;
-			this.ObjScaleForCropping = float.Parse(data[currIndex]);
+			this.ObjScaleForCropping = float.Parse(data[currIndex], CultureInfo.InvariantCulture);
 			currIndex++;
-			this.ObjScaleAfterPositioning = float.Parse(data[currIndex]);
+			this.ObjScaleAfterPositioning = float.Parse(data[currIndex], CultureInfo.InvariantCulture);
 			currIndex++;
 			data = data[currIndex].Split(",".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
 			// Normalize scale
 			ObjToShow.transform.localScale = new Vector3(ObjScaleForCropping, ObjScaleForCropping, 1);
-			ObjToShow.transform.position = new Vector3(float.Parse(data[0]), float.Parse(data[1]), float.Parse(data[2]));
+			ObjToShow.transform.position = new Vector3(float.Parse(data[0], CultureInfo.InvariantCulture), float.Parse(data[1], CultureInfo.InvariantCulture), float.Parse(data[2], CultureInfo.InvariantCulture));
 		}
 		
 		private void ReadPuzzleInfo(string ObjectName) {
@@ -141,20 +142,20 @@ namespace SceneScripts {
 				// Parse rectangle string
 				string[] pos = LocalInfo[1].Split(",".ToCharArray());
 				Rect KCrop = new Rect();
-				KCrop.width = float.Parse(pos[2]);
-				KCrop.height = float.Parse(pos[3]);
-				KCrop.center = new Vector2(float.Parse(pos[0]), float.Parse(pos[1]));
+				KCrop.width = float.Parse(pos[2], CultureInfo.InvariantCulture);
+				KCrop.height = float.Parse(pos[3], CultureInfo.InvariantCulture);
+				KCrop.center = new Vector2(float.Parse(pos[0], CultureInfo.InvariantCulture), float.Parse(pos[1], CultureInfo.InvariantCulture));
 				
 				SheetInfo currInfo = new SheetInfo();
 				currInfo.SheetCollider = KCrop;
 				
 				// Parse position string
 				pos = LocalInfo[2].Split(",".ToCharArray());
-				currInfo.pos = new Vector3(float.Parse(pos[0]), float.Parse(pos[1]), float.Parse(pos[2]));
+				currInfo.pos = new Vector3(float.Parse(pos[0], CultureInfo.InvariantCulture), float.Parse(pos[1], CultureInfo.InvariantCulture), float.Parse(pos[2], CultureInfo.InvariantCulture));
 				
 				// Parse local position 
 				pos = LocalInfo[3].Split(",".ToCharArray());
-				currInfo.LocalPos = new Vector3(float.Parse(pos[0]), float.Parse(pos[1]), float.Parse(pos[2]));
+				currInfo.LocalPos = new Vector3(float.Parse(pos[0], CultureInfo.InvariantCulture), float.Parse(pos[1], CultureInfo.InvariantCulture), float.Parse(pos[2], CultureInfo.InvariantCulture));
 				
 				// Add to dictionary...
 				KnifeInformation.KnivesCropping.Add(SName, currInfo);
@@ -321,13 +322,13 @@ namespace SceneScripts {
 			
 			// First goes pos info
 			int currIndex = 1;
-			this.ObjScaleForCropping = float.Parse(data[currIndex]);
+			this.ObjScaleForCropping = float.Parse(data[currIndex], CultureInfo.InvariantCulture);
 			currIndex++;
-			this.ObjScaleAfterPositioning = float.Parse(data[currIndex]);
+			this.ObjScaleAfterPositioning = float.Parse(data[currIndex], CultureInfo.InvariantCulture);
 			currIndex++;
 			data = data[currIndex].Split(",".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
 			
-			Vector3 ResultingData = new Vector3(float.Parse(data[0]), float.Parse(data[1]), this.ObjScaleAfterPositioning);
+			Vector3 ResultingData = new Vector3(float.Parse(data[0], CultureInfo.InvariantCulture), float.Parse(data[1], CultureInfo.InvariantCulture), this.ObjScaleAfterPositioning);
 			return ResultingData;
 		}
 		

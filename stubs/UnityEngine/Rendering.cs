@@ -162,6 +162,8 @@ namespace UnityEngine
 		public float GetFloat(string name) { return values.TryGetValue(name, out var v) && v is float f ? f : 0; }
 		public Vector4 GetVector(string name) { return values.TryGetValue(name, out var v) && v is Vector4 f ? f : Vector4.zero; }
 		public Texture GetTexture(string name) { return values.TryGetValue(name, out var v) ? v as Texture : null; }
+		public Color GetColor(string name) { return values.TryGetValue(name, out var v) && v is Color c ? c : Color.clear; }
+		public Color GetColor(int id) { return GetColor(Shader.IDToName(id)); }
 		public bool isEmpty { get { return values.Count == 0; } }
 		public void SetFloat(int id, float f) { SetFloat(Shader.IDToName(id), f); }
 		public void SetColor(int id, Color c) { SetColor(Shader.IDToName(id), c); }

@@ -91,7 +91,7 @@ namespace Beldero.Utils
 		    StringBuilder sb = new StringBuilder();
 		    // Strips the arity suffix and recurses into the type arguments. Dictionary<string,
 		    // List<int>> becomes "Dictionary<String, List<Int32>>".
-		    sb.Append(name.Substring(0, name.IndexOf('`')));
+		    sb.Append(name.IndexOf('`') < 0 ? name : name.Substring(0, name.IndexOf('`')));
 		    sb.Append("<");
 		    Type[] arguments = type.GetGenericArguments();
 		    for(int i = 0; i < arguments.Length; i++) {
@@ -116,7 +116,8 @@ namespace Beldero.Utils
 				assembly_types = new Type[assemblies.Length][];
 				for (var i = 0; i < assemblies.Length; i++)
 				{
-					assembly_types[i] = assemblies[i].GetTypes();
+					try { assembly_types[i] = assemblies[i].GetTypes(); }
+					catch (ReflectionTypeLoadException e) { assembly_types[i] = Array.FindAll(e.Types, t => t != null); }
 				}
 			}
 

@@ -84,8 +84,8 @@ namespace Beldero.Utils
 		public static T MarkGC<T>(this T obj, bool mark = true) where T : Object
 		{
 			if (obj == null) return null;
-			// Objects with a non-negative instance ID are returned unchanged and are not marked.
-			if (obj.GetInstanceID() >= 0) return obj;
+			// Objects with a non-negative instance ID, or with mark false, are returned unchanged and are not marked.
+			if (!mark || obj.GetInstanceID() >= 0) return obj;
 			obj.name = GC_NAME;
 			return obj;
 		}

@@ -104,7 +104,7 @@ namespace Beldero.Utils
         Shader _shader;
 
         /// <summary>
-        /// Consumed once by LoadProperties, which then sets it to null.
+        /// Consumed once by LoadProperties, which then sets it to null outside the editor.
         /// </summary>
         [SerializeField]
         PropertyInfo[] prop_infos;
@@ -469,9 +469,8 @@ namespace Beldero.Utils
 
             public Color Get(MaterialPropertyBlock block)
             {
-                // The block is read as a vector, and Unity's implicit Vector4-to-Color conversion
-                // maps x,y,z,w to r,g,b,a.
-                return block.GetVector(id);
+                // Read as the colour it was written, so no colour-space conversion lies between.
+                return block.GetColor(id);
             }
 
             public void Set(MaterialPropertyBlock block, Color v)
@@ -874,8 +873,10 @@ namespace Beldero.Utils
                 properties_dict[Shader.PropertyToID(property.name)] = property;
             }
             // From here on, the typed collections are the only source of property data for this
-            // asset.
+            // asset. The editor keeps the records, as it serializes the asset again.
+#if !UNITY_EDITOR
             prop_infos = null;
+#endif
         }
 
         /// <summary>

@@ -67,9 +67,11 @@ public static class StringUtils {
 	public static string Join( this string s, IEnumerable<string> parts ) {
 		// implementing this ourselves to avoid lots of string-copying
 		StringBuilder builder = new StringBuilder();
+		bool first = true;
 		foreach ( var part in parts ) {
-			if ( builder.Length != 0 )
+			if ( !first )
 				builder.Append( s );
+			first = false;
 			builder.Append( part );
 		}
 		return builder.ToString();
@@ -78,9 +80,11 @@ public static class StringUtils {
 
 	public static string Join<T>(this string s, IEnumerable<T> parts) {
 		StringBuilder builder = new StringBuilder();
+		bool first = true;
 		foreach ( var part in parts ) {
-			if ( builder.Length != 0 )
+			if ( !first )
 				builder.Append( s );
+			first = false;
 			builder.Append( part.ToString() );
 		}
 		return builder.ToString();
@@ -273,7 +277,7 @@ public static class StringUtils {
 	static void ParseNumber(string text, int len, ref int pos, char c, ref Token tok) {
 		tok.type = StringUtils.TokenType.Number;
 		tok.min = tok.bodyMin = pos; pos++;
-		int mode = 0;
+		int mode = c == '.' ? 1 : 0;
 		while (pos < len)
 		{
 			c = text[pos];

@@ -47,6 +47,8 @@ public static class TreeBinPacker
 		sizes_list.Sort( (itemA, itemB) => { return -SizeAreaCmp(itemA.Value, itemB.Value); } );
 		sizes_list.Sort( (itemA, itemB) => { return -SizeMaxCmp(itemA.Value, itemB.Value); } );
 
+		if ( sizes_list.Count == 0 )
+			return new Rect[0];
 		rect_node root = null;
 		foreach (KeyValuePair<int, Vector2> item in sizes_list)
 		{
@@ -131,7 +133,7 @@ public static class TreeBinPacker
 			// doesn't really matter which way
 			rectangle tA, tB, LA, LB;
 			split_vert(h, out tA, out tB);
-			split_horz(h, out LA, out LB);
+			split_horz(w, out LA, out LB);
 			return tB.area() > LB.area();
 		}
 

@@ -33,6 +33,7 @@ namespace ZalteRex.Services.DynamicLinks
                     }
                 }
             }
+            www.Dispose();
 
             yield return null;
 

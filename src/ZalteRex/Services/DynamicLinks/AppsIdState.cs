@@ -50,7 +50,7 @@ namespace ZalteRex.Services.DynamicLinks
             get {
                 // Built lazily from the same asset name and extension as the local file.
                 if (_defaultRemoteUri == null) {
-                    _defaultRemoteUri = "http://updates.example/services/dynamiclinks/" + assetName + ".json";
+                    _defaultRemoteUri = "https://updates.example/services/dynamiclinks/" + assetName + ".json";
                 }
                 return _defaultRemoteUri;
             }

@@ -80,7 +80,7 @@ namespace ZalteRex.Services.Push {
                 uri = payload.additionalData.SafeGet (prefixBannerKey + CyreDorUILang.En.ToISO639_1 (), string.Empty).ToString ();
             }
             if (string.IsNullOrEmpty (uri)) {
-                uri = payload.additionalData.SafeGet ("banner", payload.bigPicture).ToString ();
+                uri = payload.additionalData.SafeGet ("banner", payload.bigPicture)?.ToString ();
             }
 
             if (string.IsNullOrEmpty (uri)) {
@@ -96,7 +96,8 @@ namespace ZalteRex.Services.Push {
 
             WWW www = new WWW(uri);
             yield return www;
-            PushNotificationState.banner = www.texture;
+            PushNotificationState.banner = string.IsNullOrEmpty(www.error) ? www.texture : null;
+            www.Dispose();
             
             _bannerInProcess = false;
 
