@@ -56,6 +56,7 @@ public class CrossPromotionTests
 	{
 		var run = new PlayerRun().Run("wait 12;tap info;wait 2;show", "--online", "--lang English");
 		Assert.Contains("cp31a.json failed", run.Output);
+		Assert.Contains("BeforeMakeRequest: http://u.app-studio.example/Cat/Kids/UI/CP/Android/cp31a.json", run.Output);
 		Assert.False(Directory.Exists(Path.Combine(run.Data, "Lite")));
 		Assert.Contains("textHot pos=(0, 250, -804) text=\"SmartKid\"", run.LastScreen);
 	}

@@ -58,6 +58,16 @@ public class InputTests
 	}
 
 	[Fact]
+	public void ACarouselWithNoCenterTapMovesForASideTapAndABackLawStartsFromItsPlace()
+	{
+		var strip = Strip.Replace("{\"type\":\"CircOut\"},\"tapObjects\":{\"tapCenter\":[]}", "{\"type\":\"BackIn\"},\"tapObjects\":{}");
+		var run = new PlayerRun().Run(strip + "tap Right;wait 0.05;show;wait 1;show");
+		var x = float.Parse(run.Screens[0].Split("Strip pos=(")[1].Split(',')[0], System.Globalization.CultureInfo.InvariantCulture);
+		Assert.InRange(x, -100f, 600f);
+		Assert.Contains("Strip pos=(600, 0, 0)", run.Screens[1]);
+	}
+
+	[Fact]
 	public void ACarouselTapOnTheActiveItemSelectsItAndALongPressBesideItMovesOnUntilReleased()
 	{
 		Engine.Fresh();

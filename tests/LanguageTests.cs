@@ -30,6 +30,12 @@ public class LanguageTests
 	}
 
 	[Fact]
+	public void ASwitcherWithTexturesAndNoMeshesLooksForItsLanguageThenTheUniversalTexture()
+	{
+		Assert.Contains("tex=Title_uni", new PlayerRun().Run("wait 6;add Title MeshRenderer;add Title MeshLangSwitcher;wait 0.1;show", "--lang English").LastScreen);
+	}
+
+	[Fact]
 	public void RenderersObjectsAndPositionsFollowTheLanguageWithTheirFallbacks()
 	{
 		var script = Sign + Button + "set Btn SelectLangButton lang Chinese;" +

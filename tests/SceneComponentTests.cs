@@ -66,13 +66,16 @@ public class SceneComponentTests
 		Engine.Fresh();
 		var fx = new GameObject("Fx");
 		var ps = fx.AddComponent<ParticleSystem>();
-		new GameObject("Sub").AddComponent<ParticleSystem>().transform.parent = fx.transform;
+		var sub = new GameObject("Sub").AddComponent<ParticleSystem>();
+		sub.transform.parent = fx.transform;
 		Engine.Put<Rendania_Part_Alpha>(new GameObject("Fader"), c => { c.controlGo = new[] { fx }; c.circlesBeforeHide = 3; c.timeBeforeShow = 1f; });
 		Messenger.Broadcast("CircleComplete");
-		Assert.True(ps.startColor.a < 1f);
+		Assert.Equal(2f / 3f, ps.startColor.a, 3);
+		Assert.Equal(2f / 3f, sub.startColor.a, 3);
 		for (int i = 0; i < 5; i++) Messenger.Broadcast("CircleComplete");
 		Assert.False(fx.activeSelf);
 		Assert.Equal(1f, ps.startColor.a);
+		Assert.Equal(1f, sub.startColor.a);
 		Host.Run(1.1f);
 		Assert.True(fx.activeSelf);
 	}
@@ -250,6 +253,15 @@ public class SceneComponentTests
 		Assert.Equal(new Vector3(1, 2, 3), controller.transform.localPosition);
 		Assert.Equal(new Vector3(2, 2, 2), controller.transform.localScale);
 		Assert.Equal("Ctl:p=1,2,3;s=2,2,2;", ControllerReseter.MakeParameters(controller.transform, true, false, true));
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			reseter.ResetController("Ctl:p=1.5,2,3");
+			Assert.Equal(new Vector3(1.5f, 2, 3), controller.transform.localPosition);
+			Assert.Equal("Ctl:p=1.5,2,3;", ControllerReseter.MakeParameters(controller.transform, true, false, false));
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]
@@ -339,6 +351,18 @@ public class SceneComponentTests
 		Assert.False(ButtonReactions_Menu_Start.interfaceListenerInitialized);
 	}
 
+	[Fact]
+	public void AMenuMadeAfterTheOneThatHeldTheInterfaceListenersTakesThemOver()
+	{
+		Engine.Menu();
+		foreach (var menu in Resources.FindObjectsOfTypeAll<ButtonReactions_Menu_Start>()) UnityEngine.Object.Destroy(menu);
+		Host.Frame();
+		Assert.False(Messenger.eventTable.ContainsKey("InterfaceButtonClicked"));
+		new GameObject("Menu").AddComponent<ButtonReactions_Menu_Start>();
+		Host.Run(0.5f);
+		Assert.True(Messenger.eventTable.ContainsKey("InterfaceButtonClicked"));
+	}
+
 	// ---- the card game ----
 
 	[Fact]
@@ -419,5 +443,66 @@ public class SceneComponentTests
 		Assert.True(shade == null);
 		Assert.False(ButtonsGroup.GroupsList[ButtonGroupType.PlayButton].bLocked);
 		Assert.True(ButtonsGroup.GroupsList[ButtonGroupType.Interface].bLocked);
+	}
+
+	[Fact]
+	public void CounterOfferEntriesThatAreEmptyOrOffAtTheFrontGoAndAPassedThresholdStillShows()
+	{
+		Engine.Menu();
+		PlayerPrefs.SetInt("isFileVersionChange", 0);
+		CounterofferData off = Offer("NewGame", 0, 1, 0), b = Offer("FunnyFoods", 2, 1);
+		var offers = Engine.Put<BannerCounteroffer>(new GameObject("Offers"), c => c._banners = new List<CounterofferData> { null, off, b });
+		Assert.Same(b.bannerGO, offers.ShowCounterofferBanner());
+		Assert.Equal(new[] { b }, offers._banners);
+		CounterofferData a = Offer("SmartKid", 1, 3);
+		offers = Engine.Put<BannerCounteroffer>(new GameObject("Offers2"), c => c._banners = new List<CounterofferData> { a, b });
+		Assert.Null(offers.ShowCounterofferBanner());
+		DeviceOS.installedApps.Add("com.example.smartkid");
+		AppDomainController.instance.AppIsInstalled("SmartKid", true);
+		Assert.Same(b.bannerGO, offers.ShowCounterofferBanner());
+	}
+
+	[Fact]
+	public void AButtonHiddenDuringItsTouchEffectEndsThatTouch()
+	{
+		Engine.Menu();
+		var go = Engine.Quad("Btn");
+		go.AddComponent<BoxCollider>();
+		var widget = Engine.Put<ButtonWidgetStd>(go, c => { });
+		go.SendMessage("OnMouseDownMT");
+		go.SendMessage("OnMouseUpAsButtonMT");
+		Assert.Equal(1, ButtonWidgetStd.countTouchInProcess);
+		go.SetActive(false);
+		Host.Frame();
+		Assert.Equal(0, ButtonWidgetStd.countTouchInProcess);
+	}
+
+	[Fact]
+	public void AnAlphaPingPongEasesAndARotationOneUnderATurnedParentEndsWhereItStarted()
+	{
+		Engine.Menu();
+		var faded = Engine.Quad("Faded");
+		PingPongObject.CreatePingPongObject(faded, Vector3.one * 0.2f, Vector3.one * 0.8f, 1, 2f, PingPongObject.PingPongObj.ParamSelector.Transparency);
+		var parent = new GameObject("Turned");
+		parent.transform.eulerAngles = new Vector3(0, 0, 90);
+		var turned = Engine.Quad("Child");
+		turned.transform.SetParent(parent.transform, false);
+		PingPongObject.CreatePingPongObject(turned, new Vector3(0, 0, 80), new Vector3(0, 0, 100), 1, 2f, PingPongObject.PingPongObj.ParamSelector.Rotation);
+		Host.Run(0.1f);
+		Assert.InRange(faded.GetComponent<Renderer>().sharedMaterial.color.a, 0.3f, 0.99f);
+		Host.Run(2.5f);
+		Assert.Equal(90f, turned.transform.eulerAngles.z, 2);
+	}
+
+	[Fact]
+	public void TheOldDummyViewQueryAndAMissingPlatformAnswerAsTheirNamesSay()
+	{
+		Engine.Menu();
+		AppState.instance.uiViewMode = CyreDorUIViewMode.DummyView;
+#pragma warning disable CS0618
+		Assert.True(AppState.instance.IsShowDummyView);
+#pragma warning restore CS0618
+		var settings = ScriptableObject.CreateInstance<PrjSettings>();
+		Assert.NotNull(settings.activePlatformSettings);
 	}
 }

@@ -61,6 +61,46 @@ public class EngineObjectsTests
 		Assert.False(a.bLocked);
 		Assert.True(b.bLocked);
 		Assert.True(other.bLocked);
+		var ui = ButtonObj.CreateButtonObj(new GameObject("U"), ButtonAreaType.Button, ButtonGroupType.Interface, ButtonType.RadioButton, new Rect(), "ui");
+		ButtonObj.ClearLists();
+		ButtonObj.SwitchRadioButton(ui);
+		Assert.True(ui.bLocked);
+	}
+
+	[Fact]
+	public void ALayoutReadsItsNumbersWhateverTheCultureNamesItsRadioGroupAndReplacesItsRootAtOnce()
+	{
+		Engine.Menu();
+		const string layout = "Scene:TestScene\n" +
+			"Name%Panel;Pos%0,0,50;Scale%1,1,1;Tex%Assets/Resources/UI/Textures/stamp.png;Width%400;Height%300\n" +
+			"Name%Size;Pos%10.5,0,40;Scale%0.5,0.5,1;Tex%Assets/Resources/UI/Textures/stamp.png;Width%100;Height%100;Parent%Panel;Btn%Button,Common,RadioButton,size\n";
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			ButtonsImportExport.SetSceneSettings(layout);
+			ButtonsImportExport.SetSceneSettings(layout);
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+		var size = GameObject.Find("Size");
+		Assert.Equal(new Vector3(10.5f, 0, 40), size.transform.position);
+		Assert.Equal(new Vector3(0.5f, 0.5f, 1), size.transform.localScale);
+		Assert.Equal("size", ButtonObj.ButtonsList[size].RadioButtonGroupName);
+		Assert.Single(SceneObjects.ByName("MainSceneObject"));
+	}
+
+	[Fact]
+	public void ASceneSettingForAnUnknownScreenTakesTheTypeItsAspectIsClosestTo()
+	{
+		Engine.Menu();
+		Screen.width = 1080; Screen.height = 2400;
+		DeviceObj.Initialize();
+		Assert.Equal(DeviceObj.ScreenType.Unknown, DeviceObj.DeviceScreen);
+		var scene = new EngineScript.DeviceSceneSettings();
+		scene.ScenesCamObjSettings[DeviceObj.ScreenType.iPad] = new EngineScript.SceneSpecificCamObjSettings { CamSettings = new EngineScript.CameraSettings { x = 123 }, ObjSettingsList = new List<EngineScript.ObjectSettings>() };
+		EngineScript.ScenesSettings = new Dictionary<string, EngineScript.DeviceSceneSettings> { { "TestScene", scene } };
+		ButtonsImportExport.CorrectObjectsSettings("TestScene");
+		Assert.Equal(123f, Camera.main.transform.position.x);
 	}
 
 	[Fact]
@@ -101,6 +141,9 @@ public class EngineObjectsTests
 		Assert.Equal(90f, turned.transform.eulerAngles.z, 2);
 		Assert.Equal(0f, faded.GetComponent<Renderer>().sharedMaterial.color.a);
 		Assert.False(faded == null);
+		ScalingObj.CreateScalingObj(scaled, new Vector3(3, 3, 1), false, 0.2f);
+		Host.Run(0.3f);
+		Assert.Equal(new Vector3(3, 3, 1), scaled.transform.localScale);
 	}
 
 	[Fact]
@@ -108,14 +151,19 @@ public class EngineObjectsTests
 	{
 		Engine.Menu();
 		var faded = Engine.Quad("Faded", Vector3.zero);
+		var gone = Engine.Quad("Gone", Vector3.zero);
 		var bounced = Engine.Quad("Bounced", Vector3.zero);
+		bounced.transform.localScale = new Vector3(1, 2, 1);
 		AlphaObj.CreateAlphaObj(faded, 0f, true, 0.3f);
+		AlphaObj.CreateAlphaObj(gone, 0f, true, 0.3f);
 		BouncingObj.CreateStandardBounceObj(bounced);
 		Host.Run(0.1f);
-		Assert.NotEqual(Vector3.one, bounced.transform.localScale);
+		UnityEngine.Object.Destroy(gone);
+		Assert.NotEqual(new Vector3(1, 2, 1), bounced.transform.localScale);
+		Assert.InRange(bounced.transform.localScale.y, 1.5f, 2.5f);
 		Host.Run(2f);
 		Assert.True(faded == null);
-		Assert.Equal(Vector3.one, bounced.transform.localScale);
+		Assert.Equal(new Vector3(1, 2, 1), bounced.transform.localScale);
 	}
 
 	[Fact]
@@ -148,6 +196,52 @@ public class EngineObjectsTests
 		Assert.Equal("hello", EngineUtils.LoadText(path));
 		var mesh = EngineUtils.CreateRectMesh(200f, 100f);
 		Assert.Equal(new Vector3(200, 100, 0), mesh.bounds.size);
+		var cwd = Directory.GetCurrentDirectory();
+		Directory.SetCurrentDirectory(Application.persistentDataPath);
+		try { EngineUtils.SaveText("plain.txt", "here"); }
+		finally { Directory.SetCurrentDirectory(cwd); }
+		Assert.Equal("here", File.ReadAllText(Path.Combine(Application.persistentDataPath, "plain.txt")));
+	}
+
+	[Fact]
+	public void BoundsCoverEveryMeshInTheFrameOfTheirParent()
+	{
+		Engine.Fresh();
+		var root = new GameObject("Root");
+		Engine.Quad("Left", new Vector3(100, 0, 0)).transform.parent = root.transform;
+		var right = Engine.Quad("Right", new Vector3(300, 0, 0));
+		right.transform.parent = root.transform;
+		right.transform.localScale = new Vector3(2, 2, 1);
+		var bounds = EngineUtils.CalculateBounds(root.transform);
+		Assert.Equal((50f, -100f, 400f, 100f), (bounds.min.x, bounds.min.y, bounds.max.x, bounds.max.y));
+	}
+
+	[Fact]
+	public void SoundFadesStopAtTheirTargetAndAStoppedSoundGoesWithoutAFade()
+	{
+		Engine.Menu();
+		var faded = SoundObject.PlaySound_ReturnInfo("Service/AudioSingleClick", 1f, 1f, false, true);
+		SoundObject.FadeSound(faded, 0.5f, 0.3f);
+		Host.Run(0.5f);
+		Assert.Equal(0.5f, faded.source.volume);
+		Assert.Empty(SoundObject.SoundFaders);
+		faded.source.volume = 0.8f;
+		Host.Frame();
+		Assert.Equal(0.8f, faded.source.volume);
+		SoundObject.StopSound(faded);
+		Host.Frame();
+		Assert.True(faded.gObj == null);
+	}
+
+	[Fact]
+	public void ASliderFromAMinimumPlacesItsPointerByTheValueWithinItsRange()
+	{
+		Engine.Menu();
+		var slider = ButtonObj.CreateButtonObj(Engine.Quad("Bar", Vector3.zero, 200f), ButtonAreaType.Button, ButtonGroupType.SliderBase);
+		var pointer = ButtonObj.CreateButtonObj(Engine.Quad("Knob", Vector3.zero, 20f), ButtonAreaType.Button, ButtonGroupType.SliderPointer);
+		var obj = new SliderObj(pointer, slider, SliderObj.SliderOrientation.Horizontal, 15f, 10f, 20f);
+		Assert.Equal(0f, pointer.gObj.transform.position.x, 2);
+		Assert.Equal(15f, obj.Value, 2);
 	}
 
 	[Fact]
@@ -210,6 +304,7 @@ public class BelderoUtilsTests
 		}
 		Assert.All(fixedRects, r => Assert.True(r.xMax <= 128 && r.yMax <= 64));
 		Assert.All(grown, r => Assert.True(r.xMax <= w && r.yMax <= h));
+		Assert.Empty(TreeBinPacker.Pack(new Vector2[0], 128, 64));
 	}
 
 	[Fact]
@@ -266,6 +361,8 @@ public class BelderoUtilsTests
 		Assert.False("plain".SplitBy("=", out k, out v));
 		Assert.Equal(new[] { "a", "b", "c" }, "a\r\nb\nc".SplitLines());
 		Assert.Equal("1, 2", ", ".Join(new[] { 1, 2 }));
+		Assert.Equal(",,b", ",".Join("", "", "b"));
+		Assert.Equal(",1", ",".Join(new object[] { "", 1 }));
 		Assert.Equal(2.5f, StringUtils.ParseFloat("2.5"));
 		Assert.Equal(7, StringUtils.ParseInt("x", 7));
 		Assert.Equal("a", StringUtils.StringMinusCodepoint("a\U0001F600"));
@@ -294,6 +391,7 @@ public class BelderoUtilsTests
 		var typeCode = ReflectionUtils.GetDelegate<Func<TypeCode>>("abc", "gettypecode");
 		Assert.Equal(TypeCode.String, typeCode());
 		Assert.Equal("Dictionary<String, Int32>", ReflectionUtils.CSharpName(typeof(Dictionary<string, int>)));
+		Assert.Equal("Enumerator<Int32>", ReflectionUtils.CSharpName(typeof(List<int>.Enumerator)));
 	}
 
 	[Fact]
@@ -301,8 +399,10 @@ public class BelderoUtilsTests
 	{
 		Engine.Fresh();
 		var made = new GameObject("Made").MarkGC();
+		var kept = new GameObject("Kept").MarkGC(false);
 		var asset = Resources.Load<Texture2D>("UI/Textures/stamp").MarkGC();
 		Assert.Equal(RuntimeAssets.GC_NAME, made.name);
+		Assert.Equal("Kept", kept.name);
 		Assert.Equal("stamp", asset.name);
 		RuntimeAssets.GCCollect();
 		Host.Frame();
@@ -357,6 +457,9 @@ public class BelderoUtilsTests
 			Assert.Equal(0.5f, mat.GetFloat("_Fade"));
 			fade.Set(mat, 0.25f);
 			Assert.Equal(0.25f, fade.Get(mat));
+			var block = new MaterialPropertyBlock();
+			((ShaderInfo.ColorProperty)info["_Color"]).Set(block, Color.green);
+			Assert.Equal(Color.green, ((ShaderInfo.ColorProperty)info["_Color"]).Get(block));
 		}
 		finally { Resources.Root = was; }
 	}
@@ -409,6 +512,7 @@ public class HelperTests
 		Assert.Equal(root, b.parent);
 		Assert.Contains(b.gameObject, IM_SceneObjects.ByName("B"));
 		Assert.Contains(root, IM_SceneObjects.Roots());
+		Assert.DoesNotContain(b, IM_SceneObjects.Roots());
 		Assert.Equal(3, IEnumerableExtensions.First(new[] { 3, 4 }));
 	}
 
