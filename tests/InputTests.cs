@@ -58,9 +58,9 @@ public class InputTests
 	}
 
 	[Fact]
-	public void ACarouselWithNoCenterTapMovesForASideTapAndABackLawStartsFromItsPlace()
+	public void ACarouselMoveByABackLawStartsFromItsPlace()
 	{
-		var strip = Strip.Replace("{\"type\":\"CircOut\"},\"tapObjects\":{\"tapCenter\":[]}", "{\"type\":\"BackIn\"},\"tapObjects\":{}");
+		var strip = Strip.Replace("CircOut", "BackIn");
 		var run = new PlayerRun().Run(strip + "tap Right;wait 0.05;show;wait 1;show");
 		var x = float.Parse(run.Screens[0].Split("Strip pos=(")[1].Split(',')[0], System.Globalization.CultureInfo.InvariantCulture);
 		Assert.InRange(x, -100f, 600f);

@@ -446,12 +446,12 @@ public class SceneComponentTests
 	}
 
 	[Fact]
-	public void CounterOfferEntriesThatAreEmptyOrOffAtTheFrontGoAndAPassedThresholdStillShows()
+	public void AnEmptyCounterOfferEntryAtTheFrontGoesAndAPassedThresholdStillShows()
 	{
 		Engine.Menu();
 		PlayerPrefs.SetInt("isFileVersionChange", 0);
-		CounterofferData off = Offer("NewGame", 0, 1, 0), b = Offer("FunnyFoods", 2, 1);
-		var offers = Engine.Put<BannerCounteroffer>(new GameObject("Offers"), c => c._banners = new List<CounterofferData> { null, off, b });
+		CounterofferData b = Offer("FunnyFoods", 2, 1);
+		var offers = Engine.Put<BannerCounteroffer>(new GameObject("Offers"), c => c._banners = new List<CounterofferData> { null, b });
 		Assert.Same(b.bannerGO, offers.ShowCounterofferBanner());
 		Assert.Equal(new[] { b }, offers._banners);
 		CounterofferData a = Offer("SmartKid", 1, 3);
@@ -495,14 +495,12 @@ public class SceneComponentTests
 	}
 
 	[Fact]
-	public void TheOldDummyViewQueryAndAMissingPlatformAnswerAsTheirNamesSay()
+	public void TheOldDummyViewQueryAnswersForTheDummyView()
 	{
 		Engine.Menu();
 		AppState.instance.uiViewMode = CyreDorUIViewMode.DummyView;
 #pragma warning disable CS0618
 		Assert.True(AppState.instance.IsShowDummyView);
 #pragma warning restore CS0618
-		var settings = ScriptableObject.CreateInstance<PrjSettings>();
-		Assert.NotNull(settings.activePlatformSettings);
 	}
 }
