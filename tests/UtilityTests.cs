@@ -269,6 +269,12 @@ public class EngineObjectsTests
 		Engine.Put<ButtonCreator>(go, c => c.ButtonGroup = ButtonGroupType.Common);
 		Assert.Equal(new Rect(0, 50, 200, 100), ButtonObj.ButtonsList[go].ButtonRect);
 		Assert.Equal(ButtonGroupType.Common, ButtonObj.ButtonsList[go].ButtonGroupType);
+		var errors = new List<string>();
+		Action<string, string, LogType> log = (message, stack, type) => { if (type == LogType.Exception) errors.Add(message); };
+		Application.logMessageReceived += log;
+		try { Engine.Put<ButtonCreator>(new GameObject("Bare"), c => { }); }
+		finally { Application.logMessageReceived -= log; }
+		Assert.Empty(errors);
 	}
 
 	[Fact]
