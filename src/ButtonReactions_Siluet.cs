@@ -704,7 +704,7 @@ public class ButtonReactions_Siluet : ButtonReactions
         ShiftedPos.z = zStackManager.Min_zHeap + zStackManager.Heap_zStep;
         if (DeviceObj.DeviceScreen == Devices.HorisontalScreen)
         {
-            ShiftedPos.x = OrigPos.x; ShiftedPos.y = OrigPos.y;
+            ShiftedPos.x = OrigPos.x;
             ShiftedPos.y = btnObj.gObj.GetComponent<Renderer>().bounds.extents.y + 20;
             float xShift = btnObj.gObj.GetComponent<Renderer>().bounds.extents.x;
             if (Camera.main.WorldToScreenPoint(new Vector3(ShiftedPos.x + 2.0f * xShift, ShiftedPos.y, ShiftedPos.z)).x <= Screen.width - 10)
@@ -719,7 +719,7 @@ public class ButtonReactions_Siluet : ButtonReactions
         }
         else
         {
-            ShiftedPos.x = OrigPos.x; ShiftedPos.y = OrigPos.y;
+            ShiftedPos.y = OrigPos.y;
             ShiftedPos.x = -btnObj.gObj.GetComponent<Renderer>().bounds.extents.x - 10;
             float yShift = btnObj.gObj.GetComponent<Renderer>().bounds.extents.y;
             if (Camera.main.WorldToScreenPoint(new Vector3(ShiftedPos.x, ShiftedPos.y + 2.0f * yShift, ShiftedPos.z)).y <= Screen.height - 10)
