@@ -468,7 +468,7 @@ public class SceneComponentTests
 		Engine.Menu();
 		var go = Engine.Quad("Btn");
 		go.AddComponent<BoxCollider>();
-		var widget = Engine.Put<ButtonWidgetStd>(go, c => { });
+		Engine.Put<ButtonWidgetStd>(go, c => { });
 		go.SendMessage("OnMouseDownMT");
 		go.SendMessage("OnMouseUpAsButtonMT");
 		Assert.Equal(1, ButtonWidgetStd.countTouchInProcess);
