@@ -42,8 +42,6 @@ public class CP31CfgInfo
 			{
 				jsonData.AddField(apps[i].shortBundleId, apps[i].ToJSON(null));
 			}
-
-			jsonData = JSONObject.arr;
 		}
 		
 		return jsonRoot;

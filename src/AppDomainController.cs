@@ -245,7 +245,6 @@ public class AppDomainController : GlobalSingletonBehaviour<AppDomainController>
     if (!_appDomains.ContainsKey (appKey)){
       return false;
     }
-    var appDomain = _appDomains[appKey];
     var appLinks = _appDomains[appKey].appLinks;
     var urlDeep = string.Empty;
     if (appLinks.ContainsKey(CyreDorType.Free)){

@@ -733,8 +733,7 @@ public class AppSettings : BaseScriptableObject<FullSerializerSerializer>
 		public bool IsCurrentAppProduct(string shortBundleId)
 		{
 			if(this._shortBundleIds == null) this.__InitShortBundlesId();
-			string sBundleId = null;
-			sBundleId = this._shortBundleIds[CyreDorType.Lite];
+			string sBundleId = this._shortBundleIds[CyreDorType.Lite];
 			if(sBundleId == shortBundleId)
 				return true;
 			sBundleId = this._shortBundleIds[CyreDorType.Original];
@@ -824,8 +823,7 @@ public class AppSettings : BaseScriptableObject<FullSerializerSerializer>
 				if(_splitBinary == null)
 					_splitBinary = MgUnityExtension.DefValueForEnumKey<CyreDorType, bool>(new Dictionary<CyreDorType, bool>(), false, false);
 
-				bool retVal = _splitBinary.SafeGet(_activeAppType, false);
-				return retVal;
+				return _splitBinary.SafeGet(_activeAppType, false);
 			}
 			private set
 			{

@@ -61,7 +61,7 @@ public class BaseOpenUrlButton : ButtonWidgetStd {
 	#region PROTECTED_METHODS
 
 	protected override bool DoBreakTouch() {
-		return ((!this.ignoreLockWidget && GlobalSingletonBehaviour<AppState>.instance.lockWidgets) || !this.widgetSettings.canExecute);
+		return ((!this.ignoreLockWidget && AppState.instance.lockWidgets) || !this.widgetSettings.canExecute);
 	}
 
 
@@ -79,7 +79,7 @@ public class BaseOpenUrlButton : ButtonWidgetStd {
 
 		if (this.widgetSettings.parentalGate) {
 
-			GlobalSingletonBehaviour<AppState>.instance.parentalGateSvc.CreateUIView(
+			AppState.instance.parentalGateSvc.CreateUIView(
 				delegate(MonoBehaviour p) {
 					
 					string eName = this.GetType().Name;

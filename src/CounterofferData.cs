@@ -23,10 +23,10 @@ public class CounterofferData : IComparable
     /// </summary>
     public int CompareTo(object o) 
 	{
-		CounterofferData go = o as CounterofferData;
-		if(go != null)
+		CounterofferData other = o as CounterofferData;
+		if(other != null)
 		{ 
-			return this.priority.CompareTo(go.priority); 
+			return this.priority.CompareTo(other.priority); 
 		} 
 		else
 		{

@@ -68,7 +68,7 @@ public class InfoButton : ButtonWidgetStd {
 	private bool CreateUIView(GameObject parentUIView) {
 
 		Dictionary<CyreDorUILang, string> uriPrefabs = this.infoSettings.UriPrefabs;		
-		string key = uriPrefabs.SafeGetByDefKey(GlobalSingletonBehaviour<AppState>.instance.currentLang, AppSettings.instance.ui.defaultLang);
+		string key = uriPrefabs.SafeGetByDefKey(AppState.instance.currentLang, AppSettings.instance.ui.defaultLang);
 
 		if (Screen.width < Screen.height) {
 			key = key + "_P";
@@ -79,9 +79,9 @@ public class InfoButton : ButtonWidgetStd {
 			return false;
 		}
 
-		GameObject uiPanel = GameObject.Instantiate(uiPrefab) as GameObject;
+		GameObject uiPanel = GameObject.Instantiate(uiPrefab);
 
-		GlobalSingletonBehaviour<AppState>.instance.uiViewMode = (GlobalSingletonBehaviour<AppState>.instance.uiViewMode | this.infoSettings.infoUIViewMode);
+		AppState.instance.uiViewMode = (AppState.instance.uiViewMode | this.infoSettings.infoUIViewMode);
 
 		uiPanel.name = uiPrefab.name;
 		if (parentUIView != null) {
@@ -125,7 +125,7 @@ public class InfoButton : ButtonWidgetStd {
 
 	protected override void DoStart() {
 		if (this.infoSettings.parentUIView == null) {
-			GameObject tempUIContainer = GlobalSingletonBehaviour<AppState>.instance.uiContainer;
+			GameObject tempUIContainer = AppState.instance.uiContainer;
 			if (tempUIContainer) {
 				this.infoSettings.parentUIView = tempUIContainer;
 			}
@@ -133,7 +133,7 @@ public class InfoButton : ButtonWidgetStd {
 	}
 
 	protected override bool DoBreakTouch() {
-		return !this.widgetSettings.canExecute || GlobalSingletonBehaviour<AppState>.instance.isShowUIView || GlobalSingletonBehaviour<AppState>.instance.lockWidgets;
+		return !this.widgetSettings.canExecute || AppState.instance.isShowUIView || AppState.instance.lockWidgets;
 	}
 	
 	protected override void DoTouch() {
@@ -144,7 +144,7 @@ public class InfoButton : ButtonWidgetStd {
 
 		if (this.widgetSettings.parentalGate) {
 
-			GlobalSingletonBehaviour<AppState>.instance.parentalGateSvc.CreateUIView(
+			AppState.instance.parentalGateSvc.CreateUIView(
 				delegate(MonoBehaviour p) {
 					this.OnAction();
 				},

@@ -56,7 +56,7 @@ public class SupportButton : BaseOpenUrlButton {
 			StringBuilder bodyEx = new StringBuilder();
 			bodyEx.Append(dlmPart + brNewLine);
 
-			if (GlobalSingletonBehaviour<AppState>.instance.currentLang == CyreDorUILang.Russian) {
+			if (AppState.instance.currentLang == CyreDorUILang.Russian) {
 				bodyEx.Append("ТЕХНИЧЕСКАЯ ИНФОРМАЦИЯ ДЛЯ СЛУЖБЫ ПОДДЕРЖКИ:" + brNewLine);
 			} else {
 				bodyEx.Append("TECHNICAL INFORMATION FOR SUPPORT:" + brNewLine);
@@ -79,7 +79,7 @@ public class SupportButton : BaseOpenUrlButton {
 
 			bodyEx.Append(dlmPart);
 			
-			if (GlobalSingletonBehaviour<AppState>.instance.currentLang == CyreDorUILang.Russian) {
+			if (AppState.instance.currentLang == CyreDorUILang.Russian) {
 				bodyEx.Append(brNewLine + "ТЕКСТ СООБЩЕНИЯ:" + brNewLine + brNewLine);
 			} else {
 				bodyEx.Append(brNewLine + "ENTER YOUR MESSAGE:" + brNewLine + brNewLine);

@@ -23,7 +23,7 @@ namespace ZalteRex.Services.DynamicLinks
 
             if (www.isDone && string.IsNullOrEmpty(www.error))
             {
-                AppsIdState newState = MgBaseJSONData<AppsIdState>.CreateFromString(System.Text.Encoding.UTF8.GetString(www.bytes));
+                AppsIdState newState = AppsIdState.CreateFromString(System.Text.Encoding.UTF8.GetString(www.bytes));
                 if (null != newState && !_state.isEqualVersion(newState))
                 {
                     if (newState.SaveToFile())

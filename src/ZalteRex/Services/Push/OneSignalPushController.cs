@@ -30,12 +30,12 @@ namespace ZalteRex.Services.Push {
         }
 
         static string GetAppId (string key, Dictionary<string, object> data) {
-            var retun1 = string.Empty;
+            var result = string.Empty;
             object value;
             if (data != null && data.TryGetValue (key, out value)) {
-                retun1 = value.ToString ();
+                result = value.ToString ();
             }
-            return retun1;
+            return result;
         }
 
         public static void HandleNotificationOpened (OSNotificationOpenedResult result) {
