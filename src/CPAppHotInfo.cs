@@ -22,7 +22,7 @@ public class CPAppHotInfo : ButtonWidgetStd
 
     public int UpdateAppInfo()
     {
-        _cpState = GlobalSingletonBehaviour<CPStateController>.instance;
+        _cpState = CPStateController.instance;
 
         GameObject hotIcon = gameObject.FindChild("iconHot");
         if (hotIcon == null)
@@ -102,7 +102,7 @@ public class CPAppHotInfo : ButtonWidgetStd
     protected override void DoAwake ()
     {
         if (_cpState == null)
-            _cpState = GlobalSingletonBehaviour<CPStateController>.instance;
+            _cpState = CPStateController.instance;
 
         if (AppSettings.instance.appInfo.activeAppType != CyreDorType.iOS)
             widgetSettings.parentalGate = false;
@@ -128,7 +128,7 @@ public class CPAppHotInfo : ButtonWidgetStd
 
 		if (widgetSettings.parentalGate)
 		{
-			GlobalSingletonBehaviour<AppState>.instance.parentalGateSvc.CreateUIView((MonoBehaviour p) => 
+			AppState.instance.parentalGateSvc.CreateUIView((MonoBehaviour p) => 
 			{
 				string uit = _cpState.cpUIViewTypeName;
 				Dictionary<string, object> dt = new Dictionary<string, object>() {

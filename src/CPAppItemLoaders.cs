@@ -45,7 +45,7 @@ public class CPAppImagesLoader : DLCLoader
 
             if (string.IsNullOrEmpty(www.error))
             {
-                string _bundlesUri = _localUri + "/" + key + ".png";
+                string _bundlesUri = _localUri + "/" + key + AppConfig.imageFileExt;
                 if (!IsInsideFolder(_localUri, _bundlesUri))
                 {
                     Debug.LogWarning("CPAppItemLoader: skipped item outside of local folder: " + key);

@@ -93,7 +93,7 @@ public class CPStampController : ButtonWidgetStd
 	{
 		float timeBounce = 1f;
 		yield return new WaitForSeconds(0.2f);
-		_stampShow = GlobalSingletonBehaviour<CPStateController>.instance.stampState.show;
+		_stampShow = CPStateController.instance.stampState.show;
 		while (true)
 		{
 			if (_animator && _animator.enabled  && _stampShow)
@@ -157,8 +157,8 @@ public class CPStampController : ButtonWidgetStd
 		if (_goIcon == null) return;
 		if (_animator != null && _animator.enabled && _goIconRenderer != null && _goIconRenderer.material.mainTexture != null)
 		{
-			AnimatorStateInfo part = _animator.GetCurrentAnimatorStateInfo(0);
-			if (!part.IsName("Base Layer.hiddenStamp") && !part.IsName("Base Layer.disabledStamp")) return;
+			AnimatorStateInfo stateInfo = _animator.GetCurrentAnimatorStateInfo(0);
+			if (!stateInfo.IsName("Base Layer.hiddenStamp") && !stateInfo.IsName("Base Layer.disabledStamp")) return;
 		}
 
 		 CP31AppDataHolder holder = _stateController.appDataHolder;
@@ -473,10 +473,10 @@ public class CPStampController : ButtonWidgetStd
 	{
 		base.DoAwake ();
 
-		_appState = GlobalSingletonBehaviour<AppState>.instance;
-        _stateController = GlobalSingletonBehaviour<CPStateController>.instance;
+		_appState = AppState.instance;
+        _stateController = CPStateController.instance;
         _stateController.ResetUIViewState();
-        _trfMove = transform.parent.gameObject.transform;
+        _trfMove = transform.parent;
         _trfMove.position = new Vector3(8192f, -8192f, 0);
 
         _goIcon = gameObject.FindChild("icon");

@@ -24,7 +24,7 @@ public class CPStateController : GlobalSingletonBehaviour<CPStateController>
     const string _cpResFolder = "UI/CP";
 
     const string _cpSubFolderWithSlash = _cpSubFolder + "/";
-    const string _cpResFolderWithSplash = _cpResFolder + "/";
+    const string _cpResFolderWithSlash = _cpResFolder + "/";
     #endregion constants
 
     #region variables
@@ -199,9 +199,9 @@ public class CPStateController : GlobalSingletonBehaviour<CPStateController>
 	{
 		int _actUpdate = activeUpdate;
 		if(_actUpdate > 0) {
-			return (_localCPAppConfigUri + _actUpdate + "/"+imageName + ".png");
+			return (_localCPAppConfigUri + _actUpdate + "/"+imageName + AppConfig.imageFileExt);
 		} else {
-			return _cpResFolderWithSplash + imageName;
+			return _cpResFolderWithSlash + imageName;
 		}
 	}
 	/**
@@ -329,11 +329,11 @@ public class CPStateController : GlobalSingletonBehaviour<CPStateController>
 	{
 		Debug.LogWarning("OnRemoteUpdateData: ".AddTime() + actionState + " " + actionName);
 		switch(actionName) {
-			case "CPAppInfoLoader":
+			case CPAppInfoLoader.actionName:
 					DoRemoteUpdateConfig(actionState);
 				break;
 			
-			case "CPAppImagesLoader":
+			case CPAppImagesLoader.actionName:
 					DoRemoteUpdateImages(actionState);
 				break;
 			
@@ -503,7 +503,7 @@ public class CPStateController : GlobalSingletonBehaviour<CPStateController>
 		
 		string resPath = uriPrefabs.SafeGetByDefKey(AppState.instance.currentLang, AppSettings.instance.ui.defaultLang);
 		if(Screen.width < Screen.height) {
-			resPath = resPath + "_P";
+			resPath = resPath + AppConfig.sufixToPortrait;
 		}
 		
 		GameObject _prefab = Resources.Load(resPath) as GameObject;
@@ -511,7 +511,7 @@ public class CPStateController : GlobalSingletonBehaviour<CPStateController>
 			return false;
 		}
 		
-		_cpUIViewInstance = (GameObject)Instantiate(_prefab);
+		_cpUIViewInstance = Instantiate(_prefab);
 		_cpUIViewMode = AppSettings.instance.cp.uiViewMode;
 		AppState.instance.uiViewMode |= _cpUIViewMode;
 		

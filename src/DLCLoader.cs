@@ -39,7 +39,7 @@ public abstract class DLCLoader : MonoBehaviour
     {
         // Passing the component type to the constructor adds DLCParams at once, so the lookup
         // below finds it.
-        var go = new GameObject("_auto_" + typeof(T).Name, new Type[] { typeof(DLCParams) });
+        var go = new GameObject(AppConfig.prefixAutoObject + typeof(T).Name, new Type[] { typeof(DLCParams) });
         var prm = go.GetComponent<DLCParams>();
 
         if (prm)
@@ -127,7 +127,7 @@ public abstract class DLCLoader : MonoBehaviour
         // Only a successful request pauses, and only when the pause is at least 0.05 s. With 0.03
         // there is no wait, and a failed request ends at once.
         if (string.IsNullOrEmpty(www.error)) // если лоадер не ругнулся
-            if (_waitBetweenRequest >= 0.05f)
+            if (_waitBetweenRequest >= AppConfig.timeWaitQuantium)
                 yield return new WaitForSeconds(_waitBetweenRequest);
     }
 

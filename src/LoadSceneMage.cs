@@ -42,7 +42,7 @@ public class LoadSceneMage : MonoBehaviour
 		         
         yield return null;//ждем круга
 		
-        var AppState = GlobalSingletonBehaviour<AppState>.instance;
+        var appState = AppState.instance;
 
         yield return new WaitForSeconds(1f);
 
@@ -65,7 +65,7 @@ public class LoadSceneMage : MonoBehaviour
         Debug.Log(MgUnityExtension.AddTime("AsyncLoadLevel:  start load : cross state: ") +
             CPStateController.UpdateState.ToString());
 
-        AppState.LoadScene(AppSettings.instance.scene.mainIndex);
+        appState.LoadScene(AppSettings.instance.scene.mainIndex);
 
         Debug.Log(MgUnityExtension.AddTime("AsyncLoadLevel: end load : cross state: ") +
             CPStateController.UpdateState.ToString());

@@ -62,7 +62,7 @@ public class MgScreenFader : MonoBehaviour {
 	        _isDone = false;
 
 	        // ゲームロジックステート情報の参照を取得
-	        _appState = GlobalSingletonBehaviour <AppState>.instance;
+	        _appState = AppState.instance;
 	    }
 	    
 	    void Update ()

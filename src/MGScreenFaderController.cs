@@ -11,7 +11,7 @@ public class MgScreenFaderController : GlobalSingletonBehaviour <MgScreenFaderCo
 	//! ゲーム中エフェクトの再生をすべて止める
     public static void Stop( )
     {
-		var appState = GlobalSingletonBehaviour <AppState>.instance;
+		var appState = AppState.instance;
         appState.uiViewMode &= ~CyreDorUIViewMode.FadingView;
 		
 		MgScreenFaderController.Release(false);
@@ -24,7 +24,7 @@ public class MgScreenFaderController : GlobalSingletonBehaviour <MgScreenFaderCo
 		// UIの操作規制モードを開始
         if (aFadingParams.isAutoSetUIViewMode)
         {
-			var appState = GlobalSingletonBehaviour <AppState>.instance;
+			var appState = AppState.instance;
             appState.uiViewMode |= CyreDorUIViewMode.FadingView;
         }
 
@@ -36,7 +36,7 @@ public class MgScreenFaderController : GlobalSingletonBehaviour <MgScreenFaderCo
 	        // UIの操作規制モードを終了
 	        if (aFadingParams.isAutoSetUIViewMode)
 	        {
-				var appState = GlobalSingletonBehaviour <AppState>.instance;
+				var appState = AppState.instance;
 				appState.uiViewMode &= ~CyreDorUIViewMode.FadingView;
 			}
 		}
@@ -48,7 +48,7 @@ public class MgScreenFaderController : GlobalSingletonBehaviour <MgScreenFaderCo
     {
 		// UIの操作規制モードを開始
 		if(AppSettings.instance.effect.fading.isAutoSetUIViewMode){
-			var appState = GlobalSingletonBehaviour <AppState>.instance;
+			var appState = AppState.instance;
 			appState.uiViewMode |= CyreDorUIViewMode.FadingView;
 		}
 
@@ -64,7 +64,7 @@ public class MgScreenFaderController : GlobalSingletonBehaviour <MgScreenFaderCo
 	        // UIの操作規制モードを終了
 	        if (AppSettings.instance.effect.fading.isAutoSetUIViewMode)
 	        {
-				var appState = GlobalSingletonBehaviour <AppState>.instance;
+				var appState = AppState.instance;
 				appState.uiViewMode &= ~CyreDorUIViewMode.FadingView;
 			}
 		}
@@ -79,14 +79,14 @@ public class MgScreenFaderController : GlobalSingletonBehaviour <MgScreenFaderCo
 		if(_hFader == null){
 			var obj = Resources.Load<GameObject>("UI/MgScreenFader");
 			if(obj != null){
-		        _hFader = Instantiate(obj) as GameObject;
+		        _hFader = Instantiate(obj);
 			}
 
 			if(_hFader == null){
 				return;			// 生成失敗
 			}
 
-	        _hFader.name = "_fvtAuto_" + obj.name;
+	        _hFader.name = AppConfig.prefixFVTAutoObject + obj.name;
 		}
     
 		MgScreenFader fadercom = _hFader.GetComponent<MgScreenFader>();

@@ -41,7 +41,7 @@ public class MageLogoController : MonoBehaviour
 		
         yield return null;//ждем круга
 
-        var AppState = GlobalSingletonBehaviour<AppState>.instance;
+        var appState = AppState.instance;
 
         yield return new WaitForSeconds(1f);
 
@@ -61,7 +61,7 @@ public class MageLogoController : MonoBehaviour
             CPStateController.UpdateState.ToString() + " time: "+loadingTime);
         }
         
-        AppState.LoadScene(AppSettings.instance.scene.mainIndex);
+        appState.LoadScene(AppSettings.instance.scene.mainIndex);
 
         Debug.Log(MgUnityExtension.AddTime("AsyncLoadLevel: end load : cross state: ") +
             CPStateController.UpdateState.ToString());

@@ -91,7 +91,7 @@ public class OpenUIView : ButtonWidgetStd
 
         Messenger.AddListener<CyreDorUIViewMode>("CyreDorUIViewEvent.CloseUIView", OnCloseUIView);
         if(UIContainer == null && autoBindUIContainer)
-            UIContainer = GameObject.Find("UIContainer");
+            UIContainer = GameObject.Find(AppConfig.nameUIContainer);
     }
 
     protected override bool DoBreakTouch()
