@@ -316,7 +316,7 @@ public class AppSettings : BaseScriptableObject<FullSerializerSerializer>
             {
                 if(_productNames == null)
                     _productNames = new Dictionary<CyreDorType, string>();
-                return _productNames.SafeGet(_activeAppType, "dummy");
+                return _productNames.SafeGet(_activeAppType, AppConfig.defaultProductName);
             }
             set
             {
@@ -332,7 +332,7 @@ public class AppSettings : BaseScriptableObject<FullSerializerSerializer>
         {
             get
             {
-                return "IXLEVAN LIMITED";
+                return AppConfig.defaultCompanyName;
             }
         }
 

@@ -412,9 +412,9 @@ public class AppState : GlobalSingletonBehaviour<AppState>
     public GameObject uiContainer {
         get {
             if (_uiContainer == null) {
-                _uiContainer = Camera.main.gameObject.FindChild ("UIContainer");
+                _uiContainer = Camera.main.gameObject.FindChild (AppConfig.nameUIContainer);
                 if (_uiContainer == null && forceCreateUIContainer) {
-                    _uiContainer = new GameObject("UIContainer");
+                    _uiContainer = new GameObject(AppConfig.nameUIContainer);
                     _uiContainer.transform.parent = Camera.main.transform;
                     _uiContainer.transform.localPosition = uiContainerLocalPos;
                     _uiContainer.transform.localScale = Vector3.one;

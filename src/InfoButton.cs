@@ -71,7 +71,7 @@ public class InfoButton : ButtonWidgetStd {
 		string key = uriPrefabs.SafeGetByDefKey(AppState.instance.currentLang, AppSettings.instance.ui.defaultLang);
 
 		if (Screen.width < Screen.height) {
-			key = key + "_P";
+			key = key + AppConfig.sufixToPortrait;
 		}
 
 		GameObject uiPrefab = Resources.Load(key) as GameObject;

@@ -162,7 +162,7 @@ namespace ZalteRex.Services.Push {
 
             var set = AppSettings.instance.pns;
             if (set.enabled && !string.IsNullOrEmpty (set.oneSignalAppId)) {
-                if (set.timeWaitPushInit > 0.05f) {
+                if (set.timeWaitPushInit > AppConfig.timeWaitQuantium) {
                     yield return new WaitForSeconds (set.timeWaitPushInit);
                 }
 
