@@ -130,7 +130,7 @@ public class MgTransparentEffect : MonoBehaviour
         }
 
         _noEffect = false;
-        _duration = (float)frameCount / (speed * 60f);
+        _duration = frameCount / (speed * 60f);
         _endAlpha = alphaEnd;
         _startAlpha = 1f - _endAlpha;
         _alpha = _startAlpha;

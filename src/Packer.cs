@@ -419,30 +419,30 @@ public class Packer : MonoBehaviour
         {
             if(Puzzles[iii] == null) continue;
             Vector3 CurrPos = Puzzles[iii].transform.localPosition;
-            float ScaleIndex = CurrPos.x;
-            float RotationIndex = CurrPos.y;
-            GameObject RotatingObj = Puzzles[iii];
+            float posX = CurrPos.x;
+            float posY = CurrPos.y;
+            GameObject Puzzle = Puzzles[iii];
             // Each later sheet gets a z one Heap_zStep further negative, so sheets are stacked at
             // distinct depths while cut.
-            RotatingObj.transform.localPosition = new Vector3(ScaleIndex, RotationIndex, -zStackManager.Heap_zStep * (iii + 1));
+            Puzzle.transform.localPosition = new Vector3(posX, posY, -zStackManager.Heap_zStep * (iii + 1));
             // The rect's corner is the sheet's offset plus the background's half size minus half
             // the sheet's size, which measures from the background's left and bottom edges; with
             // background extents x of 500, offset x 100 and sheet width 60, the rect starts at x
             // 570.
-            Rect PuzzleRect = new Rect(ScaleIndex + Background.GetComponent<Renderer>().bounds.extents.x - RotatingObj.GetComponent<Renderer>().bounds.size.x / 2,
-                                       RotationIndex + Background.GetComponent<Renderer>().bounds.extents.y - RotatingObj.GetComponent<Renderer>().bounds.size.y / 2,
-                                       RotatingObj.GetComponent<Renderer>().bounds.size.x,
-                                       RotatingObj.GetComponent<Renderer>().bounds.size.y);
+            Rect PuzzleRect = new Rect(posX + Background.GetComponent<Renderer>().bounds.extents.x - Puzzle.GetComponent<Renderer>().bounds.size.x / 2,
+                                       posY + Background.GetComponent<Renderer>().bounds.extents.y - Puzzle.GetComponent<Renderer>().bounds.size.y / 2,
+                                       Puzzle.GetComponent<Renderer>().bounds.size.x,
+                                       Puzzle.GetComponent<Renderer>().bounds.size.y);
                        
-            CutPartOfImage.MakePuzzleImage(tex, PuzzleRect, RotatingObj, 1.0f, rotation, "Custom/PuzzleShader");
+            CutPartOfImage.MakePuzzleImage(tex, PuzzleRect, Puzzle, 1.0f, rotation, "Custom/PuzzleShader");
 
             // Looked up by the object's name, so the object must carry its sheet name or this
             // throws KeyNotFoundException.
-            CurrentKnife.KnivesCropping[RotatingObj.name].gObj = RotatingObj;
-            RotatingObj.transform.parent = dummyObj.transform;
+            CurrentKnife.KnivesCropping[Puzzle.name].gObj = Puzzle;
+            Puzzle.transform.parent = dummyObj.transform;
             // Restoring the saved local position undoes the temporary z stacking after the
             // reparent.
-            RotatingObj.transform.localPosition = CurrPos;
+            Puzzle.transform.localPosition = CurrPos;
 
         }
         dummyObj.transform.localPosition = Vector3.zero;
@@ -913,7 +913,7 @@ public class Packer : MonoBehaviour
 
             #region Moving objects
 
-            PuzzleSheet = Instantiate(PuzzleSheet) as GameObject;
+            PuzzleSheet = Instantiate(PuzzleSheet);
             PuzzleSheet.transform.parent = MovingObjParent.transform;
             Vector3 movingPos = PuzzleSheet.transform.localPosition;
             // Copies sit at local z 20 under the camera child.

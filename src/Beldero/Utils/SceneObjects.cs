@@ -29,7 +29,7 @@ namespace Beldero.Utils
                 foreach (Object obj in array)
                 {
                     T t = obj as T;
-                    if (!(t == null) && (t.hideFlags & NonSceneHideFlags) == 0)
+                    if (t != null && (t.hideFlags & NonSceneHideFlags) == 0)
                     {
                         yield return t;
                     }
@@ -38,13 +38,13 @@ namespace Beldero.Utils
             else
             {
                 // This call returns only active objects, so no hideFlags filter is applied here.
-                Object[] array2 = Object.FindObjectsOfType(typeof(T));
-                foreach (Object obj2 in array2)
+                Object[] array = Object.FindObjectsOfType(typeof(T));
+                foreach (Object obj in array)
                 {
-                    T t2 = obj2 as T;
-                    if (!(t2 == null))
+                    T t = obj as T;
+                    if (t != null)
                     {
-                        yield return t2;
+                        yield return t;
                     }
                 }
             }
@@ -66,11 +66,11 @@ namespace Beldero.Utils
             }
             else
             {
-                object[] array2 = Object.FindObjectsOfType(typeof(GameObject));
-                foreach (object obj2 in array2)
+                object[] array = Object.FindObjectsOfType(typeof(GameObject));
+                foreach (object obj in array)
                 {
-                    GameObject gameObject2 = obj2 as GameObject;
-                    yield return gameObject2;
+                    GameObject gameObject = obj as GameObject;
+                    yield return gameObject;
                 }
             }
         }
@@ -148,23 +148,23 @@ namespace Beldero.Utils
             }
             else
             {
-                T t2 = null;
-                foreach (T comp2 in Components<T>(include_inactive))
+                T t = null;
+                foreach (T comp in Components<T>(include_inactive))
                 {
                     // Whether the component counts as enabled is decided by
                     // ObjectUtils.IsComponentEnabled. The fallback works as in the branch above.
-                    if (ObjectUtils.IsComponentEnabled(comp2, true))
+                    if (ObjectUtils.IsComponentEnabled(comp, true))
                     {
-                        return comp2;
+                        return comp;
                     }
 
-                    if (t2 == null)
+                    if (t == null)
                     {
-                        t2 = comp2;
+                        t = comp;
                     }
                 }
 
-                return t2;
+                return t;
             }
         }
     }

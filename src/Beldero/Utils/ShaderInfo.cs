@@ -216,7 +216,7 @@ namespace Beldero.Utils
 
             public void Set(MaterialPropertyBlock block, int v)
             {
-                block.SetFloat(id, (float)v);
+                block.SetFloat(id, v);
             }
 
             public void Reset(MaterialPropertyBlock block)
@@ -769,13 +769,13 @@ namespace Beldero.Utils
 
             public void Set(Material mat, int v)
             {
-                mat.SetFloat(id, (float)v);
+                mat.SetFloat(id, v);
                 SetKeyword(mat, v);
             }
 
             public void Reset(Material mat)
             {
-                mat.SetFloat(id, (float)value);
+                mat.SetFloat(id, value);
                 SetKeyword(mat, value);
             }
 
@@ -786,12 +786,12 @@ namespace Beldero.Utils
 
             public void Set(MaterialPropertyBlock block, int v)
             {
-                block.SetFloat(id, (float)v);
+                block.SetFloat(id, v);
             }
 
             public void Reset(MaterialPropertyBlock block)
             {
-                block.SetFloat(id, (float)value);
+                block.SetFloat(id, value);
             }
 
             public string GetName(Material mat)
@@ -804,7 +804,7 @@ namespace Beldero.Utils
                 // A name that matches no item maps to -1, which is written as is and turns off
                 // every item keyword.
                 int v = this[n];
-                mat.SetFloat(id, (float)v);
+                mat.SetFloat(id, v);
                 SetKeyword(mat, v);
             }
 
@@ -816,7 +816,7 @@ namespace Beldero.Utils
             public void SetName(MaterialPropertyBlock block, string n)
             {
                 int v = this[n];
-                block.SetFloat(id, (float)v);
+                block.SetFloat(id, v);
             }
         }
 
