@@ -70,7 +70,7 @@ public class ButtonReactions_Information : ButtonReactions
 
         GameObject gObj = SceneMoverObj.CreateSceneMoverObj(SceneMoverObj.MovingDirection.Right);
         SceneMoverObj scnObj = gObj.GetComponent<SceneMoverObj>();
-		yield return new WaitForSeconds(0.075f);
+		yield return new WaitForSeconds(EngineObjects.EngineConfig.timeWaitingReturnBack);
 		if(scnObj != null)		    
 			scnObj.Activate();
 
@@ -102,7 +102,7 @@ public class ButtonReactions_Information : ButtonReactions
     }
     IEnumerator UnlockEsc()
     {
-        yield return new WaitForSeconds(1.25f);
+        yield return new WaitForSeconds(EngineObjects.EngineConfig.timeWaitingUnlockEsc);
         _unlockEsc = true;
     }
     IEnumerator PlayInfo(EngineObjects.ButtonObjParams btnObj)

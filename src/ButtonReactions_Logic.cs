@@ -181,7 +181,7 @@ public class ButtonReactions_Logic : ButtonReactions {
             {
                 if (_unlockEsc == true && Input.GetKeyDown(KeyCode.Escape))
                 {
-                    if (ButtonsGroup.bAllLocked || GlobalSingletonBehaviour<AppState>.instance.IsShowUIView || bAllowCardsDragging == false)
+                    if (ButtonsGroup.bAllLocked || AppState.instance.IsShowUIView || bAllowCardsDragging == false)
                         return;
 
                     Input.ResetInputAxes();
@@ -430,9 +430,7 @@ public class ButtonReactions_Logic : ButtonReactions {
 
         string[] aSet = CardsLevels[0].Split(" ".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
 
-        GameObject _MainSceneObject = MainSceneObject;
-        GameObject _Wrk_Cards = Wrk_Cards;
-        GameObject Cards = EngineUtils.GetChild(_MainSceneObject.transform, "Cards");
+        GameObject Cards = EngineUtils.GetChild(MainSceneObject.transform, "Cards");
 
         EmptyCard = EngineUtils.GetChild(Cards.transform, "EmptyCard");
         Replace_Cards = EngineUtils.GetChild(Cards.transform, "Replace_Cards");
@@ -453,7 +451,7 @@ public class ButtonReactions_Logic : ButtonReactions {
         {
             string currItem = aSet[currIndex];
             string currCardNum = (currIndex + CardNum_Start + 1 + wNum).ToString();
-            GameObject aCard = EngineUtils.GetChild(_Wrk_Cards.transform, "wrk_" + currCardNum);
+            GameObject aCard = EngineUtils.GetChild(Wrk_Cards.transform, "wrk_" + currCardNum);
 
             ObjSet[cntr] = new CardObject();
             ObjSet[cntr].aCard = aCard;
@@ -496,7 +494,7 @@ public class ButtonReactions_Logic : ButtonReactions {
             
             string currCardNum = (currI + CardNum_Start + 1 + wNum).ToString();
 
-            GameObject aCard = EngineUtils.GetChild(_Wrk_Cards.transform, "wrk_" + currCardNum);
+            GameObject aCard = EngineUtils.GetChild(Wrk_Cards.transform, "wrk_" + currCardNum);
 
             ObjSet[cntr] = new CardObject();
             ObjSet[cntr].aCard = aCard;
@@ -559,13 +557,13 @@ public class ButtonReactions_Logic : ButtonReactions {
                     {
                         if (ObjSet[j].bInverted == true)
                         {
-                            CardImageName = (ObjSet[j].CardImage as GameObject).name.Replace("(Clone)", string.Empty);
+                            CardImageName = ObjSet[j].CardImage.name.Replace("(Clone)", string.Empty);
 
                             GameObject aCard = EngineUtils.GetChild(CardsSetForInversionCheck[setIndex].aCard.transform, "img_r" + CardsSetForInversionCheck[setIndex].CardNum);
-                            GameObject img = (aCard.transform.GetChild(0) as Transform).gameObject;
+                            GameObject img = aCard.transform.GetChild(0).gameObject;
                             
-                            if (((img.name).Contains("img_f" as string)) == true)
-                                img = (img.transform.GetChild(0) as Transform).gameObject;
+                            if (img.name.Contains("img_f"))
+                                img = img.transform.GetChild(0).gameObject;
 
                             string ObjName = img.name.Replace("(Clone)", string.Empty);
 
@@ -580,7 +578,7 @@ public class ButtonReactions_Logic : ButtonReactions {
                 else
                 {
                     GameObject img = EngineUtils.GetChild(CardsSetForInversionCheck[setIndex].aCard.transform, "img_r" + CardsSetForInversionCheck[setIndex].CardNum);
-                    img = (img.transform.GetChild(0) as Transform).gameObject;
+                    img = img.transform.GetChild(0).gameObject;
                     SubstituteImageInBadCards(img, false);
                     break;
                 }
@@ -598,16 +596,16 @@ public class ButtonReactions_Logic : ButtonReactions {
         GameObject OldImage = null;
         foreach (Transform child in aCard.transform)
         {
-            if (((child.name).Contains("img_r" as string)) == true)
+            if (child.name.Contains("img_r"))
             {
                 OldImage = child.gameObject;
                 break;
             }
         }
 
-        img = (OldImage.transform.GetChild(0) as Transform).gameObject;
-        if (((img.name).Contains("img_f" as string)) == true)
-            img = (img.transform.GetChild(0) as Transform).gameObject;
+        img = OldImage.transform.GetChild(0).gameObject;
+        if (img.name.Contains("img_f"))
+            img = img.transform.GetChild(0).gameObject;
 
         
         OldImage = GameObject.Instantiate<GameObject>(Card);
@@ -1572,7 +1570,6 @@ public class ButtonReactions_Logic : ButtonReactions {
             {
                 int childIdx = Random.Range(0, i) % i;
                 persy = PERSY.transform.GetChild(childIdx).gameObject;
-                string cntr = persy.name;
                 persy = Instantiate<GameObject>(persy);
                 if (FigList.Contains(persy) == false)
                 {
@@ -1642,7 +1639,7 @@ public class ButtonReactions_Logic : ButtonReactions {
 
         {
             GameObject NewPersy = Instantiate<GameObject>(persy);
-            GameObject Img = EngineUtils.GetChild(aCard.transform, "img_f" + num_x).gameObject;
+            GameObject Img = EngineUtils.GetChild(aCard.transform, "img_f" + num_x);
 
             if (Img.transform.childCount > 0)
             {
@@ -1897,8 +1894,7 @@ public class ButtonReactions_Logic : ButtonReactions {
         {
             foreach (GameObject currElement in EngineScript.Effects)
             {
-                GameObject aGO = currElement;
-                Destroy(aGO);
+                Destroy(currElement);
             }
             EngineScript.Effects.Clear();
         }

@@ -52,7 +52,7 @@ public class ButtonReactions_Menu_Start : MonoBehaviour {
             return;
         }
 
-        if (GlobalSingletonBehaviour<AppState>.instance.isShowUIView || GlobalSingletonBehaviour<AppState>.instance.lockWidgets || ButtonWidgetStd.countTouchInProcess > 0) {
+        if (AppState.instance.isShowUIView || AppState.instance.lockWidgets || ButtonWidgetStd.countTouchInProcess > 0) {
             return;
         }
 
@@ -83,7 +83,7 @@ public class ButtonReactions_Menu_Start : MonoBehaviour {
             return;
         }
 
-        if (ButtonWidgetStd.countTouchInProcess > 0 || GlobalSingletonBehaviour<AppState>.instance.lockWidgets || GlobalSingletonBehaviour<AppState>.instance.isShowUIView) {
+        if (ButtonWidgetStd.countTouchInProcess > 0 || AppState.instance.lockWidgets || AppState.instance.isShowUIView) {
             return;
         }
 
@@ -183,7 +183,7 @@ public class ButtonReactions_Menu_Start : MonoBehaviour {
 
     IEnumerator UnlockButtonGroup () 
 	{
-        yield	return new WaitForSeconds(0.75f);
+        yield	return new WaitForSeconds(EngineObjects.EngineConfig.timeWaitingUnlockButton);
         __lockingButton = false;
         EngineObjects.ButtonsGroup.UnlockAllGroups ();
     }
@@ -247,7 +247,7 @@ public class ButtonReactions_Menu_Start : MonoBehaviour {
         MgScreenFaderController.Run(Mage.Effects.CyreDorFadingMode.OutContinued, 0.5f);
         StartCoroutine(MgCoroutineHelper.WaitThenCallback(0.7f, () => {
             if (Messenger.eventTable.ContainsKey("mg_cpCreateUIView")) {
-                Messenger.Broadcast("mg_cpCreateUIView", GlobalSingletonBehaviour<AppState>.instance.uiContainer);
+                Messenger.Broadcast("mg_cpCreateUIView", AppState.instance.uiContainer);
             }
             
             MgScreenFaderController.Run(Mage.Effects.CyreDorFadingMode.In, 0.5f);
@@ -283,8 +283,8 @@ public class ButtonReactions_Menu_Start : MonoBehaviour {
         float bounceInv = 0.35f;
         DoBounce(buttonWidget);
         StartCoroutine(MgCoroutineHelper.WaitThenCallback(bounceInv + 0.05f, () => {
-            if (GlobalSingletonBehaviour<AppDomainController>.instance.AppIsInstalled(appLink, true)) {
-                GlobalSingletonBehaviour<AppDomainController>.instance.GoAppLink(appLink);
+            if (AppDomainController.instance.AppIsInstalled(appLink, true)) {
+                AppDomainController.instance.GoAppLink(appLink);
                 EngineObjects.ButtonsGroup.UnlockAllGroups();
 
                 if (Messenger.eventTable.ContainsKey("mg_cpStampAction")) {
@@ -296,7 +296,7 @@ public class ButtonReactions_Menu_Start : MonoBehaviour {
                 }
 
                 if (_handleView) {
-                    GameObject linkView = GameObject.Instantiate(_handleView) as GameObject;
+                    GameObject linkView = GameObject.Instantiate(_handleView);
                     Vector3 linkPos = linkView.transform.position;
                     linkPos.z = Camera.main.transform.position.z + 15;
                     linkView.transform.position = linkPos;
@@ -381,7 +381,7 @@ public class ButtonReactions_Menu_Start : MonoBehaviour {
 
 
         if (Input.GetKeyDown (KeyCode.Escape) && currentScenename == EngineObjects.EngineConfig.mainScene) {
-            if (EngineObjects.ButtonsGroup.bAllLocked || ButtonReactions_Select_Content.setLongDelay || GlobalSingletonBehaviour<AppState>.instance.isShowUIView) {
+            if (EngineObjects.ButtonsGroup.bAllLocked || ButtonReactions_Select_Content.setLongDelay || AppState.instance.isShowUIView) {
                 return;
             }
 
@@ -498,19 +498,19 @@ public class ButtonReactions_Menu_Start : MonoBehaviour {
                     musicInfo.source.Play();
                 }
             }
-            string cross = "Textures/StaticButtons/sound" + addon;
-            gObj.GetComponent<Renderer>().sharedMaterial.mainTexture = Resources.Load<Texture>(cross);
+            string texturePath = "Textures/StaticButtons/sound" + addon;
+            gObj.GetComponent<Renderer>().sharedMaterial.mainTexture = Resources.Load<Texture>(texturePath);
         }
         else
         {
-            string cross = "Textures/StaticButtons/sound_off" + addon;
+            string texturePath = "Textures/StaticButtons/sound_off" + addon;
 
             if (musicInfo != null && musicInfo.source != null)
             {
                musicInfo.source.Pause ();
             }
 
-            gObj.GetComponent<Renderer>().sharedMaterial.mainTexture = Resources.Load<Texture>(cross);
+            gObj.GetComponent<Renderer>().sharedMaterial.mainTexture = Resources.Load<Texture>(texturePath);
             lastTimePauseStarted = Time.realtimeSinceStartup;
         }
 
@@ -522,7 +522,7 @@ public class ButtonReactions_Menu_Start : MonoBehaviour {
     {
         forbifReactions = true;
 
-        wrkQuitMenu = GameObject.Instantiate(Quit_Menu) as GameObject;
+        wrkQuitMenu = GameObject.Instantiate(Quit_Menu);
 
         EngineObjects.ButtonsGroup.LockAllGroups();
 

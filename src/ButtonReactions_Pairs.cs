@@ -201,7 +201,7 @@ public partial class ButtonReactions_Pairs : ButtonReactions
 	
 	IEnumerator UnlockEsc()
 	{
-		yield return new WaitForSeconds(1.25f);
+		yield return new WaitForSeconds(EngineConfig.timeWaitingUnlockEsc);
 		
 		_unlockEsc = true;
 	}
@@ -242,7 +242,7 @@ public partial class ButtonReactions_Pairs : ButtonReactions
 		
 		GameObject SceneMoverSubObj = SceneMoverObj.CreateSceneMoverObj(SceneMoverObj.MovingDirection.Right);
 		SceneMoverObj SubObj = SceneMoverSubObj.GetComponent<SceneMoverObj>();
-		yield return new WaitForSeconds(0.075f);
+		yield return new WaitForSeconds(EngineConfig.timeWaitingReturnBack);
 
 		DestroyParticles();
 
@@ -453,7 +453,7 @@ public partial class ButtonReactions_Pairs : ButtonReactions
 		string name = spl[0] + "_";
 		Transform parent = CUBES.transform;
 		for (int i = 1; i <= 12; i++) {
-			GameObject dupl = Instantiate(Original, Original.transform.position, Original.transform.rotation) as GameObject;
+			GameObject dupl = Instantiate(Original, Original.transform.position, Original.transform.rotation);
 			dupl.name = name + i.ToString();
 			dupl.transform.parent = parent;
 		}

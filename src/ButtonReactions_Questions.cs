@@ -290,7 +290,7 @@ public class ButtonReactions_Questions :ButtonReactions
         var moverObj = SceneMoverObj.CreateSceneMoverObj(SceneMoverObj.MovingDirection.Right);
         var sceneMover = moverObj.GetComponent<SceneMoverObj>();
 
-        yield return new WaitForSeconds(0.075f);
+        yield return new WaitForSeconds(EngineConfig.timeWaitingReturnBack);
 
         sceneMover.Activate();
 
@@ -949,7 +949,7 @@ public class ButtonReactions_Questions :ButtonReactions
         
         yield return new WaitForSeconds(ScalingTime);
         
-        btnObj.gObj.transform.parent.gameObject.transform.localScale = OrigScale;
+        btnObj.gObj.transform.parent.localScale = OrigScale;
         ButtonsGroup.UnlockAll (PersonsBtnGrp.GroupType);
         ButtonsGroup.UnlockAll (ButtonGroupType.Special);
         bPlayingWrongAnswer = false;

@@ -195,7 +195,7 @@ public class ButtonReactions_Select_Content : MonoBehaviour
 
     private void DoCreateUIView(string productId)
     {
-        GameObject container = GlobalSingletonBehaviour<AppState>.instance.uiContainer;
+        GameObject container = AppState.instance.uiContainer;
         bool b = AppSettings.instance.iap.enabled;
         if (b)
         {
@@ -396,7 +396,7 @@ public class ButtonReactions_Select_Content : MonoBehaviour
         // CHECK ESCAPE AND IF PRESSED THEN CALL METHOD "InterfaceReactions"
         else if (Input.GetKeyDown(KeyCode.Escape))
         {
-            if (EngineObjects.ButtonsGroup.bAllLocked || GlobalSingletonBehaviour<AppState>.instance.isShowUIView)
+            if (EngineObjects.ButtonsGroup.bAllLocked || AppState.instance.isShowUIView)
                 return;
             if (Event.current != null)
             {

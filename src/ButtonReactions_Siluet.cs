@@ -372,8 +372,8 @@ public class ButtonReactions_Siluet : ButtonReactions
                 if (bHorisontalMove)
                 {
                     Vector3 tmpPos = PosOnDesc;
-                    tmpPos.x += ((float)(iObj) + 1.0f / 2.0f) * Step - Shift;
-                    tmpPos.y += (float)(iObj % 2) * Shift;
+                    tmpPos.x += (iObj + 1.0f / 2.0f) * Step - Shift;
+                    tmpPos.y += (iObj % 2) * Shift;
 
                     tmpPos.y -= 120;
 
@@ -384,8 +384,8 @@ public class ButtonReactions_Siluet : ButtonReactions
                 else
                 {
                     Vector3 tmpPos = PosOnDesc;
-                    tmpPos.x += (float)(iObj % 2) * Shift;
-                    tmpPos.y += (((float)(iObj) + 1.0f / 2.0f) * Step - Shift);
+                    tmpPos.x += (iObj % 2) * Shift;
+                    tmpPos.y += ((iObj + 1.0f / 2.0f) * Step - Shift);
                     tmpPos.z = go.transform.position.z;
 
                     MovingObj.CreateMovingObject(go, tmpPos, false, true, dT);
@@ -393,7 +393,7 @@ public class ButtonReactions_Siluet : ButtonReactions
                 }
 
                 Transform tr;
-                tr = ((btnObj.gObj.transform.GetChild(0)).gameObject).GetComponent<Transform>(); //Correction for "Game complete" button
+                tr = btnObj.gObj.transform.GetChild(0); //Correction for "Game complete" button
                 tr.localScale = new Vector3(1 / tr.localScale.x / 2, 1 / tr.localScale.y / 2, 0);
                 tr.localPosition = new Vector3(0, 0, 10);
 

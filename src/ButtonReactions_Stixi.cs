@@ -313,7 +313,7 @@ public class ButtonReactions_Stixi : ButtonReactions
         else
         if (_unlockEsc && Input.GetKeyDown(KeyCode.Escape))
         {
-            if (ButtonsGroup.bAllLocked || GlobalSingletonBehaviour<AppState>.instance.isShowUIView || returnBack || returnBackProcessed) return;
+            if (ButtonsGroup.bAllLocked || AppState.instance.isShowUIView || returnBack || returnBackProcessed) return;
             Input.ResetInputAxes();
             {
                 ButtonReactions_Menu_Start.isEscPressed = true;

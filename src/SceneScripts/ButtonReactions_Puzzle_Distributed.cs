@@ -259,7 +259,7 @@ namespace SceneScripts {
 				
 				GameObject Puzzle = Puzzles[i];
 				// placeholder...
-				GameObject img = (GameObject)GameObject.Instantiate(Puzzle);
+				GameObject img = GameObject.Instantiate(Puzzle);
 				img.transform.localScale = Puzzle.transform.lossyScale;
 		
 				Texture PuzzleTexture = Puzzles[i].GetComponent<Renderer>().sharedMaterial.mainTexture;
