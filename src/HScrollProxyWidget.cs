@@ -531,7 +531,7 @@ public class HScrollProxyWidget : MonoBehaviour {
 			int i = 0;
 			_v_cached = transform.localPosition;
 			if ((Time.time - swipeStartTime) <= settings.timeSwipeReaction)
-				i = (int)Mathf.RoundToInt(settings.scaleSwipeVelocity * swipeVelocity / _itemWFull); 
+				i = Mathf.RoundToInt(settings.scaleSwipeVelocity * swipeVelocity / _itemWFull); 
 
 			swipeVelocity = 0.0f;
 			if (i == 0 && Mathf.Abs(r.deltaTranslationCm) > threshold)
@@ -1049,7 +1049,7 @@ public class HScrollProxyWidget : MonoBehaviour {
 
 	void Start () 
 	{
-		_appState = GlobalSingletonBehaviour<AppState>.instance;
+		_appState = AppState.instance;
 		_activeAspect = _appState.aspect;
 		if (workCamera == null) workCamera = Camera.main;
 		_colliderDistance += workCamera.farClipPlane;

@@ -19,22 +19,22 @@ public class MeshLangSwitcher : BaseLangSwitcher
   protected override void OnChangeLangUI(CyreDorUILang newLang)
   {
     //   задача добрать корректный язык из надоров текстур LangUI
-    var langStr = newLang == CyreDorUILang.none ? "uni" : newLang.ToString();
+    var langStr = newLang == CyreDorUILang.none ? AppConfig.langToUniAssets : newLang.ToString();
     
     string suffixMeshUri = string.Empty;
     if (!string.IsNullOrEmpty(rootMeshLocation))
     {
-      suffixMeshUri = _suffixMeshUri + langStr + "_mesh";
+      suffixMeshUri = _suffixMeshUri + langStr + AppConfig.sufixToMesh;
       Mesh mesh = Resources.Load<Mesh>(suffixMeshUri);
       if (mesh == null)
       {
-        langStr = "uni";
-        suffixMeshUri = _suffixMeshUri + langStr + "_mesh";
+        langStr = AppConfig.langToUniAssets;
+        suffixMeshUri = _suffixMeshUri + langStr + AppConfig.sufixToMesh;
         mesh = Resources.Load<Mesh>(suffixMeshUri);
         if (mesh == null)
         {
           langStr = AppSettings.instance.ui.defaultLangStr;
-          suffixMeshUri = _suffixMeshUri + langStr + "_mesh";
+          suffixMeshUri = _suffixMeshUri + langStr + AppConfig.sufixToMesh;
           mesh = Resources.Load<Mesh>(suffixMeshUri);
         }
       }
@@ -56,13 +56,13 @@ public class MeshLangSwitcher : BaseLangSwitcher
       {
         var m_mat = _renderer.material;
 
-        langStr = newLang == CyreDorUILang.none ? "uni" : newLang.ToString();
+        langStr = newLang == CyreDorUILang.none ? AppConfig.langToUniAssets : newLang.ToString();
         string suffixTextureUri = _suffixTextureUri + langStr;
         Texture2D m_tex = Resources.Load<Texture2D> (suffixTextureUri);
         if (m_tex == null) {
-          if (langStr != "uni")
+          if (langStr != AppConfig.langToUniAssets)
           {
-            langStr = "uni";
+            langStr = AppConfig.langToUniAssets;
             suffixTextureUri = _suffixTextureUri + langStr;
             m_tex = Resources.Load<Texture2D> (suffixTextureUri);
           }
@@ -87,7 +87,7 @@ public class MeshLangSwitcher : BaseLangSwitcher
 
         if (!string.IsNullOrEmpty(_propAlpha))
         {
-          suffixTextureUri = _suffixTextureUri + langStr + "_Alpha";
+          suffixTextureUri = _suffixTextureUri + langStr + AppConfig.sufixToAlphaTexture;
           m_tex = Resources.Load<Texture2D> (suffixTextureUri);
           m_mat.SetTexture (_propAlpha, m_tex);
         }

@@ -20,7 +20,7 @@ public class Rendania_Particle_Scale : MonoBehaviour {
     void Update ()
     {
         //If the parents scale is greater than 1
-        if (transform.parent.gameObject.transform.localScale.x > 1)
+        if (transform.parent.localScale.x > 1)
         {
             //The particle size will be the set scale vlaue
             _goParticleSystem.startSize = scalevalue;

@@ -14,7 +14,7 @@ public class TextureLangSwitcher : BaseLangSwitcher
     if (splitPlatform)
       _suffixTextureUri = MgUnityHelper.platform.ConvertToString() + "/" + PrjSettings.instance.activePlatformSettings.appStore.ConvertToString() + "/" + rootLocation + "/" + this.name + "_";
     else
-      _suffixTextureUri = splitPlatform ? rootLocation + "/" + this.name + "_" : rootLocation + "/" + this.name + "_";
+      _suffixTextureUri = rootLocation + "/" + this.name + "_";
   }
 
   protected override void OnChangeLangUI(CyreDorUILang newLang)
@@ -23,14 +23,14 @@ public class TextureLangSwitcher : BaseLangSwitcher
       return;
 
     //   задача добрать корректный язык из надоров текстур LangUI
-    string langStr = newLang == CyreDorUILang.none ? "uni" : newLang.ToString();
+    string langStr = newLang == CyreDorUILang.none ? AppConfig.langToUniAssets : newLang.ToString();
 
     string suffixTextureUri = _suffixTextureUri + langStr;
     Texture2D m_tex = Resources.Load<Texture2D> (suffixTextureUri);
     if (m_tex == null) {
-      if (langStr != "uni")
+      if (langStr != AppConfig.langToUniAssets)
       {
-        langStr = "uni";
+        langStr = AppConfig.langToUniAssets;
         suffixTextureUri = _suffixTextureUri + langStr;
         m_tex = Resources.Load<Texture2D> (suffixTextureUri);
       }
@@ -62,7 +62,7 @@ public class TextureLangSwitcher : BaseLangSwitcher
 
         if (!string.IsNullOrEmpty(_propAlpha))
         {
-          suffixTextureUri = _suffixTextureUri + langStr + "_Alpha";
+          suffixTextureUri = _suffixTextureUri + langStr + AppConfig.sufixToAlphaTexture;
           m_tex = Resources.Load<Texture2D>(suffixTextureUri);
           m_mat.SetTexture(_propAlpha, m_tex);
         }

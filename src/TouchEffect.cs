@@ -57,7 +57,7 @@ public class TouchEffect : MonoBehaviour {
         worldTouchPosition = new Vector3(worldTouchPosition.x, worldTouchPosition.y, 5);
         effectTouch.transform.position = worldTouchPosition;
         
-        _touchGO = Instantiate(effectTouch) as GameObject;
+        _touchGO = Instantiate(effectTouch);
         _touchGO.transform.parent = gameObject.transform;
         _touchGO.transform.position = worldTouchPosition;
 
