@@ -92,7 +92,7 @@ public partial class ButtonReactions_Pairs : ButtonReactions
 		}
 		else if (_unlockEsc && Input.GetKeyDown(KeyCode.Escape)) {
 			Debug.Log("ESC_SKM");
-			if (GameObject.Find("UIContainer").transform.childCount != 0) {
+			if (GameObject.Find(AppConfig.nameUIContainer).transform.childCount != 0) {
 				_unlockEsc = false;
 			}
 			if (Event.current != null) {

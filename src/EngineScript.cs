@@ -395,7 +395,7 @@ public class EngineScript : MonoBehaviour {
     private void ShowEffect(GameObject gObj, EffectsObj.EffectType effect, EffectsObj.StarSize Size) {
         switch (effect) {
             case EffectsObj.EffectType.Stars:
-                GameObject StarEffect = Instantiate(EffectsObj.StarsObj(Size, gObj)) as GameObject;
+                GameObject StarEffect = Instantiate(EffectsObj.StarsObj(Size, gObj));
                 StarEffect.transform.parent = gObj.transform;
                 Effects.Add(StarEffect);
                 StartCoroutine(StopEffect(StarEffect, (float)1.2));
@@ -549,7 +549,7 @@ public class EngineScript : MonoBehaviour {
     }
 
     private void LateUpdate() {
-        if (GameObject.Find("UIContainer").transform.childCount != 0)
+        if (GameObject.Find(AppConfig.nameUIContainer).transform.childCount != 0)
         {
             StartCoroutine(corRateThisAppEscTrue());
         }
@@ -732,7 +732,7 @@ public class EngineScript : MonoBehaviour {
         {
             EngineObjects.ButtonsGroup.LockAllGroups();
             counterRateThisApp = 0;
-            if (GameObject.Find("UIContainer").transform.childCount != 0)
+            if (GameObject.Find(AppConfig.nameUIContainer).transform.childCount != 0)
             {
                 Messenger.Broadcast("Rate_App_Close");
                 BtnReactInfo.StartReturnBack();
@@ -740,7 +740,7 @@ public class EngineScript : MonoBehaviour {
             else
             {
                 GameObject go = Resources.Load<GameObject>("Prefabs/RateThisApp");
-                Instantiate(go, GameObject.Find("UIContainer").transform);
+                Instantiate(go, GameObject.Find(AppConfig.nameUIContainer).transform);
                 Vector3 bd = new Vector3(0, 0, -700);
                 go.transform.position = bd;
             }

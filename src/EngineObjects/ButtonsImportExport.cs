@@ -27,7 +27,7 @@ namespace EngineObjects
             NameObjectDictionary = new Dictionary<string, GameObject>();
 
             string[] MObject_Param = Settings.Split("\n".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
-            string[] NameParam = MObject_Param[0].Split(":".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
+            string[] NameParam = MObject_Param[0].Split(FirstNameSeparator.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
             for (int i = 1; i < MObject_Param.Length; i++)
             {
                 ParseParam(MObject_Param[i].Trim("\r".ToCharArray()), NameParam[1].Trim("\r".ToCharArray()), bHideObjects);
@@ -37,7 +37,7 @@ namespace EngineObjects
         
         private  static void ParseParam(string ParamString, string SceneName, bool bHideObjects = false)
         {
-            string[] Params = ParamString.Split("@".ToCharArray());
+            string[] Params = ParamString.Split(ClassSeparator.ToCharArray());
             for (int i = 0; i < Params.Length; i++)
             {
                 
@@ -203,7 +203,7 @@ namespace EngineObjects
             string[] BtnAndNamesParams = BtnInfo.Split(ChildrenSeparator.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
             Transform Parent= null;
             {
-                string[] Params = BtnAndNamesParams[0].Split(";".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
+                string[] Params = BtnAndNamesParams[0].Split(ParameterSeparator.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
                 int Idx = 0;
                 string Name = Params[Idx].Split(NameSeparator.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries)[1];
                 Idx++;
@@ -385,11 +385,11 @@ namespace EngineObjects
                 gObj.AddComponent<MeshRenderer>();
                 gObj.GetComponent<Renderer>().material = mat;
 
-                string[] posString = Pos.Split(",".ToCharArray());
+                string[] posString = Pos.Split(ValueSeparator.ToCharArray());
                 gObj.transform.position = new Vector3(float.Parse(posString[0], CultureInfo.InvariantCulture), float.Parse(posString[1], CultureInfo.InvariantCulture), float.Parse(posString[2], CultureInfo.InvariantCulture));
                 if (Scale != string.Empty)
                 {
-                    string[] scaleString = Scale.Split(",".ToCharArray());
+                    string[] scaleString = Scale.Split(ValueSeparator.ToCharArray());
                     gObj.transform.localScale = new Vector3(float.Parse(scaleString[0], CultureInfo.InvariantCulture), float.Parse(scaleString[1], CultureInfo.InvariantCulture), float.Parse(scaleString[2], CultureInfo.InvariantCulture));
                 }
                 if (!string.IsNullOrEmpty(PathToTexture))
@@ -414,11 +414,11 @@ namespace EngineObjects
             }
             else
             {
-                string[] posString = Pos.Split(",".ToCharArray());
+                string[] posString = Pos.Split(ValueSeparator.ToCharArray());
                 gObj.transform.position = new Vector3(float.Parse(posString[0], CultureInfo.InvariantCulture), float.Parse(posString[1], CultureInfo.InvariantCulture), float.Parse(posString[2], CultureInfo.InvariantCulture));
                 if (Scale != string.Empty)
                 {
-                    string[] scaleString = Scale.Split(",".ToCharArray());
+                    string[] scaleString = Scale.Split(ValueSeparator.ToCharArray());
                     gObj.transform.localScale = new Vector3(float.Parse(scaleString[0], CultureInfo.InvariantCulture), float.Parse(scaleString[1], CultureInfo.InvariantCulture), float.Parse(scaleString[2], CultureInfo.InvariantCulture));
                 }
 

@@ -35,7 +35,7 @@ namespace EngineObjects
         {
             int widthWScale = (int)(width * scale);
             int heightWScale = (int)(height * scale);
-            RenderTexture BackgroundImage = MakeRenderTex((int)widthWScale, (int)heightWScale);
+            RenderTexture BackgroundImage = MakeRenderTex(widthWScale, heightWScale);
 
             RenderTexture.active = BackgroundImage;
 
@@ -114,7 +114,7 @@ namespace EngineObjects
             }
 
             mesh.uv2 = uv;
-            RenderTexture BackgroundImage = MakeRenderTex((int)width, (int)height);
+            RenderTexture BackgroundImage = MakeRenderTex(width, height);
             RenderTexture.active = BackgroundImage;
 
             GL.Clear(false, true, Color.clear);

@@ -70,7 +70,7 @@ namespace EngineObjects
 
                 for (int a = 0; a < Capability; a++)
                 {
-                    go = (GameObject) Object.Instantiate(particle);
+                    go = Object.Instantiate(particle);
 
                     tmp.Add(go);
                 }
